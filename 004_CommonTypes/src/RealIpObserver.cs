@@ -211,13 +211,13 @@ namespace CommonTypes
                 switch (type.ToLowerInvariant())
                 {
                     case "socks4":
-                        protocol = ProxyProtocolV4.SOCKS4;
+                        protocol = ProxyProtocolV4.Socks4;
                         break;
                     case "socks5":
-                        protocol = ProxyProtocolV4.SOCKS5;
+                        protocol = ProxyProtocolV4.Socks5;
                         break;
                     default:
-                        protocol = ProxyProtocolV4.HTTP;
+                        protocol = ProxyProtocolV4.Http;
                         break;
                 }
                 

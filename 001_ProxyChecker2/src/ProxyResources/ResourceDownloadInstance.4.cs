@@ -745,7 +745,7 @@ namespace ProxyChecker2.ProxyResources
 							}
 							else
 							{
-								proxy.Data.ProxyType = Global.Network.ProxyProtocolV4.HTTP;
+								proxy.Data.ProxyType = Global.Network.ProxyProtocolV4.Http;
 							}
 						}
 

@@ -5,8 +5,8 @@ namespace Global.Network
     /// </summary>
     public enum ProxyProtocolV4
     {
-        HTTP = 0,
-        SOCKS4 = 4,
-        SOCKS5 = 5
+        Http = 0,
+        Socks4 = 4,
+        Socks5 = 5
     }
 }

@@ -93,15 +93,15 @@ public class ProxyTypeFilterItem : FilterItem
     /// </summary>
     public override bool IsPass(Proxy proxy)
     {
-        if (proxy.ProxyType == ProxyProtocolV4.http && IsHttp)
+        if (proxy.ProxyType == ProxyProtocolV4.Http && IsHttp)
         {
             return true;
         }
-        if (proxy.ProxyType == ProxyProtocolV4.socks4 && IsSocks4)
+        if (proxy.ProxyType == ProxyProtocolV4.Socks4 && IsSocks4)
         {
             return true;
         }
-        if (proxy.ProxyType == ProxyProtocolV4.socks5 && IsSocks5)
+        if (proxy.ProxyType == ProxyProtocolV4.Socks5 && IsSocks5)
         {
             return true;
         }

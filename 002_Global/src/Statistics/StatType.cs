@@ -1,0 +1,9 @@
+namespace Global.Statistics
+{
+    /// <summary>
+    /// Keys of the counters kept by StatsCollector.
+    /// </summary>
+    public enum StatType
+    {
+    }
+}
