@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using CyneRex.InterfacesLibrary.Enums.Browser;
 
 namespace Global
@@ -23,5 +25,23 @@ namespace Global
         public static bool IsProjectMaker;
 
         public static bool IsCodeCreator;
+
+        /// <summary>
+        /// Extra logging and checks of a debug run.
+        /// </summary>
+        public static bool IsDebugMode;
+
+        /// <summary>
+        /// Folder of the running program, with no trailing separator.
+        /// </summary>
+        public static string StartupPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
+
+        /// <summary>
+        /// Check script (proxy.php) addresses chosen by the program; when set they replace the
+        /// configured list of the real-IP observer.
+        /// </summary>
+        public static string CurrentScriptAddressHttp;
+
+        public static string CurrentScriptAddressHttps;
     }
 }

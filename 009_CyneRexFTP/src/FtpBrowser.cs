@@ -1146,7 +1146,7 @@ namespace CyneRex.FTP
                 }
                 else
                 {
-                    _ftp.TransferMode = (modeZ ? FtpTransferMode.Stream : FtpTransferMode.Zlib);
+                    _ftp.TransferMode = (modeZ ? FtpTransferMode.Zlib : FtpTransferMode.Stream);
                     _ftp.TransferType = FtpTransferType.Binary;
                     _ftp.PutFiles(directoryName, templ2, recursive ? 
                         FtpBatchTransferOptions.Recursive : FtpBatchTransferOptions.None, 
@@ -1270,7 +1270,7 @@ namespace CyneRex.FTP
             }
             else
             {
-                _ftp.TransferMode = (modeZ ? FtpTransferMode.Stream : FtpTransferMode.Zlib);
+                _ftp.TransferMode = (modeZ ? FtpTransferMode.Zlib : FtpTransferMode.Stream);
                 _ftp.TransferType = FtpTransferType.Binary;
             }
             try

@@ -782,7 +782,7 @@ namespace CyneRex.FTP
                     {
                         // The browser's flag is not copied back after this call, so a failed
                         // create leaves this class's flag clear.
-                        ftpBrowser.CreateDirectory(directoryPath);
+                        ftpBrowser.CreateDirectory(pathType == FtpPathType.ParentPath ? directoryPath : FtpBrowser.NormalizeUnixPath(ftpBrowser.FirstLocation, directoryPath));
                     }
                     else
                     {

@@ -1,4 +1,5 @@
 using CommonTypes;
+using CommonTypes.CheckingProcessor;
 using NLog;
 using System;
 using System.Collections.Generic;

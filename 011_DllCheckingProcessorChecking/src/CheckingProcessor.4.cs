@@ -176,7 +176,7 @@ namespace DllCheckingProcessor.Checking
 				cpState.HostIPs = new List<IPAddress>();
 				cpState.CurrentScriptAddressHttp = string.Empty;
 				cpState.CurrentScriptAddressHttps = string.Empty;
-				cpState.WorkState = CheckingProcessorState.WorkStateEnum.Error;
+				cpState.WorkState = CheckingProcessorState.WorkStateEnum.NetError;
 				return cpState;
 			}
 
@@ -191,7 +191,7 @@ namespace DllCheckingProcessor.Checking
 			string addressHttp = this.cpSettings.ScriptAddressList[scriptAddressIndex].HttpAddress;
 			string addressHttps = this.cpSettings.ScriptAddressList[scriptAddressIndex].HttpsAddress;
 
-			if (this.CheckMyIp(addressHttp, addressHttps).WorkState == CheckingProcessorState.WorkStateEnum.Work)
+			if (this.CheckMyIp(addressHttp, addressHttps).WorkState == CheckingProcessorState.WorkStateEnum.Ready)
 			{
 				this.isFirstWork = false;
 				return cpState;
@@ -204,7 +204,7 @@ namespace DllCheckingProcessor.Checking
 				scriptAddressIndex = 0;
 				addressHttp = this.cpSettings.ScriptAddressList[scriptAddressIndex].HttpAddress;
 				addressHttps = this.cpSettings.ScriptAddressList[scriptAddressIndex].HttpsAddress;
-				if (this.CheckMyIp(addressHttp, addressHttps).WorkState == CheckingProcessorState.WorkStateEnum.Work)
+				if (this.CheckMyIp(addressHttp, addressHttps).WorkState == CheckingProcessorState.WorkStateEnum.Ready)
 				{
 					return cpState;
 				}
@@ -230,7 +230,7 @@ namespace DllCheckingProcessor.Checking
 
 				addressHttp = this.cpSettings.ScriptAddressList[index].HttpAddress;
 				addressHttps = this.cpSettings.ScriptAddressList[index].HttpsAddress;
-				if (this.CheckMyIp(addressHttp, addressHttps).WorkState == CheckingProcessorState.WorkStateEnum.Work)
+				if (this.CheckMyIp(addressHttp, addressHttps).WorkState == CheckingProcessorState.WorkStateEnum.Ready)
 				{
 					scriptAddressIndex = index;
 					return cpState;
@@ -255,7 +255,7 @@ namespace DllCheckingProcessor.Checking
 					cpState.HostIPs = new List<IPAddress>();
 					cpState.CurrentScriptAddressHttp = string.Empty;
 					cpState.CurrentScriptAddressHttps = string.Empty;
-					cpState.WorkState = CheckingProcessorState.WorkStateEnum.Error;
+					cpState.WorkState = CheckingProcessorState.WorkStateEnum.NetError;
 					return cpState;
 				}
 			}
@@ -266,14 +266,14 @@ namespace DllCheckingProcessor.Checking
 				cpState.HostIPs = new List<IPAddress>();
 				cpState.CurrentScriptAddressHttp = string.Empty;
 				cpState.CurrentScriptAddressHttps = string.Empty;
-				cpState.WorkState = CheckingProcessorState.WorkStateEnum.Error;
+				cpState.WorkState = CheckingProcessorState.WorkStateEnum.NetError;
 				return cpState;
 			}
 
 			cpState.HostIPs = new List<IPAddress>(scriptIps);
 			cpState.CurrentScriptAddressHttp = addressHttp;
 			cpState.CurrentScriptAddressHttps = addressHttps;
-			cpState.WorkState = CheckingProcessorState.WorkStateEnum.Work;
+			cpState.WorkState = CheckingProcessorState.WorkStateEnum.Ready;
 			return cpState;
 		}
 
@@ -558,10 +558,10 @@ namespace DllCheckingProcessor.Checking
 
             string name = string.Empty;
 
-            name = "CheckingProcessorService";
+            name = "PC_Worker";
 			HostInfo hostInfo = new HostInfo
 			{
-				HostAdresses = new[] {new Uri(@"net.pipe://localhost/checkingprocessor" + index.ToString())},
+				HostAdresses = new[] {new Uri(@"net.pipe://localhost/PC" + index.ToString())},
 				HostType = typeof(CheckingProcessor),
 				HostObj = new CheckingProcessor(),
 				EndPointAdresses = new[] {name + index.ToString()},
@@ -574,7 +574,7 @@ namespace DllCheckingProcessor.Checking
 			ICheckingInteraction result;
 			try
 			{
-				if (WcfHelper.CreateHost(ref host, ref binding, hostInfo))
+				if (WcfHelper.CreateHost(out host, out binding, hostInfo))
 				{
 					// The parent process is recorded only when the given id is not this process's
 					// own id.

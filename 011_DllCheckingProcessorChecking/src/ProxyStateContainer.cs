@@ -43,7 +43,7 @@ namespace DllCheckingProcessor.Checking
         }
 
         //Разделитель списка правил в настройках
-        private const string RuleSeparator = "|";
+        private const string RuleSeparator = ";";
 
         //Данные, отправляемые в проверочных запросах
         private const string RefererValue = "google";
@@ -54,8 +54,8 @@ namespace DllCheckingProcessor.Checking
         private const string ProxyAddressToken = "{proxy}";
 
         //Записи о результатах правил
-        private const string RulePassedFormat = "{0} +";
-        private const string RuleFailedFormat = "{0} -";
+        private const string RulePassedFormat = "{0}:0;";
+        private const string RuleFailedFormat = "{0}:2;";
 
         //Маркеры в ответах проверочных страниц
         private const string BanHeaderMarker = "ban_header";
@@ -345,9 +345,9 @@ namespace DllCheckingProcessor.Checking
 
             #region сброс состояния и выбор протокола
 
-            // A reset rebuilds the rule list from settings and restarts the rule results. A rule
-            // entry that is not a GUID is skipped, so RuleStates and CheckRulesGuid stay the same
-            // length and index-aligned.
+            // A reset rebuilds the rule list from settings and restarts the rule results. Entries
+            // are "guid:code"; one that is not a GUID, or whose code is not 0 (check it), is
+            // skipped, so RuleStates and CheckRulesGuid stay the same length and index-aligned.
             if (IsNeedReset)
             {
                 Data.CheckedRules = "";
@@ -360,8 +360,9 @@ namespace DllCheckingProcessor.Checking
                 for (int i = 0; i < rules.Length; i++)
                 {
                     Guid guid;
+                    string[] parts = rules[i].Split(':');
 
-                    if (!Guid.TryParse(rules[i], out guid))
+                    if (!Guid.TryParse(parts[0], out guid) || parts.Length == 2 && parts[1] != "0")
                         continue;
 
                     CheckRulesGuid.Add(guid);
@@ -751,8 +752,8 @@ namespace DllCheckingProcessor.Checking
             {
                 if (IsRuleMatched)
                 {
-                    // The verdict is appended to CheckedRules, e.g. "<guid> +" for a match and
-                    // "<guid> -" for no match.
+                    // The verdict is appended to CheckedRules, e.g. "<guid>:0;" for a match and
+                    // "<guid>:2;" for no match.
                     Data.CheckedRules += string.Format(RulePassedFormat, CurrentRuleGuid);
                     RuleStates[EnabledCheckIndex] = TestState.Positive;
                 }

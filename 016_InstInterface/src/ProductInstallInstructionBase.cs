@@ -97,6 +97,14 @@ namespace InstInterface
         protected abstract List<InstallerAction> UninstallActions();
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected abstract List<InstallerAction> UpdateActions();
+        /// <summary>
+        /// The steps of a reinstall over the same version; none unless the product gives them.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected virtual List<InstallerAction> ReinstallActions()
+        {
+            return new List<InstallerAction>();
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected abstract List<ProductShortcut> GetShortcuts();
         public abstract RunAfterProcessDesc GetRunAfterProcess();

@@ -39,6 +39,10 @@ namespace InstInterface
         /// </summary>
         public DateTime BuildDate { get; set; }
         /// <summary>
+        /// Номер сборки
+        /// </summary>
+        public string BuildId { get; set; }
+        /// <summary>
         /// Тип продукта
         /// </summary>
         public ProductTypeEnum ProductType { get; set; }

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using SupportLib.XmlSettings;
 using InstInterface;
 using InstGlobal;
 
 using InstGlobal.UserAuth;
-using InstGlobal.UserAuth.Storage;
-using InstGlobal.Components.About;
 using SupportLib.SaleOperations;
 
 namespace SupportLib

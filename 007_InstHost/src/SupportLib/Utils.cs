@@ -209,7 +209,7 @@ namespace SupportLib
 						desc.BuildDate = DateTime.FromBinary(long.Parse((String)key.GetValue("BuildDate")));
 						desc.Version = (String)key.GetValue("Version");
 						desc.Locale = (String)key.GetValue("Locale");
-						desc.Manufacturer = "ExampleVendor";
+						desc.Manufacturer = manufacturer;
 						desc.RegistryPath = path;
 						desc.InstallDir = (String)key.GetValue("InstallDir");
 
@@ -296,7 +296,7 @@ namespace SupportLib
 											pd.BuildDate = DateTime.FromBinary(long.Parse((String)branchKey.GetValue("BuildDate")));
 											pd.Version = (String)branchKey.GetValue("Version");
 											pd.Locale = (String)branchKey.GetValue("Locale");
-											pd.Manufacturer = "ExampleVendor";
+											pd.Manufacturer = manufacturer;
 											pd.RegistryPath = string.Format(@"Software\{0}\{1}", productPath, branchName);
 											pd.InstallDir = (String)branchKey.GetValue("InstallDir");
 
@@ -333,7 +333,7 @@ namespace SupportLib
 								pd.BuildDate = DateTime.FromBinary(long.Parse((String)baseKey.GetValue("BuildDate")));
 								pd.Version = (String)baseKey.GetValue("Version");
 								pd.Locale = (String)baseKey.GetValue("Locale");
-								pd.Manufacturer = "ExampleVendor";
+								pd.Manufacturer = manufacturer;
 								pd.RegistryPath = commonProductPath;
 								// Installs of the old style keep InstallDir as a base key, so the
 								// product name is appended to it.

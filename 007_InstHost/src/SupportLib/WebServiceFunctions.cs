@@ -32,7 +32,7 @@ namespace SupportLib
         /// <summary>
         /// Инструмент для подписи и шифрования данных
         /// </summary>
-        private InstUniPacker.RsaUniPacker RSAEncryptor;
+        private CyneRex.UniPacker.RsaUniPacker RSAEncryptor;
         #endregion
 
         #region Публичные члены
@@ -74,7 +74,7 @@ namespace SupportLib
         /// <summary>
         /// Список исправных резервных серверов, на которые можно подключиться
         /// </summary>
-        private readonly List<string> ReservedServers;
+        private readonly List<string> ReservedServers = new List<string>(SupportLibConf.Default.ReservedServers.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
         #endregion
 
         #region Приватные поля
@@ -214,9 +214,9 @@ namespace SupportLib
                     Logger.WriteE(string.Format("Ошибка: {0}\r\n{1}", "Отсутствует доступ к интернет!", "Используется сервер по умолчанию"));
                 }
                 //загрзка публичного ключа
-                string puclicRsaKey = new InstUniPacker.RsaUniPacker((string)null).GenKeysPair().Split(new string[] { "#SPLITER#" }, StringSplitOptions.None)[0];
+                string puclicRsaKey = new CyneRex.UniPacker.RsaUniPacker((string)null).GenKeysPair().Split(new string[] { "#SPLITER#" }, StringSplitOptions.None)[0];
 
-                this.RSAEncryptor = new InstUniPacker.RsaUniPacker(puclicRsaKey, new List<string> { "<RSAKeyValue><Modulus>u/zDw7Fzx3RfSqlW3o4dRscI1g+QPsMv1KsqjCMqvQjUXL2rFYG3gauHi2ajBQaTVkGiv+JYy0TBiLsZ/oUk5QKcHkV8+xKvu1YcP+cV7i9LpFyitw4OWJZeCNjchdnd5RvtKk4yfD7VQJ2+SLvKY55czZ7I25WdH5Mn+XmKijs=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>" });
+                this.RSAEncryptor = new CyneRex.UniPacker.RsaUniPacker(puclicRsaKey, new List<string> { "<RSAKeyValue><Modulus>u/zDw7Fzx3RfSqlW3o4dRscI1g+QPsMv1KsqjCMqvQjUXL2rFYG3gauHi2ajBQaTVkGiv+JYy0TBiLsZ/oUk5QKcHkV8+xKvu1YcP+cV7i9LpFyitw4OWJZeCNjchdnd5RvtKk4yfD7VQJ2+SLvKY55czZ7I25WdH5Mn+XmKijs=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>" });
                 this.Initialized = true;
             }
             catch (Exception exc)

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using NLog;
 using Rebex;
+using LogLevel = Rebex.LogLevel;
 
 namespace CyneRex.FTP.Helpers
 {

@@ -7,7 +7,7 @@ namespace InstUniPacker
         public string DecriptionResult { get; set; }
         public bool IsSigned { get; set; }
         public bool IsErrorDecryption { get; set; }
-        public Exception DecytionException { get; set; }
+        public Exception DecryptionException { get; set; }
 
         public override string ToString()
         {

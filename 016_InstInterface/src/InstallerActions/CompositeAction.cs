@@ -24,7 +24,7 @@ namespace InstInterface.InstallerActions
         /// <summary>
         /// List with actions to do
         /// </summary>
-        protected List<InstallerAction> actions;
+        protected List<InstallerAction> actions = new List<InstallerAction>();
 
         #endregion
 

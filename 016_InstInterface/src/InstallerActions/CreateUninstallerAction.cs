@@ -12,7 +12,7 @@ namespace InstInterface.InstallerActions
 	/// </summary>
 	public class CreateUninstallerAction : InstallerAction
 	{
-		private readonly CompositeAction _compositeAction;
+		private readonly CompositeAction _compositeAction = new CompositeAction();
 		public override string Name
 		{
 			get { return "CreateUninstaller"; }

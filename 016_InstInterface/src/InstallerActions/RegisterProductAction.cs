@@ -27,36 +27,33 @@ namespace InstInterface.InstallerActions
             // Do then returns false. Registry values written before the failure stay in place.
             try
 			{
-                // The format has only the {0} placeholder, so only the first argument reaches the
-                // result and the others are ignored.
-                string guidRegName = String.Format(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\{0}", 
+                // The entry's key under the Uninstall key, e.g. "Tool.en.1.2".
+                string guidRegName = String.Format(@"{0}.{1}.{2}", 
                     Product.ProductDescription.Name, Product.ProductDescription.Locale, Product.ProductDescription.Version);
-                // Makes sure the path ends in a backslash, so later concatenations such as
-                // "Install.exe,0" point inside the folder. For example, "C:\App" becomes "C:\App\"
-                // and the icon becomes "C:\App\Install.exe,0".
-                string installLocation = string.Format(@"{0}",
+                // The product's folder InstallPath\Locale\Name\Version\, ending in a backslash, so
+                // later concatenations such as "Install.exe,0" point inside the folder. For
+                // example, "C:\App" gives "C:\App\en\Tool\1.2\" and the icon
+                // "C:\App\en\Tool\1.2\Install.exe,0".
+                string installLocation = string.Format(@"{0}{1}\{2}\{3}\",
                     Processor.InstallPath.EndsWith(@"\") ? Processor.InstallPath : Processor.InstallPath + @"\",
                     Product.ProductDescription.Locale,
                     ((IProductInstallInstruction)Product).ProductDescription.Name,
                     Product.ProductDescription.Version);
-                // The same rule applies here: only the first argument, the locale, is used in the
-                // key name.
+                // The product's key under the manufacturer's: Locale\Name\Version.
                 string productRegName = 
-                    string.Format(@"Software\{0}", ((IProductInstallInstruction)Product).ProductDescription.Locale,
+                    string.Format(@"{0}\{1}\{2}", ((IProductInstallInstruction)Product).ProductDescription.Locale,
                         Product.ProductDescription.Name, Product.ProductDescription.Version);
 
                 Processor.ReportProgress("Register product", StartPercent, true);
 
                 string[] subkeyNames;
                 using (RegistryKey uninstall =
-                    Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall"))
+                    Registry.CurrentUser.CreateSubKey(InstallerConst.AppRegPath))
                 {
-                    // OpenSubKey returns null when the key is absent, and then this call throws
-                    // into the outer catch.
                     subkeyNames = uninstall.GetSubKeyNames();
                 }
 
-                string key = @"Software\" + Product.ProductDescription.Manufacturer;
+                string key = InstallerConst.AppRegPath + Product.ProductDescription.Manufacturer;
                 // If the list read above contains the manufacturer's name, the key is opened
                 // writable. Otherwise it is created; CreateSubKey also opens a key that already
                 // exists.
@@ -88,19 +85,19 @@ namespace InstInterface.InstallerActions
                     // instead of failing.
                     using (RegistryKey productKey = software.CreateSubKey(productRegName))
                     {
-                        productKey.SetValue("Version", Product.ProductDescription.TypeID);
-                        productKey.SetValue("ProductVersion", Product.ProductDescription.Version);
+                        productKey.SetValue("TypeID", Product.ProductDescription.TypeID);
+                        productKey.SetValue("Version", Product.ProductDescription.Version);
                         productKey.SetValue("Locale", ((IProductInstallInstruction)Product).ProductDescription.Locale);
-                        // Stored as the Int64 from DateTime.ToBinary, which keeps the DateTimeKind
-                        // along with the ticks. Read it back with DateTime.FromBinary. The value
-                        // comes from BuildDate.
-                        productKey.SetValue("InstallDate", Product.ProductDescription.BuildDate.ToBinary());
-                        productKey.SetValue("InstallPath", installLocation);
+                        // Stored as the text of the Int64 from DateTime.ToBinary, which keeps the
+                        // DateTimeKind along with the ticks. Read it back with long.Parse and
+                        // DateTime.FromBinary. The value comes from BuildDate.
+                        productKey.SetValue("BuildDate", Product.ProductDescription.BuildDate.ToBinary().ToString());
+                        productKey.SetValue(InstallerConst.Key.InstallDir, installLocation);
                     }
                 }
 
                 using (RegistryKey currentVersion =
-                    Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion"))
+                    Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion"))
                 {
                     subkeyNames = currentVersion.GetSubKeyNames();
                     // Creates the Uninstall key when the current user's hive does not have it yet,
@@ -177,15 +174,13 @@ namespace InstInterface.InstallerActions
             // and still reports progress.
             try
             {
-                // This name includes "|" and the version, so it differs from the one Do builds.
-                string guidRegName = string.Format(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\{0}|{1}", 
+                string guidRegName = string.Format(@"{0}.{1}.{2}", 
+                    Product.ProductDescription.Name, Product.ProductDescription.Locale, Product.ProductDescription.Version);
+
+                string productRegName = string.Format(@"{0}\{1}\{2}", Product.ProductDescription.Locale,
                     Product.ProductDescription.Name, Product.ProductDescription.Version);
 
-                // Only the locale reaches the key name, which matches the name Do built.
-                string productRegName = string.Format(@"Software\{0}", Product.ProductDescription.Locale,
-                    Product.ProductDescription.Name, Product.ProductDescription.Version);
-
-                string key = @"Software\" + Product.ProductDescription.Manufacturer;
+                string key = InstallerConst.AppRegPath + Product.ProductDescription.Manufacturer;
 
                 // OpenSubKey returns null when the manufacturer key is absent, and the next call
                 // then throws into the catch.

@@ -34,14 +34,14 @@ namespace InstInterface.InstallerActions {
 				oldpath = oldProduct.Name;
 			}
 			else {
-				oldpath = string.Format("Software\\MelbeTix\\{0}.{1}.{2}",
+				oldpath = string.Format("{0}.{1}.{2}",
 					oldProduct.Name, oldProduct.Locale, oldProduct.Version);
 			}
 			if (oldProduct.OldInstallStyle) {
 				datapath = oldProduct.Name;
 			}
 			else {
-				datapath = string.Format("MelbeTix" + @"\" + "Data{0}{1}",
+				datapath = string.Format(@"{0}\{1}\{2}",
 					oldProduct.Locale, oldProduct.Name, oldProduct.Version);
 			}
 			// Clearing keeps Undo from restoring keys saved by an earlier run of Do.
@@ -50,7 +50,7 @@ namespace InstInterface.InstallerActions {
 			// Any exception ends the whole block, so a failure on the data key also skips removing
 			// the uninstall entry. Do still returns true either way.
 			try {
-				string shortSubkey = @"Software" + @"\" + oldProduct.Manufacturer;
+				string shortSubkey = InstallerConst.AppRegPath + oldProduct.Manufacturer;
 				using (RegistryKey subKeyOwner = Registry.CurrentUser.OpenSubKey(shortSubkey, true)) {
 					// The key is dumped before it is deleted so Undo can rebuild it. A missing key
 					// adds no dump.

@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.IO;
 using NLog;
+using InstUniPacker;
 using System.Runtime.CompilerServices;
 
 namespace CyneRex.UniPacker

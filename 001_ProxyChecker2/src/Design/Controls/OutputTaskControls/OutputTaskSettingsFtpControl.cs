@@ -120,7 +120,7 @@ namespace ProxyChecker2.Design.Controls.OutputTaskControls
                 teLogin.Text = _task.Login;
                 tePass.Text = _task.Pass;
                 tePath.Text = _task.Path;
-                // The stored protocol text must match an item value, "FTP" or "FTPs"; other text
+                // The stored protocol text must match an item value, "FTP" or "FTP_SSL"; other text
                 // leaves SelectedIndex at -1 and saving fails until one is chosen.
                 cbProtocol.EditValue = _task.Protocol;
             }
@@ -183,7 +183,7 @@ namespace ProxyChecker2.Design.Controls.OutputTaskControls
                 _task.Interval = new DateTime().AddMinutes((int)timeEditInterval.Value) - new DateTime();
                 _task.Path = tePath.Text;
                 // SelectedIndex was checked above, so EditValue is one of the designer items,
-                // "FTP" or "FTPs", stored as plain text.
+                // "FTP" or "FTP_SSL", stored as plain text.
                 _task.Protocol = cbProtocol.EditValue.ToString();
             }
             return !isError;
@@ -240,7 +240,7 @@ namespace ProxyChecker2.Design.Controls.OutputTaskControls
                 }
                 if (!isError)
                 {
-                    // Enum.Parse matches case, so the combo values "FTP" and "FTPs" must equal
+                    // Enum.Parse matches case, so the combo values "FTP" and "FTP_SSL" must equal
                     // FileTransferProtocolTypeV4 member names; a mismatch throws and reaches the
                     // catch below.
                     FileTransferProtocolTypeV4 protocol =
@@ -673,7 +673,7 @@ namespace ProxyChecker2.Design.Controls.OutputTaskControls
             cbProtocol.Properties.Items.AddRange(new DevExpress.XtraEditors.Controls.ImageComboBoxItem[]
             {
                 new DevExpress.XtraEditors.Controls.ImageComboBoxItem("FTP", "FTP", -1),
-                new DevExpress.XtraEditors.Controls.ImageComboBoxItem("FTPs", "FTPs", -1)
+                new DevExpress.XtraEditors.Controls.ImageComboBoxItem("FTPs", "FTP_SSL", -1)
             });
             cbProtocol.Size = new System.Drawing.Size(80, 20);
             cbProtocol.TabIndex = 31;

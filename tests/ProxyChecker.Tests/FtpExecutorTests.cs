@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using CyneRex.FTP;
+using CyneRex.InterfacesLibrary.Enums.Ftp;
+using Global.Ftp;
+using Xunit;
+
+namespace ProxyChecker.Tests
+{
+    /// <summary>
+    /// Runs against the servers .ci/ftp-servers starts on this machine: vsftpd (FTP on 2121,
+    /// implicit FTPS on 2990) and OpenSSH (SFTP on 2222), user ftptest.
+    /// </summary>
+    public class FtpExecutorTests
+    {
+        private const string Host = "127.0.0.1";
+        private static readonly FtpAuthorization User = new FtpAuthorization("ftptest", "ftptest-pw");
+
+        private static string TempDir()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "ftp" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Theory]
+        [InlineData(FileTransferProtocolTypeV4.FTP, 2121)]
+        [InlineData(FileTransferProtocolTypeV4.FTP_SSL, 2990)]
+        [InlineData(FileTransferProtocolTypeV4.sFTP, 2222)]
+        public void ProxyListUploadedAsTheOutputTaskDoesIsReadBack(FileTransferProtocolTypeV4 protocol, int port)
+        {
+            var local = TempDir();
+            var file = Path.Combine(local, "proxies.txt");
+            File.WriteAllText(file, "1.2.3.4:8080\r\nuser:pw@5.6.7.8:3128\r\n");
+            var folder = "t" + Guid.NewGuid().ToString("N");
+
+            // As OutputTaskFtp calls it: MODE Z asked for, the path under the login folder.
+            FtpExecutor.UploadFile(out _, Host, port, protocol, User, new FtpProxies(), $"/{folder}/", file, true, false,
+                FtpPathType.resource);
+            Assert.False(FtpExecutor.ErrorDetected);
+
+            var back = Path.Combine(local, "back");
+            Directory.CreateDirectory(back);
+            FtpExecutor.DownloadFile(out _, Host, port, protocol, User, new FtpProxies(), $"{folder}/proxies.txt", back, false, false);
+            Assert.False(FtpExecutor.ErrorDetected);
+            Assert.Equal(File.ReadAllText(file), File.ReadAllText(Path.Combine(back, "proxies.txt")));
+
+            FtpExecutor.RemoveDirectory(out _, Host, port, protocol, User, new FtpProxies(), folder, false);
+            Assert.False(FtpExecutor.ErrorDetected);
+        }
+
+        [Theory]
+        [InlineData(FileTransferProtocolTypeV4.FTP, 2121)]
+        [InlineData(FileTransferProtocolTypeV4.sFTP, 2222)]
+        public void WrongPasswordIsRefused(FileTransferProtocolTypeV4 protocol, int port)
+        {
+            var wrong = new FtpAuthorization("ftptest", "not-the-password");
+
+            Assert.Null(FtpExecutor.ConnectTo(Host, port, protocol, wrong, new FtpProxies(), false));
+            Assert.True(FtpExecutor.ErrorDetected);
+
+            var list = FtpExecutor.GetList(out var browser, Host, port, protocol, wrong, new FtpProxies(), "", false, true, false);
+            Assert.True(FtpExecutor.ErrorDetected);
+            Assert.Null(browser);
+            Assert.Empty(list);
+        }
+
+        [Fact]
+        public void FolderJobsWorkUnderTheLoginFolderAndRenameKeepsTheFolder()
+        {
+            var file = Path.Combine(TempDir(), "a.txt");
+            File.WriteAllText(file, "a");
+            var folder = "t" + Guid.NewGuid().ToString("N");
+            var proxy = new FtpProxies();
+
+            FtpExecutor.CreateDirectory(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, $"{folder}/sub", false);
+            FtpExecutor.UploadFile(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, folder, file, false, false);
+            FtpExecutor.RenameFile(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, $"{folder}/a.txt", "b.txt", false);
+            Assert.False(FtpExecutor.ErrorDetected);
+
+            var list = FtpExecutor.GetList(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, folder, false, true, false);
+            list.Sort(StringComparer.Ordinal);
+            Assert.Equal(new[] { "b.txt", "sub" }, list);
+
+            FtpExecutor.RemoveDirectory(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, folder, false);
+            Assert.False(FtpExecutor.ErrorDetected);
+            Assert.DoesNotContain(folder,
+                FtpExecutor.GetList(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, "", false, true, false));
+        }
+    }
+}
