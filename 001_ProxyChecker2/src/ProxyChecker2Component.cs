@@ -1567,7 +1567,7 @@ namespace ProxyChecker2
                             ProxySettings psApplyConf = ProxySettings.CreatePredefined(ProvidedProxyTypeEnum.PrivateProxy);
                             // Liveness checks are turned off for provider proxies.
                             psApplyConf.CheckLive = CheckState.Unchecked;
-                            psApplyConf.TypeOfProxy = ProxySettings.ProxyType.HTTP;
+                            psApplyConf.TypeOfProxy = ProxySettings.ProxyType.Http;
 
                             Resource resource = new Resource { ResourceSettings = rsApplyConf, ProxySettings = psApplyConf };
                             result.Add(resource);

@@ -3,6 +3,7 @@ namespace ProxyChecker2
 	using System.IO;
 	using System.Windows.Forms;
 	using Global.SettingsManager;
+	using Enums = Global.SettingsManager.Enums;
 
 	/// <summary>
 	/// Resolves and creates this product's settings folders from the major version taken from the

@@ -43,5 +43,25 @@ namespace Global
         public static string CurrentScriptAddressHttp;
 
         public static string CurrentScriptAddressHttps;
+
+        /// <summary>
+        /// Set when the program is closing; the worker loops stop at their next pass.
+        /// </summary>
+        public static volatile bool IsClosePending;
+
+        /// <summary>
+        /// A test run (-TestSystem): the test service host is open.
+        /// </summary>
+        public static bool IsTestSystem;
+
+        /// <summary>
+        /// The program running is the proxy checker.
+        /// </summary>
+        public static bool IsProxyChecker;
+
+        /// <summary>
+        /// Seeds the other random generators of the process.
+        /// </summary>
+        public static readonly SpecialClass.MyRandom MainRandom = new SpecialClass.MyRandom(Environment.TickCount);
     }
 }

@@ -920,7 +920,7 @@ namespace CommonTypes
                             // default type.
                             try
                             {
-                                content.Headers.ContentType = new MediaTypeHeaderValue(Data.ContentPostingType);
+                                content.Headers.ContentType = MediaTypeHeaderValue.Parse(Data.ContentPostingType);
                                 
                             }
                             catch (Exception ex)

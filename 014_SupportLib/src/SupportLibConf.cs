@@ -26,5 +26,24 @@ namespace SupportLib
             get { return (string)this["ReservedServers"]; }
             set { this["ReservedServers"] = value; }
         }
+
+        /// <summary>
+        /// The help page of an error: {0} is the locale, {1} the number of the error code.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("http://www.product-site.example/{0}/help/{1}/")]
+        public string HelpUrl
+        {
+            get { return (string)this["HelpUrl"]; }
+            set { this["HelpUrl"] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("en")]
+        public string Locale
+        {
+            get { return (string)this["Locale"]; }
+            set { this["Locale"] = value; }
+        }
     }
 }

@@ -9,7 +9,6 @@ namespace InstInterface
     public interface IProductInstallInstruction
     {
         ProductDescription ProductDescription { get; }
-        string ProductAppDataPath { get; }
         ProductInstructionStatusEnum Status { get; set; }
         ProductDescription UpdatedProduct { get; set; }
         IProductInstallInstructionProcessor InstructionProcessor { get; set; }
@@ -23,7 +22,6 @@ namespace InstInterface
         bool UninstallIsDeleteFromAppData { get; set; }
         List<ILicense> Licenses { get; }
         List<ProductShortcut> ProductShortcuts { get; }
-        string InstallProductPath { get; }
         void DoActions();
         void RollbackActions();
     }

@@ -136,8 +136,11 @@ namespace DevExpress.Utils
         }
     }
 
-    public class ImageCollection : Component
+    public class ImageCollection : Component, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         public ImageCollection() { Images = new ImageCollectionImages(this); }
         public ImageCollection(IContainer container) : this() { container?.Add(this); }
 
@@ -173,8 +176,11 @@ namespace DevExpress.Utils
     }
 
     /// <summary>SVG images are not drawn: each one is a blank image of the collection's size.</summary>
-    public class SvgImageCollection : Component
+    public class SvgImageCollection : Component, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         private readonly List<string> _names = new List<string>();
         public SvgImageCollection() { }
         public SvgImageCollection(IContainer container) { container?.Add(this); }
@@ -212,7 +218,7 @@ namespace DevExpress.Utils
         public ToolTipController(IContainer container) { container?.Add(this); }
 
         public int AutoPopDelay { get => _toolTip.AutoPopDelay; set => _toolTip.AutoPopDelay = value; }
-        public bool CloseOnClick { get; set; }
+        public DefaultBoolean CloseOnClick { get; set; }
         public ToolTipType ToolTipType { get; set; }
 
         public void SetToolTip(Control control, string text) { _texts[control] = text; Update(control); }

@@ -18,7 +18,6 @@ namespace IWshRuntimeLibrary
 
     public interface IWshShortcut
     {
-        string FullName { get; }
         string TargetPath { get; set; }
         int WindowStyle { get; set; }
         string IconLocation { get; set; }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using InstGlobal.UserAuth;
 using SupportLib;
 using Xunit;
@@ -11,31 +12,24 @@ namespace ProxyChecker.Tests
     public class LicenceClientTests
     {
         [Fact]
-        public void SignInAndTheDemoSaleAreRefused()
+        public void SignInAndDemoSignUpAreRefused()
         {
             SupportLibConf.Default.ReservedServers = "http://127.0.0.1:8731/service.asmx";
             UserAreaFunctions.UserAreaLocalization.Localization = "en-US";
             var operations = new UserOperations();
             operations.Init();
             Assert.True(operations.Initialized);
-            var user = new User {Login = "buyer@example.com", Password = "secret"};
+            var results = new List<ErrCode>();
+            operations.GetUserDone = (u, errCode) => results.Add(errCode);
 
-            ErrCode signIn = ErrCode.None;
-            operations.GetUserDone = (u, errCode) => signIn = errCode;
-            operations.GetUser(user);
+            var buyer = new User {Login = "buyer@example.com", Password = "secret"};
+            operations.GetUser(buyer);
+            var demo = new User {Login = "demo@example.com"};
+            operations.RegisterDemoUser(demo, "en-US");
 
-            bool demoSale = true;
-            ErrCode demoSaleError = ErrCode.None;
-            operations.AddDemoSaleDone = (u, added, errCode) =>
-            {
-                demoSale = added;
-                demoSaleError = errCode;
-            };
-            operations.AddDemoSaleForUser(user, "en-US", new Instructions.Instructions().ProductDescription.TypeID);
-
-            Assert.Equal(ErrCode.NoSuchProduct, signIn);
-            Assert.False(demoSale);
-            Assert.Equal(ErrCode.NoSuchProduct, demoSaleError);
+            Assert.Equal(new List<ErrCode> {ErrCode.NoSuchProduct, ErrCode.NoSuchProduct}, results);
+            // A refused demo sign-up leaves the account without a password.
+            Assert.Null(demo.Password);
         }
     }
 }

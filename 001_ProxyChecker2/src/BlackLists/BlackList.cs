@@ -3,11 +3,10 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.IO.Compression;
 using CommonTypes;
-using Global.CyneRex.CommonLibrary;
 using Global.CyneRex.Converting;
 using NLog;
 using ProxyChecker2.Properties;
-using Global.CyneRex.Json;
+using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 

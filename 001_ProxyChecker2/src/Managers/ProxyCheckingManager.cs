@@ -28,6 +28,7 @@ using ProxyChecker2.Properties;
 using CyneRex.ProtectedToken;
 using CyneRex.StreamManager;
 using Timer = System.Timers.Timer;
+using JobObjects = CommonTypes.JobObjects;
 
 namespace ProxyChecker2.Managers
 {

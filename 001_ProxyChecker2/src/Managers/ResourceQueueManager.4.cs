@@ -820,6 +820,14 @@ namespace ProxyChecker2.Managers
             return result;
         }
 
+        public ResourceQueueManager(StreamManager parentStreemManager) : base(parentStreemManager)
+        {
+            random = new Random((int)DateTime.Now.Ticks);
+            autoSearchLogger = new AutoSearchLogger();
+            readyComparer = new ResourceDownloadTimeComparer();
+            busyComparer = new ResourceRatingComparer();
+        }
+
         /// <summary>
         /// Метод выполняется перед стартом потока, если отменить эту операицю потом не запустится.
         /// </summary>
@@ -1454,10 +1462,10 @@ namespace ProxyChecker2.Managers
         public void Load()
         {
             string path = string.Empty;
-            if (Program.Splash != null)
+            if (Program.SplashF != null)
             {
-                path = Program.Splash.Message;
-                Program.Splash.Message = "Загрузка ресурсов";
+                path = Program.SplashF.Message;
+                Program.SplashF.Message = "Загрузка ресурсов";
             }
 
             using (new MyProfilerHelper("Загрузка ресурсов"))
@@ -1476,9 +1484,9 @@ namespace ProxyChecker2.Managers
                 }
             }
 
-            if (Program.Splash != null)
+            if (Program.SplashF != null)
             {
-                Program.Splash.Message = path;
+                Program.SplashF.Message = path;
             }
 
             // The flag is set only after all resources are added, so Main and auto search wait for

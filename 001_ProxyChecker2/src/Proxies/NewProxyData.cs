@@ -3,6 +3,7 @@ using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using CyneRex.InterfacesLibrary.Enums.Http;
+using Global.Network;
 namespace ProxyChecker2.Proxies
 {
 	[StructLayout(LayoutKind.Sequential, Pack = 1), Serializable]
@@ -15,13 +16,13 @@ namespace ProxyChecker2.Proxies
 			set;
 		}
 
-		public ushort Port
+		public virtual ushort Port
 		{
 			get;
 			set;
 		}
 
-		public uint Ip
+		public virtual uint Ip
 		{
 			get;
 			set;

@@ -20,7 +20,7 @@ namespace ProxyChecker2.Proxies
                 url = "";
                 // Setting a port clears Url, so the key again comes from Ip and Port rather than
                 // the Url hash.
-                ipPort = ((long)value << 32) + Ip;
+                IpPort = ((long)value << 32) + Ip;
             }
         }
 
@@ -34,7 +34,7 @@ namespace ProxyChecker2.Proxies
             {
                 url = "";
                 // Keeps the high 32 bits (port) and replaces the low 32 with the new Ip.
-                ipPort = (this.ipPort & -4294967296L) + value;
+                IpPort = (this.IpPort & -4294967296L) + value;
             }
         }
 
@@ -51,7 +51,7 @@ namespace ProxyChecker2.Proxies
                 {
                     // A non-empty Url replaces IpPort with its string hash; null or empty keeps
                     // the previous IpPort.
-                    base.ipPort = value.GetHashCode();
+                    base.IpPort = value.GetHashCode();
                 }
             }
         }

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using CyneRex.InterfacesLibrary.Enums.Http;
+using Global.Network;
 namespace ProxyChecker2.Proxies
 {
 	[StructLayout(LayoutKind.Sequential, Pack = 1), Serializable]
@@ -513,7 +514,7 @@ namespace ProxyChecker2.Proxies
 			get
 			{
 				// Banned proxies report 999999 so they sort last by latency.
-				return (this._proxyData.IsSuspect == FeatureStatusEnum.IsBanned) ? 999999 : this._proxyData.Latency;
+				return (this._proxyData.IsSuspect == FeatureStatusEnum.Yes) ? 999999 : this._proxyData.Latency;
 			}
 			set
 			{
@@ -537,13 +538,13 @@ namespace ProxyChecker2.Proxies
 			get
 			{
 				string result;
-				if (this._proxyData.WhiteList == FeatureStatusEnum.IsBanned)
+				if (this._proxyData.WhiteList == FeatureStatusEnum.Yes)
 				{
 					result = "True";
 				}
 				else
 				{
-					if (this._proxyData.WhiteList == FeatureStatusEnum.HasNoBan)
+					if (this._proxyData.WhiteList == FeatureStatusEnum.No)
 					{
 						result = "False";
 					}
@@ -560,7 +561,7 @@ namespace ProxyChecker2.Proxies
 		{
 			get
 			{
-				return (this._proxyData.IsSuspect == FeatureStatusEnum.IsBanned) ? 999999 : this._proxyData.Speed;
+				return (this._proxyData.IsSuspect == FeatureStatusEnum.Yes) ? 999999 : this._proxyData.Speed;
 			}
 			set
 			{

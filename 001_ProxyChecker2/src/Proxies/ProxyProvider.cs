@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ProxyChecker2.Interfaces;
 using ProxyChecker2.OutputTasks;
 using ProxyChecker2.Properties;
-using ProxyChecker2.Rules;
 using NLog;
 using System.Collections.Concurrent;
 using ProxyChecker2.Managers;

@@ -714,7 +714,7 @@ namespace ProxyChecker2.ProxyResources
                 // enabled HTTPS, speed, ban or spam check. For example, HTTP with HTTPS and speed
                 // enabled gives 5.
                 this.mid = this.ProxySettings.ProxyCheckTimeout == null ? 0.0 : this.ProxySettings.ProxyCheckTimeout.Value.TotalMilliseconds;
-                this.mul = (this.ProxySettings.TypeOfProxy == ProxySettings.ProxyType.HTTP || this.ProxySettings.TypeOfProxy == ProxySettings.ProxyType.All ? 3 : 2) + (this.ProxySettings.CheckHTTPS == CheckState.Checked ? 1 : 0) + (this.ProxySettings.CheckSpeed == CheckState.Checked ? 1 : 0) + (this.ProxySettings.CheckBan == CheckState.Checked ? 1 : 0) + (this.ProxySettings.CheckSpam == CheckState.Checked ? 1 : 0);
+                this.mul = (this.ProxySettings.TypeOfProxy == ProxySettings.ProxyType.Http || this.ProxySettings.TypeOfProxy == ProxySettings.ProxyType.Auto ? 3 : 2) + (this.ProxySettings.CheckHTTPS == CheckState.Checked ? 1 : 0) + (this.ProxySettings.CheckSpeed == CheckState.Checked ? 1 : 0) + (this.ProxySettings.CheckBan == CheckState.Checked ? 1 : 0) + (this.ProxySettings.CheckSpam == CheckState.Checked ? 1 : 0);
                 // Each non-empty ';'-separated individual rule adds one more check, so "a;;b;"
                 // adds 2. If CheckRulesString is null this throws, and the catch only logs it,
                 // leaving mul without the rule count.

@@ -27,70 +27,6 @@ namespace ProxyChecker2.ProxyResources
 {
 	public partial class ResourceDownloadInstance : BaseStream
 	{
-		private static WcfKeeper<IResourceDownloadController> ResDownloader { get; set; }
-
-		static ResourceDownloadInstance()
-		{
-			Log = LogManager.GetCurrentClassLogger();
-			GlobalRandom = new Random();
-			ResDownloadSync = new object();
-			ResDownloader = null;
-			_settingsSync = new ManualResetEventSlim(true);
-
-			_rssRegex = new Regex(ProxyCheckerSettings.DefaultRegexRss, RegexOptions.IgnoreCase);
-			_urlRegex = new Regex(ProxyCheckerSettings.DefaultRegexUrl, RegexOptions.IgnoreCase);
-			_extensionsIgnore = ProxyCheckerSettings.DefaultLinkExtensionsIgnore.ToList<string>();
-
-			if (Global.Variables.IsProjectMaker)
-			{
-				return;
-			}
-
-			if (GlobalManager.PCSettings != null)
-			{
-				GlobalManager.PCSettings.SettingsChanged += PCSettings_SettingsChanged;
-			}
-			else
-			{
-				Log.Debug("PCSettings is not initialized, settings changes will not be tracked");
-			}
-		}
-
-		private static void PCSettings_SettingsChanged(object sender, object e)
-		{
-			try
-			{
-				_settingsSync.Reset();
-				_rssRegex = new Regex(GlobalManager.PCSettings.RegexRss, RegexOptions.IgnoreCase);
-				_urlRegex = new Regex(GlobalManager.PCSettings.RegexUrl, RegexOptions.IgnoreCase);
-				_extensionsIgnore = GlobalManager.PCSettings.LinkExtensionsIgnore.ToList();
-			}
-			catch (Exception ex)
-			{
-				Log.Debug(ex, "Error in ResourceDownloadInstance.PCSettings_SettingsChanged()");
-			}
-			finally
-			{
-				_settingsSync.Set();
-			}
-		}
-
-		public static IResourceDownloadController GetResDownloader
-		{
-			get
-			{
-				lock (ResDownloadSync)
-				{
-					if (ResDownloader == null)
-					{
-						InitResourceDownloadInstance();
-					}
-
-					return ResDownloader.Service;
-				}
-			}
-		}
-
 		protected override void Main()
 		{
 			if (Global.Variables.IsClosePending)
@@ -313,16 +249,14 @@ namespace ProxyChecker2.ProxyResources
 			return ((Resource)resource).URI.ExecuteMacroses().AbsoluteUri.Replace("https://", "http://");
 		}
 
-		public static void DownloadDirectly(ParseData data, out string result, out byte[] bytes, out int respCode, out bool timeoutExpired, out string cookie, out string error, bool needThread = false, bool needDoEvents = false, Func<bool> checkFunc = null, bool useLegacyMultipartHandler = true) => ResourceExecutor.DownloadDirectly(data, out result, out bytes, out respCode, out timeoutExpired, out cookie, out error, needThread, needDoEvents, checkFunc, useLegacyMultipartHandler);
-
 		public static bool TryGetProxyServiceName(Resource resource, out string name)
 		{
 			try
 			{
-				if (resource != null && resource.URI.AbsoluteUri.ToLower().StartsWith("http://free-proxy-list?service="))
+				if (resource != null && resource.URI.AbsoluteUri.ToLower().StartsWith("http://cynerex.proxyservice/"))
 				{
 					{
-						name = resource.URI.AbsoluteUri.Substring(29);
+						name = resource.URI.AbsoluteUri.Substring(28);
 
 						return true;
 					}
@@ -330,7 +264,7 @@ namespace ProxyChecker2.ProxyResources
 			}
 			catch (Exception ex)
 			{
-				Log.Trace(ex, "In TryGetProxyServiceName()");
+				_log.Trace(ex, "In TryGetProxyServiceName()");
 			}
 
 			name = null;
@@ -357,7 +291,7 @@ namespace ProxyChecker2.ProxyResources
 			}
 			catch (Exception ex)
 			{
-				Log.Trace(ex, "In TryGetProxyFromService()");
+				_log.Trace(ex, "In TryGetProxyFromService()");
 			}
 
 			data = null;
@@ -398,7 +332,7 @@ namespace ProxyChecker2.ProxyResources
 			}
 			catch (Exception e)
 			{
-				Log.Debug(e, "In DownloadViaCurl()");
+				_log.Debug(e, "In DownloadViaCurl()");
 			}
 
 			lock (resource)
@@ -444,7 +378,7 @@ namespace ProxyChecker2.ProxyResources
 				}
 				catch (Exception e)
 				{
-					Log.Debug($"{e.Message}\r\n{e.StackTrace}");
+					_log.Debug($"{e.Message}\r\n{e.StackTrace}");
 				}
 
 				Thread.Sleep(5000);
@@ -460,7 +394,7 @@ namespace ProxyChecker2.ProxyResources
 
 			// All browser downloads share this lock, so only one request at a time goes to the
 			// helper process.
-			lock (ResDownloadSync)
+			lock (_resDownloadSync)
 			{
 				result = "";
 				byte[] resultBytes = new byte[0];
@@ -517,7 +451,7 @@ namespace ProxyChecker2.ProxyResources
 						// attempts (about 30 seconds) the resource is marked ConnectionFail.
 						if (retriesCount >= 30)
 						{
-							Log.Fatal(ex, "Resource downloader does not respond");
+							_log.Fatal(ex, "Resource downloader does not respond");
 
 							lock (resource)
 							{
@@ -529,7 +463,7 @@ namespace ProxyChecker2.ProxyResources
 
 						retriesCount++;
 
-						Log.Debug($"{ex.Message}\r\n{ex.StackTrace}");
+						_log.Debug($"{ex.Message}\r\n{ex.StackTrace}");
 						Thread.Sleep(1000);
 					}
 				}
@@ -551,7 +485,7 @@ namespace ProxyChecker2.ProxyResources
 					}
 					catch (Exception globEx)
 					{
-						Log.Debug($"{globEx.Message}\r\n{globEx.StackTrace}");
+						_log.Debug($"{globEx.Message}\r\n{globEx.StackTrace}");
 					}
 				}
 
@@ -625,12 +559,12 @@ namespace ProxyChecker2.ProxyResources
 						else
 						{
 							cts.Cancel();
-							Log.Debug("Cancel regex due timeout. Exceeded more than {Timeout} seconds. Queue size: {QueueSize}", 16 * 60, RegexStorage.Instance.QueueSize);
+							_log.Debug("Cancel regex due timeout. Exceeded more than {Timeout} seconds. Queue size: {QueueSize}", 16 * 60, RegexStorage.Instance.QueueSize);
 						}
 					}
 					catch (Exception e)
 					{
-						Log.Debug(e, "Oops");
+						_log.Debug(e, "Oops");
 					}
 				}
 
@@ -1027,99 +961,6 @@ namespace ProxyChecker2.ProxyResources
 			// The input list is cleared, so callers must not use it after this call; only
 			// curResProxies holds the filtered result.
 			proxies.Clear();
-		}
-
-		private static void InitResourceDownloadInstance()
-		{
-			lock (ResDownloadSync)
-			{
-				try
-				{
-					int port = 1;
-					string processName = "CyneRex.Посредник";
-					string proxDownloaderPath = $"{Application.StartupPath}/{processName}.exe";
-					string path = "ResourceDownloader";
-
-					var channelInfo = new ChannelInfo
-					{
-						EndPointAdress = $"net.pipe://localhost/{port}/{path}/ProxyDownloader_WCF",
-						ConnectTriesCount = 6,
-						CloseTimeout = new TimeSpan(0, 20, 0),
-						ReceiveTimeout = new TimeSpan(48, 00, 0),
-						SendTimeout = new TimeSpan(0, 20, 0),
-						MaxConnections = 500
-					};
-
-					// The helper gets three arguments in this order: the pipe port, this process
-					// id and the settings base location; the port must match the one in the
-					// endpoint address above.
-					var startInfo = new ProcessStartInfo(proxDownloaderPath, port + " " + Process.GetCurrentProcess().Id + " " + SettingsLocationManager.Instance.BaseLocation);
-
-					var procInfo = new ProcessInfo
-					{
-						ProcessStartInfo = startInfo,
-						StartProcessCount = 3,
-						RestartProcessCount = 3,
-						Priority = ProcessPriorityClass.BelowNormal,
-						SearchByName = true
-					};
-
-					WcfKeeper<IResourceDownloadController> downloader = null;
-					// An already running helper found by name is reused: we only connect to it and
-					// record its pid and name so the keeper can restart it, instead of launching a
-					// second copy.
-					Process[] processes = Process.GetProcessesByName(processName);
-					if (processes.Length == 0)
-					{
-						Process process;
-						bool started = WcfHelper.RunAndConnectService<IResourceDownloadController>(out process, procInfo, out downloader, channelInfo);
-						ResDownloader = downloader;
-
-						if (!started)
-						{
-							throw new Exception($"Error starting resource downloader. File: '{proxDownloaderPath}'");
-						}
-
-						ResDownloader.Service.SetParent(Process.GetCurrentProcess().Id);
-						ResDownloader.Service.SetFolder(GlobalSettings.TrashFolder);
-					}
-					else
-					{
-						bool connected = WcfHelper.CreateChannel<IResourceDownloadController>(ref downloader, channelInfo, null);
-						ResDownloader = downloader;
-
-						if (!connected)
-						{
-							throw new Exception($"Error connect to resource downloader. File: '{proxDownloaderPath}'");
-						}
-
-						ResDownloader.Service.SetParent(Process.GetCurrentProcess().Id);
-						ResDownloader.Service.SetFolder(GlobalSettings.TrashFolder);
-
-						procInfo.Pid = processes[0].Id;
-						procInfo.Name = processes[0].ProcessName;
-						ResDownloader.StartInfo = procInfo;
-					}
-
-					// After every reconnect the keeper is replaced by a clone, and the parent pid
-					// and trash folder are sent again, because a restarted helper does not keep
-					// them.
-					ResDownloader.AfterConnect = (keeper) =>
-					{
-						ResDownloader = (WcfKeeper<IResourceDownloadController>)keeper.Clone();
-
-						ResDownloader.Service.SetParent(Process.GetCurrentProcess().Id);
-						ResDownloader.Service.SetFolder(GlobalSettings.TrashFolder);
-					};
-				}
-				catch (Exception ex)
-				{
-					// Failures are only logged, so ResDownloader may stay null or disconnected;
-					// callers of GetResDownloader then fail when they use Service and fall into
-					// their own retry handling.
-					Log.Debug($"{ex.Message}\r\n{ex.StackTrace}");
-				}
-			}
 		}
 	}
 }

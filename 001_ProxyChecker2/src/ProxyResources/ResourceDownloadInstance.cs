@@ -1,5 +1,4 @@
 using CommonTypes;
-using CommonTypes.HttpExecutor;
 using CommonTypes.JobObjects;
 using Global;
 using Global.Browser;
@@ -23,7 +22,7 @@ using CyneRex.StreamManager;
 namespace ProxyChecker2.ProxyResources
 {
 	[Obfuscation(ApplyToMembers = true, Exclude = true)]
-	public class ResourceDownloadInstance : BaseStream
+	public partial class ResourceDownloadInstance : BaseStream
 	{
 		private static readonly Logger _log;
 
@@ -142,25 +141,9 @@ namespace ProxyChecker2.ProxyResources
 			}
 		}
 
-		protected override void Main()
-		{
-			if (!Variables.IsClosePending)
-			{
-				Thread.CurrentThread.Priority = ThreadPriority.Lowest;
-				// A random delay of 0 to 999 ms spreads out instances that start together.
-				Thread.Sleep(base._rnd.Next(0, 1000));
-			}
-		}
-
-		protected override object GetTaskByUserDefine()
-		{
-			object result = null;
-			return result;
-		}
-
 		public static void DownloadDirectly(ParseData data, out string result, out byte[] bytes, out int respCode, out bool timeoutExpired, out string cookie, out string error, bool needThread = false, bool needDoEvents = false, Func<bool> checkFunc = null, bool useLegacyMultipartHandler = true)
 		{
-			ResourceExecutor.Instance.DownloadDirectly(data, out result, out bytes, out respCode, out timeoutExpired, out cookie, out error, needThread, needDoEvents, checkFunc, useLegacyMultipartHandler);
+			ResourceExecutor.DownloadDirectly(data, out result, out bytes, out respCode, out timeoutExpired, out cookie, out error, needThread, needDoEvents, checkFunc, useLegacyMultipartHandler);
 		}
 
 		private static void InitResourceDownloadInstance()

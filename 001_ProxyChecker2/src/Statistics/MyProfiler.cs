@@ -1,4 +1,3 @@
-using ProxyChecker2.Settings;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

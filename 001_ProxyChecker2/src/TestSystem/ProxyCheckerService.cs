@@ -114,13 +114,13 @@ namespace ProxyChecker2.TestSystem
                 // "default" and user rating 3.
                 Resource resource = new Resource
                 {
-                    ProxySettings = ProxySettings.CreatePredefined(ProvidedProxyTypeEnum.HTTP),
-                    ResourceSettings = ResourceSettings.CreatePredefined(ProvidedProxyTypeEnum.HTTP)
+                    ProxySettings = ProxySettings.CreatePredefined(ProvidedProxyTypeEnum.http),
+                    ResourceSettings = ResourceSettings.CreatePredefined(ProvidedProxyTypeEnum.http)
                 };
                 resource.ResourceSettings.Data = new ResourceSettingsData
                 {
                     DownloadTimeOut = new TimeSpan(0, 60, 0),
-                    ExecJSRule = ExecJS.NO_EXECUTE,
+                    ExecJSRule = ExecJS.Curl,
                     IsDeleteOld = CheckState.Unchecked,
                     IsDeleteOldFromAlive = CheckState.Unchecked,
                     IsParseRss = CheckState.Unchecked,

@@ -1,4 +1,4 @@
-namespace ProxyChecker2.Utils {
+namespace ChilkatUtils {
     using System;
     using System.Runtime.CompilerServices;
 

@@ -76,7 +76,7 @@ namespace SupportLib
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string ToMessage(ErrCode errCode)
+		public static string ToMessage(this ErrCode errCode)
 		{
 			// The enum's Description attribute gives the message text; without one, the member
 			// name is used.

@@ -16,6 +16,15 @@ namespace DevExpress.XtraEditors.Controls
     public enum ProgressViewStyle { Solid, Broken }
     public enum PictureSizeMode { Clip, Stretch, Zoom, StretchHorizontal, StretchVertical, Squeeze }
 
+    internal static class BorderStyleMap
+    {
+        /// <summary>The WinForms border for a DevExpress one; Default gives <paramref name="defaultStyle"/>.</summary>
+        public static BorderStyle ToWinForms(BorderStyles style, BorderStyle defaultStyle) =>
+            style == BorderStyles.Default ? defaultStyle :
+            style == BorderStyles.NoBorder ? BorderStyle.None :
+            style == BorderStyles.Style3D ? BorderStyle.Fixed3D : BorderStyle.FixedSingle;
+    }
+
     public class EditorButton
     {
         public EditorButton() : this(ButtonPredefines.Ellipsis) { }
@@ -116,7 +125,7 @@ namespace DevExpress.XtraEditors.Controls
     public class ComboBoxItemCollection : Collection<object>
     {
         internal event EventHandler Changed;
-        public void AddRange(object[] items) { foreach (var i in items) Items.Add(i); OnChanged(); }
+        public void AddRange(System.Collections.ICollection items) { foreach (var i in items) Items.Add(i); OnChanged(); }
         protected void OnChanged() => Changed?.Invoke(this, EventArgs.Empty);
         protected override void InsertItem(int index, object item) { base.InsertItem(index, item); OnChanged(); }
         protected override void RemoveItem(int index) { base.RemoveItem(index); OnChanged(); }

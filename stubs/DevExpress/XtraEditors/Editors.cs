@@ -35,6 +35,7 @@ namespace DevExpress.XtraEditors
 
         public RepositoryItemTextEdit Properties { get; }
         public object MenuManager { get; set; }
+        public new BorderStyles BorderStyle { get => Properties.BorderStyle; set => Properties.BorderStyle = value; }
         public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
 
         public event EventHandler EditValueChanged;
@@ -59,8 +60,7 @@ namespace DevExpress.XtraEditors
             ReadOnly = Properties.ReadOnly;
             PasswordChar = Properties.PasswordChar;
             if (Properties.MaxLength > 0) MaxLength = Properties.MaxLength;
-            BorderStyle = Properties.BorderStyle == BorderStyles.NoBorder ? BorderStyle.None :
-                Properties.BorderStyle == BorderStyles.Default || Properties.BorderStyle == BorderStyles.Style3D ? BorderStyle.Fixed3D : BorderStyle.FixedSingle;
+            base.BorderStyle = BorderStyleMap.ToWinForms(Properties.BorderStyle, System.Windows.Forms.BorderStyle.Fixed3D);
             Properties.Appearance.ApplyTo(this);
             var h = Properties.Appearance.TextOptions.HAlignment;
             TextAlign = h == HorzAlignment.Center ? HorizontalAlignment.Center : h == HorzAlignment.Far ? HorizontalAlignment.Right : HorizontalAlignment.Left;
@@ -69,6 +69,7 @@ namespace DevExpress.XtraEditors
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);
+            if (Properties.Mask.Accepts(Text)) _lastValid = Text;
             if (_settingValue) return;
             _editValue = Text;
             EditValueChanged?.Invoke(this, EventArgs.Empty);
@@ -77,8 +78,7 @@ namespace DevExpress.XtraEditors
         /// <summary>A RegEx mask keeps the last text that matched it whole.</summary>
         protected override void OnValidating(CancelEventArgs e)
         {
-            if (Properties.Mask.Accepts(Text)) _lastValid = Text;
-            else Text = _lastValid;
+            if (!Properties.Mask.Accepts(Text)) Text = _lastValid;
             base.OnValidating(e);
         }
     }
@@ -357,9 +357,11 @@ namespace DevExpress.XtraEditors
             var mode = Properties.SizeMode;
             SizeMode = mode == PictureSizeMode.Clip ? PictureBoxSizeMode.CenterImage :
                 mode == PictureSizeMode.Zoom || mode == PictureSizeMode.Squeeze ? PictureBoxSizeMode.Zoom : PictureBoxSizeMode.StretchImage;
-            BorderStyle = Properties.BorderStyle == BorderStyles.NoBorder || Properties.BorderStyle == BorderStyles.Default ? BorderStyle.None : BorderStyle.FixedSingle;
+            base.BorderStyle = BorderStyleMap.ToWinForms(Properties.BorderStyle, System.Windows.Forms.BorderStyle.None);
             Properties.Appearance.ApplyTo(this);
         }
+
+        public new BorderStyles BorderStyle { get => Properties.BorderStyle; set => Properties.BorderStyle = value; }
     }
 
     public class ProgressBarControl : ProgressBar
@@ -441,7 +443,7 @@ namespace DevExpress.XtraEditors
 
         private void ApplyProperties()
         {
-            BorderStyle = Properties.BorderStyle == BorderStyles.NoBorder ? BorderStyle.None : BorderStyle.FixedSingle;
+            BorderStyle = BorderStyleMap.ToWinForms(Properties.BorderStyle, BorderStyle.FixedSingle);
             Properties.Appearance.ApplyTo(this);
             if (_buttons.Length != Properties.Items.Count || _buttons.Where((b, i) => b.Text != Properties.Items[i].Description).Any())
             {

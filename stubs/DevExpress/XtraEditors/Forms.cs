@@ -103,6 +103,15 @@ namespace DevExpress.XtraEditors
 
     public class SplitContainerControl : SplitContainer
     {
+        public SplitContainerControl()
+        {
+            Panel1 = new SplitGroupPanel(this, base.Panel1, true);
+            Panel2 = new SplitGroupPanel(this, base.Panel2, false);
+        }
+
+        public new SplitGroupPanel Panel1 { get; }
+        public new SplitGroupPanel Panel2 { get; }
+
         /// <summary>True (the default) puts the panels side by side.</summary>
         public bool Horizontal
         {
@@ -120,6 +129,31 @@ namespace DevExpress.XtraEditors
                 int max = size - Panel2MinSize - SplitterWidth;
                 if (max > Panel1MinSize) SplitterDistance = System.Math.Max(Panel1MinSize, System.Math.Min(value, max));
             }
+        }
+    }
+
+    /// <summary>One side of a SplitContainerControl; MinSize is the container's minimum for that side.</summary>
+    public class SplitGroupPanel
+    {
+        private readonly SplitContainer _owner;
+        private readonly SplitterPanel _panel;
+        private readonly bool _first;
+
+        internal SplitGroupPanel(SplitContainer owner, SplitterPanel panel, bool first)
+        {
+            _owner = owner;
+            _panel = panel;
+            _first = first;
+        }
+
+        public Control.ControlCollection Controls => _panel.Controls;
+        public string Text { get => _panel.Text; set => _panel.Text = value; }
+        public Padding Padding { get => _panel.Padding; set => _panel.Padding = value; }
+
+        public int MinSize
+        {
+            get => _first ? _owner.Panel1MinSize : _owner.Panel2MinSize;
+            set { if (_first) _owner.Panel1MinSize = value; else _owner.Panel2MinSize = value; }
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using DevExpress.LookAndFeel;
 using DevExpress.Utils;
+using DevExpress.XtraEditors.Controls;
 
 namespace DevExpress.XtraEditors
 {
@@ -29,6 +30,13 @@ namespace DevExpress.XtraEditors
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public ImageOptions ImageOptions { get; } = new ImageOptions();
         public ImageAlignToText ImageAlignToText { get; set; }
+
+        public new BorderStyles BorderStyle
+        {
+            get => _borderStyle;
+            set { _borderStyle = value; base.BorderStyle = BorderStyleMap.ToWinForms(value, System.Windows.Forms.BorderStyle.None); }
+        }
+        private BorderStyles _borderStyle;
         public ToolTipIconType ToolTipIconType { get; set; }
         public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
         public SuperToolTip SuperTip { get => _superTip; set { _superTip = value; ToolTipController.SetShared(this, value?.Text); } }
@@ -121,16 +129,10 @@ namespace DevExpress.XtraEditors
         }
     }
 
-    /// <summary>A button that opens its popup menu below itself.</summary>
+    /// <summary>A button with a popup menu, which its Click handler shows.</summary>
     public class DropDownButton : SimpleButton
     {
-        public object DropDownControl { get; set; }
-
-        protected override void OnClick(EventArgs e)
-        {
-            base.OnClick(e);
-            if (DropDownControl is XtraBars.PopupMenu menu) menu.ShowPopup(PointToScreen(new Point(0, Height)));
-        }
+        public XtraBars.PopupMenu DropDownControl { get; set; }
     }
 
     /// <summary>A push button that stays down while checked.</summary>

@@ -43,6 +43,14 @@ namespace DevExpress.XtraEditors
     /// <summary>A list box; subscribing to DrawItem makes the items owner-drawn by the handler.</summary>
     public class ListBoxControl : ListBox, ISupportInitialize
     {
+        private BorderStyles _borderStyle;
+
+        public new BorderStyles BorderStyle
+        {
+            get => _borderStyle;
+            set { _borderStyle = value; base.BorderStyle = BorderStyleMap.ToWinForms(value, System.Windows.Forms.BorderStyle.Fixed3D); }
+        }
+
         private ListBoxDrawItemEventHandler _drawItem;
         private string _toolTip;
 
@@ -124,6 +132,14 @@ namespace DevExpress.XtraEditors
     /// </summary>
     public class CheckedListBoxControl : CheckedListBox, ISupportInitialize
     {
+        private BorderStyles _borderStyle;
+
+        public new BorderStyles BorderStyle
+        {
+            get => _borderStyle;
+            set { _borderStyle = value; base.BorderStyle = BorderStyleMap.ToWinForms(value, System.Windows.Forms.BorderStyle.Fixed3D); }
+        }
+
         private bool _mirroring;
         private string _toolTip;
 

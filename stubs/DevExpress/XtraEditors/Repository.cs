@@ -41,6 +41,8 @@ namespace DevExpress.XtraEditors.Repository
         public bool ReadOnly { get => _readOnly; set { _readOnly = value; OnPropertiesChanged(); } }
         public BorderStyles BorderStyle { get => _borderStyle; set { _borderStyle = value; OnPropertiesChanged(); } }
         public string NullText { get => _nullText; set { _nullText = value; OnPropertiesChanged(); } }
+        public FormatInfo EditFormat { get; } = new FormatInfo();
+        public FormatInfo DisplayFormat { get; } = new FormatInfo();
 
         public void BeginInit() { }
         public void EndInit() => OnPropertiesChanged();
@@ -57,8 +59,6 @@ namespace DevExpress.XtraEditors.Repository
         private char _passwordChar;
         private int _maxLength;
         public MaskProperties Mask { get; } = new MaskProperties();
-        public FormatInfo EditFormat { get; } = new FormatInfo();
-        public FormatInfo DisplayFormat { get; } = new FormatInfo();
         public char PasswordChar { get => _passwordChar; set { _passwordChar = value; OnPropertiesChanged(); } }
         public int MaxLength { get => _maxLength; set { _maxLength = value; OnPropertiesChanged(); } }
     }

@@ -244,13 +244,13 @@ namespace ProxyChecker2.Design.Controls
 
             switch (value.ExecJSRule)
             {
-                case ExecJS.On:
+                case ExecJS.WebBrowser:
                     cbUseJS.SelectedIndex = 1;
                     break;
-                case ExecJS.Off:
+                case ExecJS.Curl:
                     cbUseJS.SelectedIndex = 2;
                     break;
-                case ExecJS.Auto:
+                case ExecJS.None:
                     cbUseJS.SelectedIndex = 0;
                     break;
                 default:
@@ -314,10 +314,10 @@ namespace ProxyChecker2.Design.Controls
                 case ProxySettings.ProxyType.Socks5:
                     cbProtocol.SelectedIndex = 3;
                     break;
-                case ProxySettings.ProxyType.Nothing:
+                case ProxySettings.ProxyType.Auto:
                     cbProtocol.SelectedIndex = 0;
                     break;
-                case ProxySettings.ProxyType.Unknown:
+                case ProxySettings.ProxyType.Undefined:
                     cbProtocol.SelectedIndex = -1;
                     break;
             }
@@ -456,13 +456,13 @@ namespace ProxyChecker2.Design.Controls
             switch (cbUseJS.SelectedIndex)
             {
                 case 0:
-                    result.ExecJSRule = ExecJS.Auto;
+                    result.ExecJSRule = ExecJS.None;
                     break;
                 case 1:
-                    result.ExecJSRule = ExecJS.On;
+                    result.ExecJSRule = ExecJS.WebBrowser;
                     break;
                 case 2:
-                    result.ExecJSRule = ExecJS.Off;
+                    result.ExecJSRule = ExecJS.Curl;
                     break;
                 default:
                     result.ExecJSRule = ExecJS.Indeterminate;
@@ -491,7 +491,7 @@ namespace ProxyChecker2.Design.Controls
                 CheckBan = ceCheckGoogle.CheckState,
                 OneCheck = ceIsOnlyOneCheck.CheckState,
                 UseSecondRequest = ceSecondRequest.CheckState,
-                TypeOfProxy = ProxySettings.ProxyType.Unknown,
+                TypeOfProxy = ProxySettings.ProxyType.Undefined,
                 ForecastOfProxy = ProxySettings.ProxyForecast.Unknown,
                 DnsblBases = dnsblSelectorControl.SelectedBases.Clones(),
                 DnsblTimeout = dnsblSelectorControl.Timeout
@@ -532,10 +532,10 @@ namespace ProxyChecker2.Design.Controls
                     value.TypeOfProxy = ProxySettings.ProxyType.Socks5;
                     break;
                 case 0:
-                    value.TypeOfProxy = ProxySettings.ProxyType.Nothing;
+                    value.TypeOfProxy = ProxySettings.ProxyType.Auto;
                     break;
                 case -1:
-                    value.TypeOfProxy = ProxySettings.ProxyType.Unknown;
+                    value.TypeOfProxy = ProxySettings.ProxyType.Undefined;
                     break;
             }
             switch (ceDeleteImmediately.CheckState)

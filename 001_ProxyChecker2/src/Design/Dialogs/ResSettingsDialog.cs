@@ -218,7 +218,7 @@ namespace ProxyChecker2.Design.Dialogs
                             ResourceOut.ResourceSettings = rs;
                             // Sources set to always run JS must be tested again after their
                             // settings change.
-                            if (ResourceOut.ExecJSRule == ExecJS.всегда)
+                            if (ResourceOut.ExecJSRule == ExecJS.WebBrowser)
                             {
                                 ResourceOut.IsJSTested = false;
                             }
@@ -254,7 +254,7 @@ namespace ProxyChecker2.Design.Dialogs
                     {
                         lock (r)
                         {
-                            if (r.ExecJSRule == ExecJS.всегда)
+                            if (r.ExecJSRule == ExecJS.WebBrowser)
                             {
                                 r.IsJSTested = false;
                             }

@@ -105,7 +105,7 @@ namespace ProxyChecker2.Filters.Post
 		{
 			// When IsSupport is true, only proxies whose Anonymous status is Success pass; when
 			// false, only the others pass, including Unknown and Fail.
-			return (proxy.Data.Anonymous == CommonTypes.FeatureStatusEnum.Success) == IsSupport;
+			return (proxy.Data.Anonymous == CommonTypes.FeatureStatusEnum.Yes) == IsSupport;
 		}
 
 		/// <summary>

@@ -98,10 +98,15 @@ namespace ProxyChecker2.Filters.Post
 
 			// When the spam check was not enabled or the white-list status is Unknown, the result
 			// is the same for every proxy, true only if UncheckedIsBlock equals RuleForDnsbl.
-			if (proxy.Data.Settings.CheckSpam != CheckState.Checked || proxy.Data.WhiteList == CommonTypes.FeatureStatusEnum.Unknown)
+			if (proxy.Data.Settings.CheckSpam != CheckState.Checked || proxy.Data.WhiteList == CommonTypes.FeatureStatusEnum.None)
 				return (_uncheckedIsBlock == _ruleForDnsbl);
 			else
-				return !((proxy.Data.WhiteList == CommonTypes.FeatureStatusEnum.Fail) == _ruleForDnsbl);
+				return !((proxy.Data.WhiteList == CommonTypes.FeatureStatusEnum.No) == _ruleForDnsbl);
+		}
+
+		public override string SQLString(string itemName)
+		{
+			return "";
 		}
 
 		/// <summary>

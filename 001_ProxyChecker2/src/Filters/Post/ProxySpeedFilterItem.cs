@@ -1,7 +1,6 @@
 using System.Xml;
 using ProxyChecker2.Design.Controls.FilterItemControls;
 using ProxyChecker2.Design.Controls.FilterItemControls.Post;
-using ProxyChecker2.Filters.Post.POCO;
 using ProxyChecker2.Properties;
 using ProxyChecker2.Proxies;
 

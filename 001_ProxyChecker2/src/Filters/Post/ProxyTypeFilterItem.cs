@@ -3,10 +3,10 @@ using System.Xml;
 using CommonTypes;
 using ProxyChecker2.Design.Controls.FilterItemControls;
 using ProxyChecker2.Design.Controls.FilterItemControls.Post;
-using ProxyChecker2.Filters.Post.POCO;
 using ProxyChecker2.Properties;
 using ProxyChecker2.Proxies;
 using CyneRex.InterfacesLibrary.Enums.Http;
+using Global.Network;
 
 namespace ProxyChecker2.Filters.Post;
 

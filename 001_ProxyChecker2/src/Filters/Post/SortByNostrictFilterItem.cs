@@ -3,7 +3,6 @@ using System.Xml;
 using CommonTypes;
 using ProxyChecker2.Design.Controls.FilterItemControls;
 using ProxyChecker2.Design.Controls.FilterItemControls.Post;
-using ProxyChecker2.Filters.Post.POCO;
 using ProxyChecker2.Properties;
 using ProxyChecker2.Proxies;
 
@@ -60,7 +59,7 @@ internal class SortByNostrictFilterItem : SortItem
         // order is not guaranteed.
         proxies.Sort(delegate(Proxy p1, Proxy p2)
         {
-            if (p1.Data.IsSuspect != FeatureStatusEnum.yes && p2.Data.IsSuspect == FeatureStatusEnum.yes)
+            if (p1.Data.IsSuspect != FeatureStatusEnum.Yes && p2.Data.IsSuspect == FeatureStatusEnum.Yes)
             {
                 return 1;
             }

@@ -2,7 +2,6 @@ using System.Xml;
 using CommonTypes;
 using ProxyChecker2.Design.Controls.FilterItemControls;
 using ProxyChecker2.Design.Controls.FilterItemControls.Post;
-using ProxyChecker2.Filters.Post.POCO;
 using ProxyChecker2.Properties;
 using ProxyChecker2.Proxies;
 
@@ -68,7 +67,7 @@ public class SupportCookieFilterItem : FilterItem
     {
         // This reads as (CookieSupport == yes) == IsSupport, because == is left-associative: the
         // boolean result of the first test is compared with the flag.
-        if (proxy.Data.CookieSupport == FeatureStatusEnum.yes == IsSupport)
+        if (proxy.Data.CookieSupport == FeatureStatusEnum.Yes == IsSupport)
         {
             return true;
         }

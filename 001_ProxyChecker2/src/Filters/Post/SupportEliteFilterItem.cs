@@ -2,7 +2,6 @@ using System.Xml;
 using CommonTypes;
 using ProxyChecker2.Design.Controls.FilterItemControls;
 using ProxyChecker2.Design.Controls.FilterItemControls.Post;
-using ProxyChecker2.Filters.Post.POCO;
 using ProxyChecker2.Properties;
 using ProxyChecker2.Proxies;
 
@@ -67,7 +66,7 @@ internal class SupportEliteFilterItem : FilterItem
     {
         // The left-associative test compares (Elite == yes) with IsSupport, so when IsSupport is
         // false the filter also passes proxies whose status is unknown.
-        if (proxy.Data.Elite == FeatureStatusEnum.yes == IsSupport)
+        if (proxy.Data.Elite == FeatureStatusEnum.Yes == IsSupport)
         {
             return true;
         }

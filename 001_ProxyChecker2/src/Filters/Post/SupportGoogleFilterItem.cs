@@ -2,7 +2,6 @@ using System.Xml;
 using CommonTypes;
 using ProxyChecker2.Design.Controls.FilterItemControls;
 using ProxyChecker2.Design.Controls.FilterItemControls.Post;
-using ProxyChecker2.Filters.Post.POCO;
 using ProxyChecker2.Properties;
 using ProxyChecker2.Proxies;
 
@@ -80,7 +79,7 @@ internal class SupportGoogleFilterItem : FilterItem
         // both flags true, a banned proxy passes whether or not it got a captcha. With
         // IsGoogleSentCaptcha true but IsGoogleSupport false, the second part is always false, so
         // nothing passes.
-        if (proxy.Data.Ban == FeatureStatusEnum.yes == IsGoogleSupport && (!IsGoogleSentCaptcha && !proxy.Data.IsGoogleSentCaptcha || IsGoogleSupport && IsGoogleSentCaptcha))
+        if (proxy.Data.Ban == FeatureStatusEnum.Yes == IsGoogleSupport && (!IsGoogleSentCaptcha && !proxy.Data.IsGoogleSentCaptcha || IsGoogleSupport && IsGoogleSentCaptcha))
         {
             return true;
         }

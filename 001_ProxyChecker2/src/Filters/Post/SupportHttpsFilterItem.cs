@@ -2,7 +2,6 @@ using System.Xml;
 using CommonTypes;
 using ProxyChecker2.Design.Controls.FilterItemControls;
 using ProxyChecker2.Design.Controls.FilterItemControls.Post;
-using ProxyChecker2.Filters.Post.POCO;
 using ProxyChecker2.Properties;
 using ProxyChecker2.Proxies;
 
@@ -67,7 +66,7 @@ public class SupportHttpsFilterItem : FilterItem
     {
         // Left-associative: (HttpsSupport == yes) is compared with IsSupport, so IsSupport false
         // passes both "no" and unknown statuses.
-        if (proxy.Data.HttpsSupport == FeatureStatusEnum.yes == IsSupport)
+        if (proxy.Data.HttpsSupport == FeatureStatusEnum.Yes == IsSupport)
         {
             return true;
         }

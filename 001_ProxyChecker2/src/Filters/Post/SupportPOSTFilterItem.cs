@@ -1,5 +1,3 @@
-using ProxyChecker2.Filters.Force;
-using ProxyChecker2.Filters.Get;
 using ProxyChecker2.Properties;
 using System;
 using System.Windows.Forms;
@@ -74,7 +72,7 @@ namespace ProxyChecker2.Filters.Post
         {
             // Only the Позитивный status counts as support, so any other status passes exactly
             // when IsSupport is false.
-            return (proxy.Data.PostSupport == CommonTypes.FeatureStatusEnum.Позитивный) == IsSupport;
+            return (proxy.Data.PostSupport == CommonTypes.FeatureStatusEnum.Yes) == IsSupport;
         }
         public override string SQLString(string itemName)
         {

@@ -1,7 +1,5 @@
 using ProxyChecker2.Design.Controls.FilterItemControls;
 using ProxyChecker2.Design.Controls.FilterItemControls.Post;
-using ProxyChecker2.Filters.Force;
-using ProxyChecker2.Filters.Get;
 using ProxyChecker2.Properties;
 using System;
 using System.Windows.Forms;
@@ -72,7 +70,7 @@ namespace ProxyChecker2.Filters.Post
         {
             // Only the Позитивный status counts as Referer support; any other status passes only
             // when IsSupport is false.
-            return (proxy.Data.RefererSupport == CommonTypes.FeatureStatusEnum.Позитивный) == IsSupport;
+            return (proxy.Data.RefererSupport == CommonTypes.FeatureStatusEnum.Yes) == IsSupport;
         }
         public override string SQLString(string itemName)
         {

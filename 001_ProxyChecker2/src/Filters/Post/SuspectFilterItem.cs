@@ -70,7 +70,7 @@ namespace ProxyChecker2.Filters.Post
         {
             // A proxy counts as a gateway only when its status is Позитивный; unknown or negative
             // statuses pass only when IsSuspect is false.
-            return (proxy.Data.IsSuspect == CommonTypes.FeatureStatusEnum.Позитивный) == IsSuspect;
+            return (proxy.Data.IsSuspect == CommonTypes.FeatureStatusEnum.Yes) == IsSuspect;
         }
         public override string SQLString(string itemName)
         {

@@ -9,7 +9,6 @@ namespace ProxyChecker2.Managers.Database
 
 	using CommonTypes;
 
-	using Global.Extensions;
 
 	using NLog;
 

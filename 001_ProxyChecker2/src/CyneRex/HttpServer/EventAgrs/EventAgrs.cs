@@ -4,6 +4,7 @@ namespace CyneRex.HttpServer.EventAgrs
 
 	public class RequestEventArgs : ClientEventArgs
 	{
+		public RequestEventArgs(HttpClient client, HttpRequest request) : base(client) { Request = request; }
 		public HttpRequest Request { get; private set; }
 		public bool IsAuthenticated { get; set; }
 	}
