@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
-using System.Threading.Tasks;
 using CommonTypes;
 using Global.SettingsManager;
 using NLog;
@@ -57,7 +56,7 @@ namespace ChannelTesterHost
 
         public static void Measure(ChannelState channel)
         {
-            var open = new List<TcpClient>();
+            var open = new List<Socket>();
             try
             {
                 var uri = new Uri(channel.Address.Contains("://") ? channel.Address : "http://" + channel.Address);
@@ -65,28 +64,51 @@ namespace ChannelTesterHost
                 var failed = false;
                 while (!failed && open.Count < MaxChannels)
                 {
-                    var batch = Enumerable.Range(0, Math.Min(Batch, MaxChannels - open.Count)).Select(i => new TcpClient()).ToList();
-                    var connects = batch.Select(c => c.ConnectAsync(ip, uri.Port)).ToArray();
-                    try
+                    // Connects without blocking and waits on the sockets themselves: Mono's thread
+                    // pool, which async connects complete on, does not grow while the machine is busy.
+                    var pending = new List<Socket>();
+                    for (var i = 0; i < Batch && open.Count + pending.Count < MaxChannels; i++)
                     {
-                        Task.WaitAll(connects, ConnectTimeout);
-                    }
-                    catch (AggregateException)
-                    {
-                        // Each connection is judged below.
-                    }
-
-                    for (var i = 0; i < batch.Count; i++)
-                    {
-                        if (connects[i].Status == TaskStatus.RanToCompletion)
+                        var socket = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp) {Blocking = false};
+                        try
                         {
-                            open.Add(batch[i]);
-                            continue;
+                            socket.Connect(ip, uri.Port);
+                            open.Add(socket);
                         }
-
-                        failed = true;
-                        batch[i].Close();
+                        catch (SocketException e) when (e.SocketErrorCode == SocketError.WouldBlock ||
+                                                        e.SocketErrorCode == SocketError.InProgress)
+                        {
+                            pending.Add(socket);
+                        }
+                        catch (SocketException)
+                        {
+                            socket.Close();
+                            failed = true;
+                        }
                     }
+
+                    var watch = Stopwatch.StartNew();
+                    while (pending.Count > 0 && watch.Elapsed < ConnectTimeout)
+                    {
+                        var writable = pending.ToList();
+                        var errors = pending.ToList();
+                        Socket.Select(null, writable, errors, (int) (ConnectTimeout - watch.Elapsed).TotalMilliseconds * 1000);
+                        foreach (var socket in writable.Union(errors).ToList())
+                        {
+                            pending.Remove(socket);
+                            if (!errors.Contains(socket) && (int) socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error) == 0)
+                            {
+                                open.Add(socket);
+                                continue;
+                            }
+
+                            socket.Close();
+                            failed = true;
+                        }
+                    }
+
+                    failed |= pending.Count > 0;
+                    pending.ForEach(c => c.Close());
                 }
 
                 var endPoint = new IPEndPoint(ip, uri.Port);

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
+using System.Xml.Serialization;
 
 namespace CommonTypes
 {
@@ -59,15 +61,38 @@ namespace CommonTypes
         /// <summary>An alive proxy is checked once more SecondRequestTime later.</summary>
         public CheckState UseSecondRequest { get; set; }
 
+        [XmlIgnore]
         public TimeSpan? SecondRequestTime { get; set; }
 
+        [XmlIgnore]
         public TimeSpan? ProxyCheckTimeout { get; set; }
 
+        [XmlIgnore]
         public TimeSpan? WaitTimeout { get; set; }
 
+        [XmlIgnore]
         public TimeSpan? RecheckTimeout { get; set; }
 
+        [XmlIgnore]
         public TimeSpan? TimeOutOfTry { get; set; }
+
+        /// <summary>
+        /// The timeouts in the XML settings files (XmlSerializer can't write a TimeSpan itself).
+        /// </summary>
+        [XmlElement("SecondRequestTime")]
+        public string SecondRequestTimeText { get { return ToText(SecondRequestTime); } set { SecondRequestTime = FromText(value); } }
+
+        [XmlElement("ProxyCheckTimeout")]
+        public string ProxyCheckTimeoutText { get { return ToText(ProxyCheckTimeout); } set { ProxyCheckTimeout = FromText(value); } }
+
+        [XmlElement("WaitTimeout")]
+        public string WaitTimeoutText { get { return ToText(WaitTimeout); } set { WaitTimeout = FromText(value); } }
+
+        [XmlElement("RecheckTimeout")]
+        public string RecheckTimeoutText { get { return ToText(RecheckTimeout); } set { RecheckTimeout = FromText(value); } }
+
+        [XmlElement("TimeOutOfTry")]
+        public string TimeOutOfTryText { get { return ToText(TimeOutOfTry); } set { TimeOutOfTry = FromText(value); } }
 
         public int CountOfTry { get; set; }
 
@@ -174,7 +199,17 @@ namespace CommonTypes
 
         private static IEnumerable<PropertyInfo> Properties()
         {
-            return typeof(ProxySettings).GetProperties().Where(p => p.CanWrite && p.Name != nameof(CheckRulesString));
+            return typeof(ProxySettings).GetProperties().Where(p => p.CanWrite && p.Name != nameof(CheckRulesString) && !p.Name.EndsWith("Text"));
+        }
+
+        private static string ToText(TimeSpan? value)
+        {
+            return value == null ? null : XmlConvert.ToString(value.Value);
+        }
+
+        private static TimeSpan? FromText(string value)
+        {
+            return string.IsNullOrEmpty(value) ? (TimeSpan?) null : XmlConvert.ToTimeSpan(value);
         }
 
         // Counts, flags and lists have no undetermined form: they take the first source's value.

@@ -71,7 +71,7 @@ namespace CommonTypes
         public string ProxyPassword { get; set; }
 
         /// <summary>
-        /// The limit for connecting, for each read and write, and for the whole request.
+        /// The time a request may take, redirects included.
         /// </summary>
         public void SetTimeouts(TimeSpan timeout)
         {
@@ -95,30 +95,29 @@ namespace CommonTypes
             return Task.Run(() => Send(request, cancellationToken), cancellationToken);
         }
 
-        private HttpResponseMessage Send(HttpRequestMessage request, CancellationToken cancellationToken)
+        /// <summary>
+        /// Each socket read and write waits at most until the request's deadline, so a timeout
+        /// never needs another thread to close the connection.
+        /// </summary>
+        private HttpResponseMessage Send(HttpRequestMessage request, CancellationToken token)
         {
             LastRequestData = new AdditionalRequestData();
-            using (var timeout = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken))
-            using (timeout.Token.Register(CloseConnections))
+            var deadline = DateTime.UtcNow + _timeout;
+            try
             {
-                timeout.CancelAfter(_timeout);
-                try
-                {
-                    return Follow(request, timeout.Token);
-                }
-                catch (Exception e)
-                {
-                    // A connection left in the middle of a response can't carry the next request.
-                    CloseConnections();
-                    if (!timeout.IsCancellationRequested && !IsTimeout(e))
-                        throw;
-                    cancellationToken.ThrowIfCancellationRequested();
-                    throw new TimeoutException($"The request timed out after {_timeout.TotalMilliseconds} ms.", e);
-                }
+                return Follow(request, deadline, token);
+            }
+            catch (Exception e)
+            {
+                // A connection left in the middle of a response can't carry the next request.
+                CloseConnections();
+                if (!IsTimeout(e))
+                    throw;
+                throw new TimeoutException($"The request timed out after {_timeout.TotalMilliseconds} ms.", e);
             }
         }
 
-        private HttpResponseMessage Follow(HttpRequestMessage request, CancellationToken token)
+        private HttpResponseMessage Follow(HttpRequestMessage request, DateTime deadline, CancellationToken token)
         {
             var method = request.Method;
             var uri = request.RequestUri;
@@ -126,7 +125,7 @@ namespace CommonTypes
             var contentHeaders = request.Content?.Headers;
             for (var redirects = 0; ; redirects++)
             {
-                var response = Exchange(method, uri, request.Headers, contentHeaders, body, token, out var connection);
+                var response = Exchange(method, uri, request.Headers, contentHeaders, body, deadline, token, out var connection);
                 var setCookies = response.Values("Set-Cookie").ToList();
                 foreach (var setCookie in setCookies)
                 {
@@ -143,7 +142,7 @@ namespace CommonTypes
                 var location = response.Values("Location").FirstOrDefault();
                 var isRedirect = response.StatusCode >= 300 && response.StatusCode <= 308 && response.StatusCode != 304 &&
                                  location != null && AllowAutoRedirects && redirects < MaxRedirectCount;
-                response.Body = ReadBody(connection, response, method, isRedirect ? null : PathToDownloadFileTo, token);
+                response.Body = ReadBody(connection, response, method, isRedirect ? null : PathToDownloadFileTo);
                 if (!isRedirect)
                 {
                     foreach (var setCookie in setCookies)
@@ -174,7 +173,7 @@ namespace CommonTypes
         /// be closed is replaced once.
         /// </summary>
         private Response Exchange(HttpMethod method, Uri uri, HttpRequestHeaders headers, HttpContentHeaders contentHeaders,
-            byte[] body, CancellationToken token, out Connection connection)
+            byte[] body, DateTime deadline, CancellationToken token, out Connection connection)
         {
             var key = $"{uri.Scheme}://{uri.Authority}|{ProxyProtocol}:{ProxyAddress}:{ProxyPort}:{ProxyLogin}";
             connection = Interlocked.Exchange(ref _connection, null);
@@ -193,9 +192,9 @@ namespace CommonTypes
                 try
                 {
                     if (connection == null)
-                        connection = Open(uri, key);
+                        connection = Open(uri, key, deadline);
                     _connection = connection;
-                    connection.SetTimeout(_timeout);
+                    connection.Deadline = deadline;
                     connection.Write(Encoding.ASCII.GetBytes(head));
                     if (body != null)
                         connection.Write(body);
@@ -297,7 +296,7 @@ namespace CommonTypes
             return "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(ProxyLogin + ":" + ProxyPassword));
         }
 
-        private Connection Open(Uri uri, string key)
+        private Connection Open(Uri uri, string key, DateTime deadline)
         {
             var hasProxy = !string.IsNullOrEmpty(ProxyAddress);
             var client = new TcpClient();
@@ -305,10 +304,9 @@ namespace CommonTypes
             {
                 var host = hasProxy ? ProxyAddress : uri.DnsSafeHost;
                 var port = hasProxy ? ProxyPort : uri.Port;
-                if (!client.ConnectAsync(host, port).Wait(_timeout))
+                if (!client.ConnectAsync(host, port).Wait(Remaining(deadline)))
                     throw new TimeoutException($"Connecting to {host}:{port} timed out.");
-                var connection = new Connection(client, client.GetStream(), key);
-                connection.SetTimeout(_timeout);
+                var connection = new Connection(client, client.GetStream(), key) { Deadline = deadline };
                 if (hasProxy && ProxyProtocol == ProxyProtocolV4.Socks4)
                     Socks4(connection, uri.DnsSafeHost, uri.Port);
                 else if (hasProxy && ProxyProtocol == ProxyProtocolV4.Socks5)
@@ -319,8 +317,9 @@ namespace CommonTypes
                     return connection;
 
                 var ssl = new SslStream(client.GetStream(), false, (sender, certificate, chain, errors) => true);
+                client.GetStream().ReadTimeout = client.GetStream().WriteTimeout = (int)Remaining(deadline).TotalMilliseconds;
                 ssl.AuthenticateAsClient(uri.DnsSafeHost, null, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);
-                return new Connection(client, ssl, key);
+                return new Connection(client, ssl, key) { Deadline = deadline };
             }
             catch
             {
@@ -411,7 +410,7 @@ namespace CommonTypes
         /// close), decodes gzip and deflate, and writes it to path when one is given. The
         /// connection is kept for the next request when the server allows it.
         /// </summary>
-        private byte[] ReadBody(Connection connection, Response response, HttpMethod method, string path, CancellationToken token)
+        private byte[] ReadBody(Connection connection, Response response, HttpMethod method, string path)
         {
             var raw = new MemoryStream();
             var keepAlive = response.KeepAlive;
@@ -451,10 +450,7 @@ namespace CommonTypes
                 keepAlive = false;
                 byte[] part;
                 while ((part = connection.ReadSome(65536)).Length > 0)
-                {
-                    token.ThrowIfCancellationRequested();
                     Append(raw, part);
-                }
             }
 
             if (!keepAlive)
@@ -492,6 +488,17 @@ namespace CommonTypes
                                                 h.Key.Equals("Content-Length", StringComparison.OrdinalIgnoreCase));
                 return output.ToArray();
             }
+        }
+
+        /// <summary>
+        /// The time left until the deadline; a TimeoutException once none is left.
+        /// </summary>
+        private static TimeSpan Remaining(DateTime deadline)
+        {
+            var left = deadline - DateTime.UtcNow;
+            if (left <= TimeSpan.Zero)
+                throw new TimeoutException("The request's time is up.");
+            return left;
         }
 
         private static bool IsTimeout(Exception e)
@@ -588,6 +595,8 @@ namespace CommonTypes
 
             public string Key { get; }
 
+            public DateTime Deadline { get; set; } = DateTime.MaxValue;
+
             public Connection(TcpClient client, Stream stream, string key)
             {
                 _client = client;
@@ -595,14 +604,15 @@ namespace CommonTypes
                 Key = key;
             }
 
-            public void SetTimeout(TimeSpan timeout)
-            {
-                _stream.ReadTimeout = _stream.WriteTimeout = (int)Math.Min(int.MaxValue, timeout.TotalMilliseconds);
-            }
-
             public void Write(byte[] bytes)
             {
+                _stream.WriteTimeout = TimeoutMs();
                 _stream.Write(bytes, 0, bytes.Length);
+            }
+
+            private int TimeoutMs()
+            {
+                return (int)Math.Min(int.MaxValue, Remaining(Deadline).TotalMilliseconds);
             }
 
             /// <summary>
@@ -613,6 +623,7 @@ namespace CommonTypes
                 if (_position == _length)
                 {
                     _position = 0;
+                    _stream.ReadTimeout = TimeoutMs();
                     _length = _stream.Read(_buffer, 0, _buffer.Length);
                     if (_length <= 0)
                     {

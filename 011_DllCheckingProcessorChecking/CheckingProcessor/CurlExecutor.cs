@@ -4,24 +4,26 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
-using System.Net.Http.Headers;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
-using CommonTypes;
 using DllCheckingProcessor.Checking;
-using Global.Network;
 
 namespace CheckingProcessorHost
 {
     /// <summary>
     /// Performs the requests the checking worker describes as CurlWrappers, as libcurl would with
-    /// those options, through CommonTypes' ZenvalorLib handler, and fills in their results.
+    /// those options, and fills in their results. Each request runs on a thread of its own with
+    /// blocking sockets: Mono's thread pool does not grow while the machine is busy, so requests
+    /// that waited on it for their connects would stall one another.
     /// </summary>
     public static class CurlExecutor
     {
+        // libcurl's limit when redirects are followed.
+        private const int MaxRedirects = 30;
+
         /// <summary>
         /// Performs every request at once, at most <paramref name="maxParallel"/> at a time when it
         /// is above zero, and returns when all have their results.
@@ -55,102 +57,349 @@ namespace CheckingProcessorHost
                 return;
             }
 
-            var handler = new ZenvalorLibHttpHandler
-            {
-                ProxyAddress = curl.ProxyAddress,
-                ProxyPort = curl.Port,
-                ProxyProtocol = curl.ProxyType == 5 ? ProxyProtocolV4.Socks5 :
-                    curl.ProxyType == 4 ? ProxyProtocolV4.Socks4 : ProxyProtocolV4.Http,
-                ProxyLogin = curl.Login,
-                ProxyPassword = curl.Pass,
-                AllowAutoRedirects = curl.FollowLocation != 0,
-                MaxContentLength = curl.MaxResultSize
-            };
-            if (curl.Timeout > 0)
-                handler.SetTimeouts(TimeSpan.FromMilliseconds(curl.Timeout));
-
             var watch = Stopwatch.StartNew();
-            byte[] body = new byte[0];
+            var body = new MemoryStream();
             try
             {
-                using (var invoker = new HttpMessageInvoker(handler))
+                // As libcurl does, an address without a scheme is taken as http.
+                var uri = new Uri(curl.TargetAddress.Contains("://") ? curl.TargetAddress : "http://" + curl.TargetAddress);
+                var post = curl.POST;
+                for (var redirects = 0;; redirects++)
                 {
-                    HttpResponseMessage response = invoker.SendAsync(Request(curl), CancellationToken.None).GetAwaiter().GetResult();
-                    body = response.Content.ReadAsByteArrayAsync().Result;
-                    curl.Connected = true;
-                    curl.ReturnCode = (int) response.StatusCode;
-                    curl.Header = HeaderText(response, handler);
+                    body.SetLength(0);
+                    string location;
+                    using (var stream = Open(curl, uri, watch))
+                    {
+                        Write(stream, RequestHead(curl, uri, post));
+                        int code = ReadResponse(stream, curl, body, watch, out location);
+                        curl.ReturnCode = code;
+                        if (curl.FollowLocation == 0 || location == null || redirects >= MaxRedirects ||
+                            code != 301 && code != 302 && code != 303 && code != 307 && code != 308)
+                            break;
+                        if (code == 301 || code == 302 || code == 303)
+                            post = null;
+                    }
+
+                    uri = new Uri(uri, location);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 curl.IsError = true;
-                curl.Connected = !NotConnected(e);
+                curl.ReturnCode = 0;
+                body.SetLength(0);
             }
 
             watch.Stop();
+            var bytes = body.ToArray();
             curl.Latency = (int) watch.ElapsedMilliseconds;
-            curl.Speed = body.Length / 1024d / Math.Max(watch.Elapsed.TotalSeconds, 0.001);
-            curl.ResultBytes.AddRange(body);
-            curl.ResultString = Encoding.UTF8.GetString(body);
+            curl.Speed = bytes.Length / 1024d / Math.Max(watch.Elapsed.TotalSeconds, 0.001);
+            curl.ResultBytes.AddRange(bytes);
+            curl.ResultString = Encoding.UTF8.GetString(bytes);
             curl.ResultBytesOk = !curl.IsError &&
-                                 (curl.ResultBytesMax == 0 || body.Length >= curl.ResultBytesMin && body.Length <= curl.ResultBytesMax);
-        }
-
-        private static HttpRequestMessage Request(CurlWrapper curl)
-        {
-            // As libcurl does, an address without a scheme is taken as http.
-            var address = curl.TargetAddress.Contains("://") ? curl.TargetAddress : "http://" + curl.TargetAddress;
-            var request = new HttpRequestMessage(curl.POST != null ? HttpMethod.Post : HttpMethod.Get, address);
-            if (curl.POST != null)
-            {
-                request.Content = new ByteArrayContent(Encoding.UTF8.GetBytes(curl.POST));
-                request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
-            }
-
-            if (!string.IsNullOrEmpty(curl.UserAgent))
-                request.Headers.TryAddWithoutValidation("User-Agent", curl.UserAgent);
-            if (!string.IsNullOrEmpty(curl.Referer))
-                request.Headers.TryAddWithoutValidation("Referer", curl.Referer);
-            if (!string.IsNullOrEmpty(curl.Cookie))
-                request.Headers.TryAddWithoutValidation("Cookie", curl.Cookie);
-            // Like libcurl, a line that is no "Name: value" header is not sent.
-            foreach (var line in curl.AditionalHeaders ?? new List<string>())
-            {
-                var colon = line.IndexOf(':');
-                if (colon > 0)
-                    request.Headers.TryAddWithoutValidation(line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim());
-            }
-
-            return request;
-        }
-
-        private static string HeaderText(HttpResponseMessage response, ZenvalorLibHttpHandler handler)
-        {
-            var text = new StringBuilder($"HTTP/{response.Version} {(int) response.StatusCode} {response.ReasonPhrase}\r\n");
-            foreach (var header in response.Headers.Concat(response.Content.Headers))
-                text.Append(header.Key).Append(": ").Append(string.Join(", ", header.Value)).Append("\r\n");
-            foreach (var cookie in handler.LastRequestData.GetNewCookies())
-                text.Append("Set-Cookie: ").Append(cookie).Append("\r\n");
-            return text.ToString();
+                                 (curl.ResultBytesMax == 0 || bytes.Length >= curl.ResultBytesMin && bytes.Length <= curl.ResultBytesMax);
         }
 
         /// <summary>
-        /// Whether the request failed before a connection to the proxy (or the target) was open:
-        /// the handler's connect fails with a SocketException of its own or a TimeoutException
-        /// without a cause, where a failure on an open connection comes as an IOException.
+        /// Connects to the proxy, sets Connected, asks the proxy for the target (SOCKS, or an
+        /// HTTP CONNECT tunnel for https) and starts TLS for https.
         /// </summary>
-        private static bool NotConnected(Exception e)
+        private static Stream Open(CurlWrapper curl, Uri uri, Stopwatch watch)
         {
-            for (; e != null; e = e.InnerException)
+            var socket = Connect(curl.ProxyAddress, curl.Port, Remaining(curl, watch));
+            curl.Connected = true;
+            try
             {
-                if (e is IOException)
-                    return false;
-                if (e is SocketException || e is TimeoutException && e.InnerException == null)
-                    return true;
+                socket.ReceiveTimeout = socket.SendTimeout = Remaining(curl, watch);
+                Stream stream = new BufferedStream(new NetworkStream(socket, true));
+                var https = uri.Scheme == Uri.UriSchemeHttps;
+                if (curl.ProxyType == 4)
+                    Socks4(stream, curl, uri);
+                else if (curl.ProxyType == 5)
+                    Socks5(stream, curl, uri);
+                else if (https)
+                    Tunnel(stream, curl, uri, watch);
+                if (!https)
+                    return stream;
+
+                var ssl = new SslStream(stream, false, (sender, certificate, chain, errors) => true);
+                ssl.AuthenticateAsClient(uri.DnsSafeHost, null, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);
+                return ssl;
+            }
+            catch
+            {
+                socket.Close();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// A connect that gives up after <paramref name="timeout"/> ms, waiting on the socket
+        /// itself.
+        /// </summary>
+        private static Socket Connect(string host, int port, int timeout)
+        {
+            if (!IPAddress.TryParse(host, out var ip))
+                ip = Dns.GetHostAddresses(host).OrderBy(a => a.AddressFamily != AddressFamily.InterNetwork).First();
+            var socket = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp) {Blocking = false};
+            try
+            {
+                socket.Connect(ip, port);
+            }
+            catch (SocketException e) when (e.SocketErrorCode == SocketError.WouldBlock || e.SocketErrorCode == SocketError.InProgress)
+            {
+                if (!socket.Poll(timeout > 0 ? timeout * 1000 : -1, SelectMode.SelectWrite))
+                {
+                    socket.Close();
+                    throw new TimeoutException($"Connecting to {host}:{port} timed out.");
+                }
+
+                var error = (int) socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error);
+                if (error != 0)
+                {
+                    socket.Close();
+                    throw new SocketException(error);
+                }
             }
 
-            return false;
+            socket.Blocking = true;
+            return socket;
+        }
+
+        private static int Remaining(CurlWrapper curl, Stopwatch watch)
+        {
+            if (curl.Timeout <= 0)
+                return 0;
+            var left = curl.Timeout - (int) watch.ElapsedMilliseconds;
+            if (left <= 0)
+                throw new TimeoutException($"The request timed out after {curl.Timeout} ms.");
+            return left;
+        }
+
+        private static string RequestHead(CurlWrapper curl, Uri uri, string post)
+        {
+            var viaHttpProxy = curl.ProxyType != 4 && curl.ProxyType != 5 && uri.Scheme == Uri.UriSchemeHttp;
+            var head = new StringBuilder($"{(post == null ? "GET" : "POST")} {(viaHttpProxy ? uri.AbsoluteUri : uri.PathAndQuery)} HTTP/1.1\r\n");
+            head.Append($"Host: {uri.Authority}\r\n");
+            if (viaHttpProxy && !string.IsNullOrEmpty(curl.Login))
+                head.Append($"Proxy-Authorization: {BasicAuthorization(curl)}\r\n");
+            if (!string.IsNullOrEmpty(curl.UserAgent))
+                head.Append($"User-Agent: {curl.UserAgent}\r\n");
+            if (!string.IsNullOrEmpty(curl.Referer))
+                head.Append($"Referer: {curl.Referer}\r\n");
+            if (!string.IsNullOrEmpty(curl.Cookie))
+                head.Append($"Cookie: {curl.Cookie}\r\n");
+            // Like libcurl, a line that is no "Name: value" header is not sent.
+            foreach (var line in (curl.AditionalHeaders ?? new List<string>()).Where(l => l.IndexOf(':') > 0))
+                head.Append(line.Trim()).Append("\r\n");
+            if (post != null)
+                head.Append($"Content-Type: application/x-www-form-urlencoded\r\nContent-Length: {Encoding.UTF8.GetByteCount(post)}\r\n");
+            head.Append("Connection: close\r\n\r\n");
+            return post == null ? head.ToString() : head + post;
+        }
+
+        private static string BasicAuthorization(CurlWrapper curl)
+        {
+            return "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(curl.Login + ":" + curl.Pass));
+        }
+
+        /// <summary>
+        /// Reads the response into <paramref name="body"/>, its head into Header, and returns the
+        /// status. A body over MaxResultSize (when above zero) fails the request, as libcurl's
+        /// size limit does.
+        /// </summary>
+        private static int ReadResponse(Stream stream, CurlWrapper curl, MemoryStream body, Stopwatch watch, out string location)
+        {
+            int code;
+            List<string> headers;
+            do
+            {
+                var statusLine = ReadLine(stream);
+                var parts = statusLine.Split(' ');
+                if (parts.Length < 2 || !parts[0].StartsWith("HTTP/") || !int.TryParse(parts[1], out code))
+                    throw new IOException($"No HTTP response: \"{statusLine}\".");
+                headers = new List<string>();
+                for (var line = ReadLine(stream); line.Length > 0; line = ReadLine(stream))
+                    headers.Add(line);
+                curl.Header = statusLine + "\r\n" + string.Join("", headers.Select(h => h + "\r\n"));
+            } while (code >= 100 && code < 200);
+
+            string Value(string name) => headers.Where(h => h.StartsWith(name + ":", StringComparison.OrdinalIgnoreCase))
+                .Select(h => h.Substring(name.Length + 1).Trim()).FirstOrDefault();
+
+            location = Value("Location");
+            var cap = curl.MaxResultSize;
+            if (code == 204 || code == 304)
+                return code;
+            if ((Value("Transfer-Encoding") ?? "").IndexOf("chunked", StringComparison.OrdinalIgnoreCase) >= 0)
+            {
+                for (var size = Convert.ToInt32(ReadLine(stream).Split(';')[0].Trim(), 16);
+                     size > 0;
+                     size = Convert.ToInt32(ReadLine(stream).Split(';')[0].Trim(), 16))
+                {
+                    Copy(stream, body, size, cap, curl, watch);
+                    ReadLine(stream);
+                }
+            }
+            else if (long.TryParse(Value("Content-Length"), out var length))
+            {
+                if (cap > 0 && length > cap)
+                    throw new IOException($"The answer ({length} bytes) is over the limit of {cap} bytes.");
+                Copy(stream, body, length, cap, curl, watch);
+            }
+            else
+            {
+                Copy(stream, body, -1, cap, curl, watch);
+            }
+
+            return code;
+        }
+
+        /// <summary>
+        /// Copies <paramref name="count"/> bytes, or up to the end of the stream when it is -1.
+        /// </summary>
+        private static void Copy(Stream from, MemoryStream to, long count, int cap, CurlWrapper curl, Stopwatch watch)
+        {
+            var buffer = new byte[65536];
+            while (count != 0)
+            {
+                Remaining(curl, watch);
+                var read = from.Read(buffer, 0, count < 0 ? buffer.Length : (int) Math.Min(count, buffer.Length));
+                if (read <= 0)
+                {
+                    if (count < 0)
+                        return;
+                    throw new IOException("The connection closed before the answer ended.");
+                }
+
+                to.Write(buffer, 0, read);
+                if (cap > 0 && to.Length > cap)
+                    throw new IOException($"The answer is over the limit of {cap} bytes.");
+                if (count > 0)
+                    count -= read;
+            }
+        }
+
+        /// <summary>
+        /// Opens a tunnel through the HTTP proxy with CONNECT.
+        /// </summary>
+        private static void Tunnel(Stream stream, CurlWrapper curl, Uri uri, Stopwatch watch)
+        {
+            var target = uri.DnsSafeHost + ":" + uri.Port;
+            var request = new StringBuilder($"CONNECT {target} HTTP/1.1\r\nHost: {target}\r\n");
+            if (!string.IsNullOrEmpty(curl.Login))
+                request.Append($"Proxy-Authorization: {BasicAuthorization(curl)}\r\n");
+            Write(stream, request.Append("\r\n").ToString());
+            var status = ReadLine(stream);
+            while (ReadLine(stream).Length > 0)
+            {
+                // The proxy's header lines.
+            }
+
+            if (status.Split(' ').ElementAtOrDefault(1) != "200")
+                throw new IOException($"The proxy refused the tunnel to {target}: {status}");
+        }
+
+        /// <summary>
+        /// SOCKS4, or SOCKS4a when the host is a name.
+        /// </summary>
+        private static void Socks4(Stream stream, CurlWrapper curl, Uri uri)
+        {
+            var request = new List<byte> {4, 1, (byte) (uri.Port >> 8), (byte) uri.Port};
+            var isIp = IPAddress.TryParse(uri.DnsSafeHost, out var ip) && ip.AddressFamily == AddressFamily.InterNetwork;
+            request.AddRange(isIp ? ip.GetAddressBytes() : new byte[] {0, 0, 0, 1});
+            request.AddRange(Encoding.ASCII.GetBytes((curl.Login ?? string.Empty) + "\0"));
+            if (!isIp)
+                request.AddRange(Encoding.ASCII.GetBytes(uri.DnsSafeHost + "\0"));
+            Write(stream, request.ToArray());
+            var reply = ReadExactly(stream, 8);
+            if (reply[1] != 0x5A)
+                throw new IOException($"The SOCKS4 proxy refused the connection (code {reply[1]}).");
+        }
+
+        private static void Socks5(Stream stream, CurlWrapper curl, Uri uri)
+        {
+            var withLogin = !string.IsNullOrEmpty(curl.Login);
+            Write(stream, withLogin ? new byte[] {5, 2, 0, 2} : new byte[] {5, 1, 0});
+            var method = ReadExactly(stream, 2)[1];
+            if (method == 2 && withLogin)
+            {
+                var user = Encoding.UTF8.GetBytes(curl.Login);
+                var password = Encoding.UTF8.GetBytes(curl.Pass ?? string.Empty);
+                var auth = new List<byte> {1, (byte) user.Length};
+                auth.AddRange(user);
+                auth.Add((byte) password.Length);
+                auth.AddRange(password);
+                Write(stream, auth.ToArray());
+                if (ReadExactly(stream, 2)[1] != 0)
+                    throw new IOException("The SOCKS5 proxy refused the login.");
+            }
+            else if (method != 0)
+            {
+                throw new IOException("The SOCKS5 proxy accepts none of the offered login methods.");
+            }
+
+            var request = new List<byte> {5, 1, 0};
+            if (IPAddress.TryParse(uri.DnsSafeHost, out var ip))
+            {
+                request.Add(ip.AddressFamily == AddressFamily.InterNetwork ? (byte) 1 : (byte) 4);
+                request.AddRange(ip.GetAddressBytes());
+            }
+            else
+            {
+                request.Add(3);
+                request.Add((byte) uri.DnsSafeHost.Length);
+                request.AddRange(Encoding.ASCII.GetBytes(uri.DnsSafeHost));
+            }
+
+            request.Add((byte) (uri.Port >> 8));
+            request.Add((byte) uri.Port);
+            Write(stream, request.ToArray());
+            var reply = ReadExactly(stream, 4);
+            if (reply[1] != 0)
+                throw new IOException($"The SOCKS5 proxy refused the connection (code {reply[1]}).");
+            ReadExactly(stream, (reply[3] == 1 ? 4 : reply[3] == 4 ? 16 : ReadExactly(stream, 1)[0]) + 2);
+        }
+
+        private static void Write(Stream stream, string text)
+        {
+            Write(stream, Encoding.UTF8.GetBytes(text));
+        }
+
+        private static void Write(Stream stream, byte[] bytes)
+        {
+            stream.Write(bytes, 0, bytes.Length);
+            stream.Flush();
+        }
+
+        private static byte[] ReadExactly(Stream stream, int count)
+        {
+            var buffer = new byte[count];
+            for (var offset = 0; offset < count;)
+            {
+                var read = stream.Read(buffer, offset, count - offset);
+                if (read <= 0)
+                    throw new IOException("The proxy closed the connection.");
+                offset += read;
+            }
+
+            return buffer;
+        }
+
+        /// <summary>
+        /// One line without its CRLF (or LF).
+        /// </summary>
+        private static string ReadLine(Stream stream)
+        {
+            var line = new StringBuilder();
+            for (var b = stream.ReadByte(); b != '\n'; b = stream.ReadByte())
+            {
+                if (b < 0)
+                    throw new IOException("The connection closed in the middle of a line.");
+                line.Append((char) b);
+            }
+
+            return line.ToString().TrimEnd('\r');
         }
 
         /// <summary>
@@ -167,20 +416,29 @@ namespace CheckingProcessorHost
             }
 
             var reversed = string.Join(".", Enumerable.Reverse(ip.GetAddressBytes()));
-            var lookups = curl.DnsblBases.Select(zone => Dns.GetHostAddressesAsync(reversed + "." + zone.Trim().Trim('.'))).ToArray();
-            try
+            var answers = new bool?[curl.DnsblBases.Count];
+            var lookups = curl.DnsblBases.Select((zone, i) => new Thread(() =>
             {
-                Task.WaitAll(lookups, curl.DnsblTimeout > 0 ? curl.DnsblTimeout : Timeout.Infinite);
-            }
-            catch (AggregateException)
-            {
-                // Each lookup is judged below.
-            }
+                try
+                {
+                    answers[i] = Dns.GetHostAddresses(reversed + "." + zone.Trim().Trim('.')).Length > 0;
+                }
+                catch (SocketException e) when (e.SocketErrorCode == SocketError.HostNotFound || e.SocketErrorCode == SocketError.NoData)
+                {
+                    answers[i] = false;
+                }
+                catch (Exception)
+                {
+                    // No clear answer.
+                }
+            }) {IsBackground = true}).ToList();
+            lookups.ForEach(t => t.Start());
+            var deadline = Stopwatch.StartNew();
+            foreach (var lookup in lookups)
+                lookup.Join(curl.DnsblTimeout > 0 ? Math.Max(0, curl.DnsblTimeout - (int) deadline.ElapsedMilliseconds) : Timeout.Infinite);
 
-            var listed = lookups.Count(l => l.Status == TaskStatus.RanToCompletion && l.Result.Length > 0);
-            var unclear = lookups.Any(l => l.Status != TaskStatus.RanToCompletion &&
-                                           !(l.Exception?.InnerException is SocketException s &&
-                                             (s.SocketErrorCode == SocketError.HostNotFound || s.SocketErrorCode == SocketError.NoData)));
+            var listed = answers.Count(a => a == true);
+            var unclear = answers.Any(a => a == null);
             curl.HasInDnsbl = listed > 0 || !unclear ? listed : -1;
             curl.IsError = unclear;
         }

@@ -1,12 +1,14 @@
+using System;
 using System.Collections.Generic;
 using InstInterface.Requirements;
 
 namespace InstInterface
 {
     /// <summary>
-    /// A product's install instruction as the installer program drives it.
+    /// A product's install instruction as the installer program drives it; comparable, as the
+    /// wizard compares its selections with Utils.Compare.
     /// </summary>
-    public interface IProductInstallInstruction
+    public interface IProductInstallInstruction : IComparable
     {
         ProductDescription ProductDescription { get; }
         ProductInstructionStatusEnum Status { get; set; }

@@ -126,6 +126,9 @@ namespace Chilkat
                 request.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
                 request.Timeout = request.ReadWriteTimeout = Math.Max(ConnectTimeout, ReadTimeout) * 1000;
                 request.Proxy = CreateProxy();
+                request.ServicePoint.Expect100Continue = false;
+                if (request.Proxy != null && _bridge == null && !string.IsNullOrEmpty(ProxyLogin))
+                    request.Headers["Proxy-Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(ProxyLogin + ":" + ProxyPassword));
                 if (_bridge != null)
                     request.KeepAlive = false;
                 foreach (var header in _headers)

@@ -38,7 +38,7 @@ namespace Chilkat
             _password = password;
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            new Thread(AcceptLoop) { IsBackground = true, Name = "SocksBridge" }.Start();
+            Accept();
         }
 
         public bool IsFor(string host, int port, int version, string user, string password)
@@ -51,20 +51,18 @@ namespace Chilkat
             _listener.Stop();
         }
 
-        private void AcceptLoop()
+        /// <summary>
+        /// Accepts without blocking a thread, so stopping the listener interrupts no call.
+        /// </summary>
+        private void Accept()
         {
-            try
+            _listener.AcceptTcpClientAsync().ContinueWith(accepted =>
             {
-                while (true)
-                {
-                    var client = _listener.AcceptTcpClient();
-                    Task.Run(() => Serve(client));
-                }
-            }
-            catch (Exception)
-            {
-                // The listener was stopped.
-            }
+                if (accepted.IsFaulted)
+                    return;
+                Accept();
+                new Thread(() => Serve(accepted.Result)) { IsBackground = true }.Start();
+            });
         }
 
         /// <summary>

@@ -1,23 +1,14 @@
 // Stands in for the commercial DevExpress WinForms library: DevExpress.Data (sort and unbound-column
 // kinds, selection arguments).
 using System;
-using System.ComponentModel;
 
 namespace DevExpress.Data
 {
     public enum ColumnSortOrder { None, Ascending, Descending }
-    public enum UnboundColumnType { Bound, Integer, Decimal, DateTime, String, Boolean, Object }
+    public enum UnboundColumnType { Bound, Integer, String }
 
     public class SelectionChangedEventArgs : EventArgs
     {
-        public SelectionChangedEventArgs(CollectionChangeAction action, int controllerRow)
-        {
-            Action = action;
-            ControllerRow = controllerRow;
-        }
-
-        public CollectionChangeAction Action { get; }
-        public int ControllerRow { get; }
     }
 }
 

@@ -8,7 +8,7 @@ using DevExpress.Utils.Svg;
 
 namespace DevExpress.LookAndFeel
 {
-    public enum LookAndFeelStyle { Flat, UltraFlat, Style3D, Office2003, Skin }
+    public enum LookAndFeelStyle { Skin, Flat }
 
     public class UserLookAndFeel
     {
@@ -49,11 +49,10 @@ namespace DevExpress.Skins
             new SkinElement { Color = { BackColor = name == CommonSkins.SkinSelection ? SystemColors.Highlight : SystemColors.Control } };
     }
 
+    /// <summary>The skin's palettes: none, so every lookup gives null.</summary>
     public class SvgPaletteCollection
     {
-        private readonly Dictionary<string, SvgPalette> _palettes = new Dictionary<string, SvgPalette>();
-        /// <summary>The named palette, or null when the skin has none.</summary>
-        public SvgPalette this[string name] => _palettes.TryGetValue(name, out var p) ? p : null;
+        public SvgPalette this[string name] => null;
     }
 
     public class SkinElement

@@ -1,6 +1,7 @@
 // Stands in for the commercial DevExpress WinForms library: DevExpress.Utils (appearances, image
 // collections, tool tips), on plain System.Windows.Forms.
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -10,13 +11,13 @@ using DevExpress.Utils.Drawing;
 
 namespace DevExpress.Utils
 {
-    public enum DefaultBoolean { True, False, Default }
+    public enum DefaultBoolean { Default, True, False }
     public enum HorzAlignment { Default, Near, Center, Far }
     public enum VertAlignment { Default, Top, Center, Bottom }
-    public enum WordWrap { Default, Wrap, NoWrap }
-    public enum FormatType { None, Numeric, DateTime, Custom }
-    public enum ToolTipIconType { None, Application, Asterisk, Error, Exclamation, Hand, Information, Question, Warning, WindLogo }
-    public enum ToolTipType { Default, Standard, SuperTip, Flyout }
+    public enum WordWrap { Default, Wrap }
+    public enum FormatType { None, Numeric }
+    public enum ToolTipIconType { None, Hand }
+    public enum ToolTipType { Default, Standard }
 
     /// <summary>Colours, font and text layout of one painted element. Owners apply what was set.</summary>
     public class AppearanceObject
@@ -68,7 +69,12 @@ namespace DevExpress.Utils
         /// <summary>Applies the colours and font that were set to a control.</summary>
         internal void ApplyTo(Control control)
         {
-            if (!_backColor.IsEmpty) control.BackColor = _backColor;
+            if (!_backColor.IsEmpty)
+            {
+                // A see-through colour on a control that can't show one (a text box) leaves its own colour.
+                try { control.BackColor = _backColor; }
+                catch (ArgumentException) when (_backColor.A < 255) { }
+            }
             if (!_foreColor.IsEmpty) control.ForeColor = _foreColor;
             if (_font != null) control.Font = _font;
         }
@@ -108,39 +114,23 @@ namespace DevExpress.Utils
         public HorzAlignment HAlignment { get => _h; set { _h = value; _owner.OnChanged(); } }
         public VertAlignment VAlignment { get => _v; set { _v = value; _owner.OnChanged(); } }
         public WordWrap WordWrap { get => _wrap; set { _wrap = value; _owner.OnChanged(); } }
-
-        internal StringFormat ToStringFormat()
-        {
-            var f = new StringFormat { Trimming = StringTrimming.EllipsisCharacter, LineAlignment = StringAlignment.Center };
-            f.Alignment = _h == HorzAlignment.Center ? StringAlignment.Center : _h == HorzAlignment.Far ? StringAlignment.Far : StringAlignment.Near;
-            if (_v == VertAlignment.Top) f.LineAlignment = StringAlignment.Near;
-            if (_v == VertAlignment.Bottom) f.LineAlignment = StringAlignment.Far;
-            if (_wrap != WordWrap.Wrap) f.FormatFlags |= StringFormatFlags.NoWrap;
-            return f;
-        }
     }
 
-    /// <summary>Images kept by an <see cref="ImageCollection"/>, with keys.</summary>
+    /// <summary>Images kept by an <see cref="ImageCollection"/>.</summary>
     public class ImageCollectionImages : Collection<Image>
     {
         private readonly ImageCollection _owner;
-        private readonly List<string> _keys = new List<string>();
         internal ImageCollectionImages(ImageCollection owner) { _owner = owner; }
 
         /// <summary>Names image <paramref name="index"/>; an image the resources did not give stays blank.</summary>
         public void SetKeyName(int index, string name)
         {
             while (Count <= index) Add(_owner.CreateBlank());
-            while (_keys.Count <= index) _keys.Add(null);
-            _keys[index] = name;
         }
     }
 
     public class ImageCollection : Component, ISupportInitialize
     {
-        public void BeginInit() { }
-        public void EndInit() { }
-
         public ImageCollection() { Images = new ImageCollectionImages(this); }
         public ImageCollection(IContainer container) : this() { container?.Add(this); }
 
@@ -153,8 +143,11 @@ namespace DevExpress.Utils
             get => null;
             set
             {
-                if (value == null) return;
-                foreach (var image in value.Images) Images.Add(image);
+                if (value?.Strip == null) return;
+                // The strip holds the images side by side, each ImageSize wide.
+                int w = Math.Max(1, ImageSize.Width), h = Math.Max(1, Math.Min(ImageSize.Height, value.Strip.Height));
+                for (int x = 0; x + w <= value.Strip.Width; x += w)
+                    Images.Add(((Bitmap) value.Strip).Clone(new Rectangle(x, 0, w, h), value.Strip.PixelFormat));
             }
         }
 
@@ -166,29 +159,31 @@ namespace DevExpress.Utils
         }
 
         internal Image CreateBlank() => new Bitmap(Math.Max(1, ImageSize.Width), Math.Max(1, ImageSize.Height));
+
+        public void BeginInit() { }
+        public void EndInit() { }
     }
 
     /// <summary>The designer's serialized image list (kept in .resx files).</summary>
     [Serializable]
     public class ImageCollectionStreamer
     {
-        internal List<Image> Images { get; } = new List<Image>();
+        /// <summary>Read from the .resx: a PNG strip of the collection's images.</summary>
+        public ImageCollectionStreamer(Stream stream) { Strip = new Bitmap(stream); }
+
+        internal Image Strip { get; }
     }
 
     /// <summary>SVG images are not drawn: each one is a blank image of the collection's size.</summary>
     public class SvgImageCollection : Component, ISupportInitialize
     {
-        public void BeginInit() { }
-        public void EndInit() { }
-
         private readonly List<string> _names = new List<string>();
         public SvgImageCollection() { }
         public SvgImageCollection(IContainer container) { container?.Add(this); }
-        public Size ImageSize { get; set; } = new Size(16, 16);
         public void Add(string name, string resourceName, Type resourceType) => _names.Add(name);
-        internal int Count => _names.Count;
-        internal Image GetImage(int index) =>
-            index >= 0 && index < _names.Count ? new Bitmap(ImageSize.Width, ImageSize.Height) : null;
+        internal Image GetImage(int index) => index >= 0 && index < _names.Count ? new Bitmap(16, 16) : null;
+        public void BeginInit() { }
+        public void EndInit() { }
     }
 
     /// <summary>Finds image <c>index</c> in an image list, image collection or SVG collection.</summary>
@@ -274,7 +269,6 @@ namespace DevExpress.Utils
         public Image Image { get => _image; set { _image = value; Changed?.Invoke(this, EventArgs.Empty); } }
         public Svg.SvgImage SvgImage { get; set; }
         public int ImageIndex { get; set; } = -1;
-        public object Images { get; set; }
         public StringAlignment Alignment { get; set; }
         public XtraEditors.ImageLocation Location { get; set; }
     }
@@ -282,13 +276,12 @@ namespace DevExpress.Utils
 
 namespace DevExpress.Utils.Drawing
 {
-    /// <summary>The Graphics a custom-draw handler paints on, with cached brushes.</summary>
+    /// <summary>Brushes for a custom-draw handler, kept for the paint.</summary>
     public class GraphicsCache
     {
         private readonly Dictionary<Color, SolidBrush> _brushes = new Dictionary<Color, SolidBrush>();
-        internal GraphicsCache(Graphics graphics) { Graphics = graphics; }
-        public Graphics Graphics { get; }
-        public Brush GetSolidBrush(Color color)
+        internal GraphicsCache() { }
+        internal Brush GetSolidBrush(Color color)
         {
             if (!_brushes.TryGetValue(color, out var brush)) _brushes[color] = brush = new SolidBrush(color);
             return brush;
@@ -301,13 +294,16 @@ namespace DevExpress.Utils.Svg
     /// <summary>An SVG image: accepted and not drawn.</summary>
     public class SvgImage
     {
+        public SvgImage() { }
+
+        /// <summary>Read from the .resx; the SVG text is kept and not drawn.</summary>
+        public SvgImage(Stream stream) { }
     }
 
+    /// <summary>A skin's SVG colours; no skin is loaded, so it has none.</summary>
     public class SvgPalette
     {
-        private readonly Dictionary<string, SvgColor> _colors = new Dictionary<string, SvgColor>();
-        /// <summary>The named colour, or null when the palette has none.</summary>
-        public SvgColor this[string name] => _colors.TryGetValue(name, out var c) ? c : null;
+        public SvgColor this[string name] => null;
     }
 
     public class SvgColor

@@ -29,23 +29,20 @@ namespace DevExpress.XtraWizard
 
     public delegate void WizardPageChangingEventHandler(object sender, WizardPageChangingEventArgs e);
 
+    /// <summary>What a page change did (read by the installer's helpers).</summary>
     public class WizardPageChangedEventArgs : EventArgs
     {
-        public WizardPageChangedEventArgs(BaseWizardPage prevPage, BaseWizardPage page, Direction direction)
+        internal WizardPageChangedEventArgs(BaseWizardPage prevPage, Direction direction)
         {
             PrevPage = prevPage;
-            Page = page;
             Direction = direction;
         }
         public BaseWizardPage PrevPage { get; }
-        public BaseWizardPage Page { get; }
         public Direction Direction { get; }
     }
 
-    public delegate void WizardPageChangedEventHandler(object sender, WizardPageChangedEventArgs e);
-
     /// <summary>
-    /// Shows one page at a time under a header with the page's title and text, above Back,
+    /// Shows one page at a time under a header with the page's title (and welcome text), above Back,
     /// Next (Finish on the last page) and Cancel. Next and Back go to the next or previous page
     /// whose Visible is set; SelectedPageChanging may redirect or cancel the move.
     /// </summary>
@@ -81,10 +78,8 @@ namespace DevExpress.XtraWizard
         public string FinishText { get => _finishText; set { _finishText = value; UpdateButtons(); } }
 
         public event WizardPageChangingEventHandler SelectedPageChanging;
-        public event WizardPageChangedEventHandler SelectedPageChanged;
         public event CancelEventHandler FinishClick;
         public event CancelEventHandler CancelClick;
-        public event CancelEventHandler HelpClick;
 
         public BaseWizardPage SelectedPage
         {
@@ -113,7 +108,7 @@ namespace DevExpress.XtraWizard
             if (page != null) ChangePage(page, Direction.Forward);
         }
 
-        public void SelectPrevPage()
+        internal void SelectPrevPage()
         {
             var page = NextVisible(-1);
             if (page != null) ChangePage(page, Direction.Backward);
@@ -132,7 +127,6 @@ namespace DevExpress.XtraWizard
             }
             _selectedPage = page;
             ShowSelected();
-            SelectedPageChanged?.Invoke(this, new WizardPageChangedEventArgs(prev, page, direction));
         }
 
         private void Finish() => CloseIfNotCancelled(FinishClick);
@@ -246,22 +240,16 @@ namespace DevExpress.XtraWizard
 
     public class WizardPage : BaseWizardPage
     {
-        public string DescriptionText { get; set; } = "";
-        internal override string HeaderText => DescriptionText;
     }
 
     public class WelcomeWizardPage : BaseWizardPage
     {
         public string IntroductionText { get; set; } = "";
-        public string ProceedText { get; set; } = "";
         internal override string HeaderText => IntroductionText;
     }
 
     public class CompletionWizardPage : BaseWizardPage
     {
-        public string FinishText { get; set; } = "";
-        public string ProceedText { get; set; } = "";
-        internal override string HeaderText => FinishText;
     }
 
     public class ButtonInfo
@@ -304,7 +292,7 @@ namespace DevExpress.XtraWizard
         }
 
         /// <summary>Back, Next, a gap and Cancel along the bottom right.</summary>
-        public class Wizard97Model : WizardModelBase
+        internal class Wizard97Model : WizardModelBase
         {
             public Wizard97Model(WizardViewInfo viewInfo) : base(viewInfo) { }
 

@@ -233,6 +233,14 @@ namespace ProxyChecker.Tests
             return new ParseData { HttpClientSetting = Zenvalor, TargetAddress = _server.Url + "raw" };
         }
 
+        /// <summary>
+        /// Servers block on their own threads, so they never wait for the thread pool the engines use.
+        /// </summary>
+        private static void Start(ThreadStart work)
+        {
+            new Thread(work) { IsBackground = true }.Start();
+        }
+
         private class Outcome
         {
             public string Result;
@@ -263,14 +271,14 @@ namespace ProxyChecker.Tests
                 probe.Stop();
                 _listener.Prefixes.Add(Url);
                 _listener.Start();
-                Task.Run(() =>
+                Start(() =>
                 {
                     while (_listener.IsListening)
                     {
                         try
                         {
                             var context = _listener.GetContext();
-                            Task.Run(() => Serve(context));
+                            Start(() => Serve(context));
                         }
                         catch (Exception)
                         {
@@ -362,20 +370,21 @@ namespace ProxyChecker.Tests
             {
                 _listener.Start();
                 Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-                Task.Run(() =>
+                Accept();
+            }
+
+            /// <summary>
+            /// Accepts without blocking a thread: Mono aborts the test host when it interrupts a
+            /// blocked socket call of an AppDomain other than the first.
+            /// </summary>
+            private void Accept()
+            {
+                _listener.AcceptTcpClientAsync().ContinueWith(accepted =>
                 {
-                    try
-                    {
-                        while (true)
-                        {
-                            var client = _listener.AcceptTcpClient();
-                            Task.Run(() => Serve(client));
-                        }
-                    }
-                    catch (Exception)
-                    {
-                        // Stopped.
-                    }
+                    if (accepted.IsFaulted)
+                        return;
+                    Accept();
+                    Start(() => Serve(accepted.Result));
                 });
             }
 

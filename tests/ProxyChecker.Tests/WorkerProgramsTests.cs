@@ -64,7 +64,8 @@ namespace ProxyChecker.Tests
 
         private static string FindOut()
         {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            // Where the test assembly was built (CodeBase: xunit may run a shadow copy of it).
+            var dir = new DirectoryInfo(Path.GetDirectoryName(new Uri(typeof(CheckScriptFixture).Assembly.CodeBase).LocalPath));
             while (!File.Exists(Path.Combine(dir.FullName, "ProxyChecker2.sln")))
                 dir = dir.Parent;
             return Path.Combine(dir.FullName, "out");
@@ -181,7 +182,6 @@ namespace ProxyChecker.Tests
                 }
 
                 var http = solutions.Single(p => p.Port == HttpProxyPort);
-                Assert.True(false, string.Join(" | ", solutions.Select(p => $"{p.Port} {p.Alive} {p.ProxyType} an={p.Anonymous} el={p.Elite} ref={p.RefererSupport} ck={p.CookieSupport} ban={p.Ban} lat={p.Latency} real={p.RealIp}")));
                 Assert.True(http.Alive);
                 Assert.Equal(ProxyProtocolV4.Http, http.ProxyType);
                 Assert.Equal(FeatureStatusEnum.Yes, http.Anonymous);
@@ -220,7 +220,9 @@ namespace ProxyChecker.Tests
             var hash = DateTime.Now.GetHashCode();
             var startInfo = new ProcessStartInfo(Path.Combine(CheckScriptFixture.Out, "ServiceProcesses", "ChannelTester.exe"),
                 $"{hash} {Process.GetCurrentProcess().Id} -sp \"{SettingsLocationManager.Instance.BaseLocation}\"") {UseShellExecute = false};
-            var channelInfo = new ChannelInfo {EndPointAdress = $"net.pipe://localhost/CT{hash}/PC_Worker{hash}", ConnectTriesCount = 3};
+            // Its tries are waited out longer than ConnectionChecker's second each: Mono starts slowly on a busy machine.
+            var channelInfo = new ChannelInfo
+                {EndPointAdress = $"net.pipe://localhost/CT{hash}/PC_Worker{hash}", ConnectTriesCount = 3, TimeoutProcessStart = TimeSpan.FromSeconds(3)};
             Assert.True(WcfHelper.RunAndConnectService(out var process, ProcessInfo(startInfo), out WcfKeeper<IChannelTester> keeper,
                 channelInfo));
             try

@@ -14,7 +14,7 @@ namespace ProxyChecker2.Filters
     public abstract class FilterItem : IDisposable, ICloneable, IComparable
     {
         protected FilterItemIcon _itemIcon;
-        protected IFilterItemSettings _itemSettings;
+        protected Control _itemSettings;
 
         public abstract string Name { get; }
 

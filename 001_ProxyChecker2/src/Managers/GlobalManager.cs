@@ -134,6 +134,11 @@ namespace ProxyChecker2.Managers
 			return new ConnectionChecker();
 		});
 
+		/// <summary>
+		/// Manager of the source download threads
+		/// </summary>
+		public static Lazy<ResourceThreadManager> RTManagerInternal = new Lazy<ResourceThreadManager>(() => new ResourceThreadManager());
+
 		public static Lazy<ResourceBlackList> ResourceBlackListInternal = new Lazy<ResourceBlackList>(
 		delegate ()
 		{
@@ -249,6 +254,8 @@ namespace ProxyChecker2.Managers
 		public static ConnectionChecker ConnChecker =>
 			ConnCheckerInternal.Value;	
 			
+		public static ResourceThreadManager RTManager => RTManagerInternal.Value;
+
 		public static ResourceBlackList ResourceBlackList =>
 			ResourceBlackListInternal.Value;
 

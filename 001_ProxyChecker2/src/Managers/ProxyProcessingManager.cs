@@ -25,7 +25,7 @@ namespace ProxyChecker2.Managers
 
         public int CountOfProxies
         {
-            get => GlobalManager.NewDataManager.SelectCountOfProxies();
+            get => GlobalManager.NewDataManager.SelectCountOfProxies(null);
         }
         public bool IsNeedReinitProxyIds { get; set; }
         private static readonly List<long> _ids = new List<long>();

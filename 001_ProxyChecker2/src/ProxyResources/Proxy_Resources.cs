@@ -364,7 +364,7 @@ namespace ProxyChecker2.ProxyResources
         public int? CountOfTry
         {
             get { return this.pset.CountOfTry; }
-            set { this.pset.CountOfTry = value; }
+            set { this.pset.CountOfTry = value ?? this.pset.CountOfTry; }
         }
 
         /// <summary>
@@ -1145,6 +1145,8 @@ namespace ProxyChecker2.ProxyResources
 			else
 			{
 				ParsingStructs.AddRange(GetDefault());
+				// The defaults are the current version's structures.
+				_version = 5;
 				Save();
 			}
 		}

@@ -591,13 +591,28 @@ namespace ProxyChecker2.ProxyResources
 						}
 
 						string found = matches[i].Value;
+						IPAddress ip = null;
+						string url = null;
+						int port = 0;
 
-						if (!IPAddress.TryParse(RegexStorage.Instance.GetRegex(ps.IpParseRE).Match(found).Groups[0].Value, out IPAddress ip))
+						// A structure without part patterns names the parts in its main pattern
+						// (groups Host, Port, Login, Pass); a host that is no address becomes the
+						// proxy's Url.
+						if (string.IsNullOrEmpty(ps.IpParseRE))
+						{
+							if (!ParseHost(matches[i].Groups["Host"].Value, ref ip, ref url) || !ParsePort(matches[i].Groups["Port"].Value, ref port))
+							{
+								continue;
+							}
+
+							login = matches[i].Groups["Login"].Value;
+							password = matches[i].Groups["Pass"].Value;
+						}
+						else if (!IPAddress.TryParse(RegexStorage.Instance.GetRegex(ps.IpParseRE).Match(found).Groups[0].Value, out ip))
 						{
 							continue;
 						}
-
-						if (!int.TryParse(RegexStorage.Instance.GetRegex(ps.PortParseRE).Match(found).Groups[0].Value, out int port))
+						else if (!int.TryParse(RegexStorage.Instance.GetRegex(ps.PortParseRE).Match(found).Groups[0].Value, out port))
 						{
 							continue;
 						}
@@ -624,7 +639,8 @@ namespace ProxyChecker2.ProxyResources
 							password = Match.Groups[0].Value;
 						}
 
-						byte[] bytes = ip.GetAddressBytes();
+						// A host name has no address to check here.
+						byte[] bytes = (ip ?? IPAddress.Broadcast).GetAddressBytes();
 						// Private ranges 10/8, 172.16/12 and 192.168/16 are dropped unless the
 						// resource allows local addresses; with no resource they are always
 						// dropped.
@@ -662,6 +678,8 @@ namespace ProxyChecker2.ProxyResources
 								Password = string.Empty
 							};
 						}
+
+						proxy.Url = url;
 
 						string serviceName;
 						if (TryGetProxyServiceName(resource, out serviceName))

@@ -93,49 +93,49 @@ namespace ProxyChecker2.StatisticAnalizer
             AnalizeNode node2 = new AnalizeNode()
                 {
                     Name = "HTTP",
-                    StateName = CheckStateName.HTTP,
+                    StateName = CheckStateName.Http,
                     Root = false,
                     Use = false
                 };
             AnalizeNode node3 = new AnalizeNode()
             {
                 Name = "SOCKS4",
-                StateName = CheckStateName.SOCKS4,
+                StateName = CheckStateName.Socks4,
                 Root = false,
                 Use = false
             };
             AnalizeNode node4 = new AnalizeNode()
             {
                 Name = "SOCKS5",
-                StateName = CheckStateName.SOCKS5,
+                StateName = CheckStateName.Socks5,
                 Root = false,
                 Use = false
             };
             AnalizeNode node5 = new AnalizeNode()
             {
                 Name = "POST",
-                StateName = CheckStateName.POST,
+                StateName = CheckStateName.Post,
                 Root = false,
                 Use = false
             };
             AnalizeNode node6 = new AnalizeNode()
             {
                 Name = "HTTPS",
-                StateName = CheckStateName.HTTPS,
+                StateName = CheckStateName.Https,
                 Root = false,
                 Use = false
             };
             AnalizeNode node7 = new AnalizeNode()
             {
                 Name = "SPEED",
-                StateName = CheckStateName.SPEED,
+                StateName = CheckStateName.Speed,
                 Root = false,
                 Use = false
             };
             AnalizeNode node8 = new AnalizeNode()
             {
                 Name = "BAN",
-                StateName = CheckStateName.BAN,
+                StateName = CheckStateName.Ban,
                 Root = false,
                 Use = false
             };

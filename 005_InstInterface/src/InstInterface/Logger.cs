@@ -33,7 +33,11 @@ namespace InstInterface
             /// <summary>
             /// Ошибка
             /// </summary>
-            Error = 3
+            Error = 3,
+            /// <summary>
+            /// The outcome of a step; the installer wizard writes it
+            /// </summary>
+            Info = 4
         }
 
         /// <summary>

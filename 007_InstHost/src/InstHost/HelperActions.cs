@@ -5,6 +5,9 @@ using Microsoft.Win32;
 using DotNet4Replacement;
 using InstGlobal;
 using InstGlobal.SpecialForms;
+using InstGlobal.UserAuth;
+using UserAuth = InstGlobal.UserAuth;
+using InstHost.Forms;
 using InstHost.Properties;
 using InstInterface;
 using InstInterface.InstallerActions;
@@ -152,7 +155,7 @@ namespace InstHost
 					if (errCode != ErrCode.None)
 					{
 						splash.Dispose();
-						BetterMessageBox.Instance.ShowMessage(String.Format(Resources.ActivateHardwareAndReloadLicenses_ActivateHardwareAndReloadLicenses_Ошибка___0_, Utils.ToMessage(errCode)),
+						BetterMessageBox.Instance.ShowMessage(String.Format(Resources.ActivateHardwareAndReloadLicenses_ActivateHardwareAndReloadLicenses_Ошибка___0_, SupportLib.Utils.ToMessage(errCode)),
 						                                      Resources.ActivateHardwareAndReloadLicenses_ActivateHardwareAndReloadLicenses_Внимание);
 						return;
 					}
@@ -170,7 +173,7 @@ namespace InstHost
 						}
 
 						splash.Dispose();
-						BetterMessageBox.Instance.ShowMessage(String.Format(Resources.ActivateHardwareAndReloadLicenses_ActivateHardwareAndReloadLicenses_ПронумерованнаяОшибка_, Utils.ToMessage(errCode)),
+						BetterMessageBox.Instance.ShowMessage(String.Format(Resources.ActivateHardwareAndReloadLicenses_ActivateHardwareAndReloadLicenses_ПронумерованнаяОшибка_, SupportLib.Utils.ToMessage(errCode)),
 						                                      Resources.ActivateHardwareAndReloadLicenses_ActivateHardwareAndReloadLicenses_Внимание);
 						return;
 					}
@@ -181,7 +184,7 @@ namespace InstHost
 						splash.Dispose();
 						// A null licence with no error code still needs a message, so a generic
 						// text is used instead of an empty one.
-						string derror = errCode == ErrCode.None ? Resources.ActivateHardwareAndReloadLicenses_ActivateHardwareAndReloadLicenses_Неизвестная_ошибка : Utils.ToMessage(errCode);
+						string derror = errCode == ErrCode.None ? Resources.ActivateHardwareAndReloadLicenses_ActivateHardwareAndReloadLicenses_Неизвестная_ошибка : SupportLib.Utils.ToMessage(errCode);
 						BetterMessageBox.Instance.ShowMessage(String.Format(Resources.ActivateHardwareAndReloadLicenses_ActivateHardwareAndReloadLicenses_ЛицензииНеСкачаныСоСтатусом__, derror),
 						                                      Resources.ActivateHardwareAndReloadLicenses_ActivateHardwareAndReloadLicenses_Внимание);
 						return;

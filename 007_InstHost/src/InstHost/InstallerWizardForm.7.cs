@@ -10,13 +10,10 @@ using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraWizard;
 using InstInterface;
 using System.Reflection;
-using InstallerKeeper;
 using System.Diagnostics.Contracts;
 using SupportLib;
 using SupportLib.Services;
 using System.Text.RegularExpressions;
-using InstallerKeeper.PartnerEnvironment;
-using UpdaterService;
 
 
 namespace InstHost
@@ -405,7 +402,7 @@ namespace InstHost
 
         internal static void SetChosenPath(object processor, object path)
         {
-            ((IProductInstallInstructionProcessor)processor).ChosenPath = (string)path;
+            ((InstallerWizardForm)processor).ChosenPath = (string)path;
         }
 
         internal static bool StringsEqual(object first, object second)

@@ -15,7 +15,7 @@ namespace InstHost
     using System.Windows.Forms;
     using SupportLib.Services;
     
-    public static class Program
+    public static partial class Program
     {
         private static bool extInstallInstruction;
         private static bool testSystem;
@@ -327,8 +327,16 @@ namespace InstHost
             InstInterface.Logger.Write(xnpcBAZIEhNgwn85qU.cwTEJL43sJZhfKxbu8.HoEO8fFZwp(7776));
             // The culture is set after relocation and before the main form is created, so the form
             // picks it up.
-            Thread.CurrentThread.CurrentCulture = new CultureInfo(xnpcBAZIEhNgwn85qU.cwTEJL43sJZhfKxbu8.HoEO8fFZwp(7810));
-            Thread.CurrentThread.CurrentUICulture = new CultureInfo(xnpcBAZIEhNgwn85qU.cwTEJL43sJZhfKxbu8.HoEO8fFZwp(7824));
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo(xnpcBAZIEhNgwn85qU.cwTEJL43sJZhfKxbu8.HoEO8fFZwp(7810));
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(xnpcBAZIEhNgwn85qU.cwTEJL43sJZhfKxbu8.HoEO8fFZwp(7824));
+            }
+            catch (CultureNotFoundException)
+            {
+                // The culture names are hidden strings; a name this runtime doesn't know (the
+                // decryptor stand-in gives ids, not names) leaves the thread's culture as it is.
+            }
             BDAF3ik6nmMsbZbens.anR20mam2gqudeSkpi.TelDvwyQs();
             if (TestSystem)
             {

@@ -13,10 +13,10 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraBars
 {
-    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
-    public enum BarItemPaintStyle { Standard, Caption, CaptionInMenu, CaptionGlyph }
-    public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
-    [Flags] public enum BarLinkUserDefines { None = 0, Caption = 1, Glyph = 2, PaintStyle = 4, Width = 8 }
+    public enum BarItemVisibility { Always, Never }
+    public enum BarItemPaintStyle { Standard, CaptionInMenu, CaptionGlyph }
+    public enum BarDockStyle { Top }
+    public enum BarLinkUserDefines { PaintStyle }
 
     /// <summary>Where a link shows its item: a bar (ribbon, status bar) or a menu.</summary>
     internal enum BarItemHost { Bar, Menu }
@@ -60,7 +60,7 @@ namespace DevExpress.XtraBars
 
         public BarItemLink Add(BarItem item) => Add(item, false);
 
-        public BarItemLink Add(BarItem item, bool beginGroup)
+        internal BarItemLink Add(BarItem item, bool beginGroup)
         {
             var link = new BarItemLink(item, beginGroup);
             Add(link);
@@ -118,8 +118,6 @@ namespace DevExpress.XtraBars
 
         public string Name { get; set; }
         public int Id { get; set; }
-        public object Tag { get; set; }
-        public BarManager Manager { get; set; }
         public List<BarItemLink> Links { get; } = new List<BarItemLink>();
         public ImageOptions ImageOptions { get; } = new ImageOptions();
         public BarItemAppearances ItemAppearance { get; } = new BarItemAppearances();
@@ -133,9 +131,6 @@ namespace DevExpress.XtraBars
         public BarItemVisibility Visibility { get => _visibility; set { _visibility = value; UpdateViews(); } }
 
         public event ItemClickEventHandler ItemClick;
-
-        /// <summary>Runs a click as a user's click on the first link does.</summary>
-        public void PerformClick() => OnClick(Links.FirstOrDefault());
 
         internal virtual void OnClick(BarItemLink link) => ItemClick?.Invoke(this, new ItemClickEventArgs(this, link));
 
@@ -166,8 +161,8 @@ namespace DevExpress.XtraBars
             view.Text = _caption;
             view.ToolTipText = string.IsNullOrEmpty(_hint) ? _caption : _hint;
             view.Enabled = _enabled;
-            view.Visible = _visibility != BarItemVisibility.Never && _visibility != BarItemVisibility.OnlyInCustomizing;
-            view.Image = ImageOptions.Image ?? ImageSource.Get(view.Tag ?? Manager?.Images, ImageOptions.ImageIndex);
+            view.Visible = _visibility != BarItemVisibility.Never;
+            view.Image = ImageOptions.Image ?? ImageSource.Get(view.Tag, ImageOptions.ImageIndex);
             view.TextImageRelation = RibbonStyle == RibbonItemStyles.Large ? TextImageRelation.ImageAboveText : TextImageRelation.ImageBeforeText;
             if (ItemAppearance.Normal.HasFont) view.Font = ItemAppearance.Normal.Font;
         }

@@ -12,11 +12,11 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraBars.Ribbon
 {
-    public enum RibbonItemStyles { Default, Large, SmallWithText, SmallWithoutText, All }
-    public enum RibbonPageGroupItemsLayout { Default, OneRow, TwoRows, ThreeRows }
-    public enum RibbonMdiMergeStyle { Default, Always, OnlyWhenMaximized, Never }
-    public enum RibbonControlStyle { Default, Office2007, Office2010, Office2013, Office2019 }
-    public enum RibbonControlColorScheme { Default, Yellow, Blue, Green, Orange, Purple, Red, Teal, DarkBlue }
+    public enum RibbonItemStyles { Default, Large, SmallWithText, SmallWithoutText }
+    public enum RibbonPageGroupItemsLayout { Default, TwoRows }
+    public enum RibbonMdiMergeStyle { Default, Never }
+    public enum RibbonControlStyle { Default, Office2010 }
+    public enum RibbonControlColorScheme { Default, Yellow }
 
     public class RibbonForm : XtraForm
     {
@@ -62,9 +62,6 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonStatusBar StatusBar { get; set; }
         public int MaxItemId { get; set; }
         public int PageHeaderMinWidth { get; set; }
-        /// <summary>An ImageList or ImageCollection for the items' ImageIndex.</summary>
-        public object Images { get; set; }
-
         public event EventHandler SelectedPageChanged;
 
         public RibbonPage SelectedPage
@@ -107,7 +104,7 @@ namespace DevExpress.XtraBars.Ribbon
                 _header.Items.Add(tab);
             }
             int quickStart = _header.Items.Count;
-            QuickToolbarItemLinks.Fill(_header.Items, BarItemHost.Bar, Images);
+            QuickToolbarItemLinks.Fill(_header.Items, BarItemHost.Bar, null);
             foreach (var quick in _header.Items.Cast<ToolStripItem>().Skip(quickStart)) quick.Alignment = ToolStripItemAlignment.Right;
             _header.ResumeLayout();
 
@@ -118,7 +115,7 @@ namespace DevExpress.XtraBars.Ribbon
                 foreach (var group in _selectedPage.Groups.Where(g => g.Visible))
                 {
                     if (_body.Items.Count > 0) _body.Items.Add(new ToolStripSeparator());
-                    group.ItemLinks.Fill(_body.Items, BarItemHost.Bar, Images);
+                    group.ItemLinks.Fill(_body.Items, BarItemHost.Bar, null);
                 }
             }
             _body.ResumeLayout();
@@ -220,7 +217,7 @@ namespace DevExpress.XtraBars.Ribbon
             ItemLinks.Changed += (s, e) =>
             {
                 foreach (var old in Items.Cast<ToolStripItem>().ToList()) old.Dispose();
-                ItemLinks.Fill(Items, BarItemHost.Bar, Ribbon?.Images);
+                ItemLinks.Fill(Items, BarItemHost.Bar, null);
             };
         }
 

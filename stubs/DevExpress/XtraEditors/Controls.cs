@@ -8,13 +8,12 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
-    public enum ButtonPredefines { Glyph, Combo, Ellipsis, Close, Delete, Plus, Minus, Search, Clear }
-    public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
-    public enum ShowDropDown { Never, SingleClick, DoubleClick }
-    public enum ExceptionMode { Default, DisplayError, ThrowException, NoAction, Ignore }
-    public enum ProgressViewStyle { Solid, Broken }
-    public enum PictureSizeMode { Clip, Stretch, Zoom, StretchHorizontal, StretchVertical, Squeeze }
+    public enum BorderStyles { Default, NoBorder, Simple, Flat, Style3D }
+    public enum ButtonPredefines { Ellipsis, Combo }
+    public enum TextEditStyles { Standard, DisableTextEditor }
+    public enum ShowDropDown { SingleClick, Never }
+    public enum ExceptionMode { DisplayError }
+    public enum ProgressViewStyle { Solid }
 
     internal static class BorderStyleMap
     {
@@ -30,14 +29,10 @@ namespace DevExpress.XtraEditors.Controls
         public EditorButton() : this(ButtonPredefines.Ellipsis) { }
         public EditorButton(ButtonPredefines kind) { Kind = kind; }
         public ButtonPredefines Kind { get; set; }
-        public string Caption { get; set; }
-        public bool Visible { get; set; } = true;
 
         /// <summary>The text a plain button shows for this kind.</summary>
         internal string DisplayText =>
-            !string.IsNullOrEmpty(Caption) ? Caption :
-            Kind == ButtonPredefines.Combo ? "\u25BE" : Kind == ButtonPredefines.Close || Kind == ButtonPredefines.Delete || Kind == ButtonPredefines.Clear ? "\u00D7" :
-            Kind == ButtonPredefines.Plus ? "+" : Kind == ButtonPredefines.Minus ? "-" : "...";
+            Kind == ButtonPredefines.Combo ? "\u25BE" : "...";
     }
 
     public class EditorButtonCollection : Collection<EditorButton>
@@ -87,11 +82,9 @@ namespace DevExpress.XtraEditors.Controls
             Value = value;
             Description = description;
             _checkState = checkState;
-            Enabled = enabled;
         }
         public object Value { get; set; }
         public string Description { get; set; }
-        public bool Enabled { get; set; }
         public CheckState CheckState
         {
             get => _checkState;
@@ -157,34 +150,20 @@ namespace DevExpress.XtraEditors.Controls
 
     public class InvalidValueExceptionEventArgs : EventArgs
     {
-        public InvalidValueExceptionEventArgs(string errorText, object value)
-        {
-            ErrorText = errorText;
-            Value = value;
-        }
+        public InvalidValueExceptionEventArgs(string errorText) { ErrorText = errorText; }
         public string ErrorText { get; set; }
-        public object Value { get; }
         public ExceptionMode ExceptionMode { get; set; } = ExceptionMode.DisplayError;
         public string WindowCaption { get; set; } = "";
     }
 
     public class ButtonPressedEventArgs : EventArgs
     {
-        public ButtonPressedEventArgs(EditorButton button) { Button = button; }
-        public EditorButton Button { get; }
     }
 
     public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);
 
     public class ItemCheckEventArgs : EventArgs
     {
-        public ItemCheckEventArgs(int index, CheckState state)
-        {
-            Index = index;
-            State = state;
-        }
-        public int Index { get; }
-        public CheckState State { get; }
     }
 
     public delegate void ItemCheckEventHandler(object sender, ItemCheckEventArgs e);
@@ -210,14 +189,13 @@ namespace DevExpress.XtraEditors.Controls
 
 namespace DevExpress.XtraEditors.Mask
 {
-    public enum MaskType { None, RegEx, Numeric, DateTime, Simple, Regular, Custom }
+    public enum MaskType { None, RegEx }
 
     public class MaskProperties
     {
         public MaskType MaskType { get; set; }
         public string EditMask { get; set; } = "";
         public bool ShowPlaceHolders { get; set; } = true;
-        public bool UseMaskAsDisplayFormat { get; set; }
 
         /// <summary>Whether <paramref name="text"/> is a whole match of a RegEx mask (other kinds accept all).</summary>
         internal bool Accepts(string text) =>
@@ -228,7 +206,7 @@ namespace DevExpress.XtraEditors.Mask
 
 namespace DevExpress.XtraEditors.DXErrorProvider
 {
-    public enum ErrorType { None, Default, Information, Warning, Critical, User1 }
+    public enum ErrorType { Critical }
 
     /// <summary>Error marks beside controls, over a WinForms ErrorProvider.</summary>
     public class DXErrorProvider : ErrorProvider
@@ -243,7 +221,7 @@ namespace DevExpress.XtraEditors.DXErrorProvider
             if (string.IsNullOrEmpty(text)) _controls.Remove(control); else _controls.Add(control);
         }
 
-        public new void SetError(Control control, string text) => SetError(control, text, ErrorType.Default);
+        public new void SetError(Control control, string text) => SetError(control, text, ErrorType.Critical);
 
         public void ClearErrors()
         {

@@ -1,6 +1,6 @@
 // Stands in for the commercial DevExpress WinForms library: value editors on the nearest WinForms
 // control. Each keeps its settings in Properties (applied on every change) and its value in
-// EditValue, and raises EditValueChanged when the value changes.
+// EditValue.
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -19,7 +19,6 @@ namespace DevExpress.XtraEditors
         private object _editValue;
         private bool _settingValue;
         private string _lastValid = "";
-        private string _toolTip;
 
         public TextEdit() : this(new RepositoryItemTextEdit()) { }
 
@@ -34,9 +33,7 @@ namespace DevExpress.XtraEditors
         }
 
         public RepositoryItemTextEdit Properties { get; }
-        public object MenuManager { get; set; }
         public new BorderStyles BorderStyle { get => Properties.BorderStyle; set => Properties.BorderStyle = value; }
-        public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
 
         public event EventHandler EditValueChanged;
         public event EventHandler PropertiesChanged;
@@ -59,7 +56,6 @@ namespace DevExpress.XtraEditors
         {
             ReadOnly = Properties.ReadOnly;
             PasswordChar = Properties.PasswordChar;
-            if (Properties.MaxLength > 0) MaxLength = Properties.MaxLength;
             base.BorderStyle = BorderStyleMap.ToWinForms(Properties.BorderStyle, System.Windows.Forms.BorderStyle.Fixed3D);
             Properties.Appearance.ApplyTo(this);
             var h = Properties.Appearance.TextOptions.HAlignment;
@@ -116,11 +112,10 @@ namespace DevExpress.XtraEditors
             base.ApplyProperties();
             if (Properties.TextEditStyle != TextEditStyles.Standard) ReadOnly = true;
             _buttons.Controls.Clear();
-            foreach (var b in Properties.Buttons.Where(b => b.Visible))
+            foreach (var b in Properties.Buttons)
             {
                 var button = new Button { Text = b.DisplayText, Width = 22, Height = Math.Max(16, ClientSize.Height), Margin = Padding.Empty, Cursor = Cursors.Default };
-                var editorButton = b;
-                button.Click += (s, e) => ButtonClick?.Invoke(this, new ButtonPressedEventArgs(editorButton));
+                button.Click += (s, e) => ButtonClick?.Invoke(this, new ButtonPressedEventArgs());
                 _buttons.Controls.Add(button);
             }
         }
@@ -174,8 +169,6 @@ namespace DevExpress.XtraEditors
         public object MenuManager { get; set; }
         public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
 
-        public event EventHandler EditValueChanged;
-
         /// <summary>The check state as a bool, or null when grayed.</summary>
         public object EditValue
         {
@@ -200,7 +193,6 @@ namespace DevExpress.XtraEditors
         protected override void OnCheckStateChanged(EventArgs e)
         {
             base.OnCheckStateChanged(e);
-            EditValueChanged?.Invoke(this, EventArgs.Empty);
             Properties.RaiseCheckedChanged(this);
         }
     }
@@ -217,10 +209,7 @@ namespace DevExpress.XtraEditors
         }
 
         public RepositoryItemSpinEdit Properties { get; } = new RepositoryItemSpinEdit();
-        public object MenuManager { get; set; }
         public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
-
-        public event EventHandler EditValueChanged;
 
         public object EditValue
         {
@@ -240,12 +229,6 @@ namespace DevExpress.XtraEditors
             ReadOnly = Properties.ReadOnly;
             Properties.Appearance.ApplyTo(this);
         }
-
-        protected override void OnValueChanged(EventArgs e)
-        {
-            base.OnValueChanged(e);
-            EditValueChanged?.Invoke(this, EventArgs.Empty);
-        }
     }
 
     public class ComboBoxEdit : ComboBox
@@ -263,10 +246,7 @@ namespace DevExpress.XtraEditors
         }
 
         public RepositoryItemComboBox Properties { get; }
-        public object MenuManager { get; set; }
         public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
-
-        public event EventHandler EditValueChanged;
 
         /// <summary>The chosen item's value, or the typed text.</summary>
         public object EditValue
@@ -276,7 +256,6 @@ namespace DevExpress.XtraEditors
             {
                 _editValue = value;
                 ShowValue();
-                EditValueChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -311,7 +290,6 @@ namespace DevExpress.XtraEditors
             base.OnSelectedIndexChanged(e);
             if (_syncing || SelectedIndex < 0) return;
             _editValue = ItemValue(SelectedItem);
-            EditValueChanged?.Invoke(this, EventArgs.Empty);
         }
 
         protected override void OnTextChanged(EventArgs e)
@@ -319,7 +297,6 @@ namespace DevExpress.XtraEditors
             base.OnTextChanged(e);
             if (_syncing || SelectedIndex >= 0 || DropDownStyle != ComboBoxStyle.DropDown) return;
             _editValue = Text;
-            EditValueChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -333,8 +310,6 @@ namespace DevExpress.XtraEditors
 
     public class PictureEdit : PictureBox
     {
-        private string _toolTip;
-
         public PictureEdit()
         {
             SizeMode = PictureBoxSizeMode.CenterImage;
@@ -342,8 +317,6 @@ namespace DevExpress.XtraEditors
         }
 
         public RepositoryItemPictureEdit Properties { get; } = new RepositoryItemPictureEdit();
-        public object MenuManager { get; set; }
-        public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
 
         /// <summary>The picture: an Image, or the bytes of one.</summary>
         public object EditValue
@@ -354,9 +327,6 @@ namespace DevExpress.XtraEditors
 
         private void ApplyProperties()
         {
-            var mode = Properties.SizeMode;
-            SizeMode = mode == PictureSizeMode.Clip ? PictureBoxSizeMode.CenterImage :
-                mode == PictureSizeMode.Zoom || mode == PictureSizeMode.Squeeze ? PictureBoxSizeMode.Zoom : PictureBoxSizeMode.StretchImage;
             base.BorderStyle = BorderStyleMap.ToWinForms(Properties.BorderStyle, System.Windows.Forms.BorderStyle.None);
             Properties.Appearance.ApplyTo(this);
         }
@@ -388,7 +358,6 @@ namespace DevExpress.XtraEditors
 
         private void ApplyProperties()
         {
-            Minimum = Math.Min(Properties.Minimum, Properties.Maximum);
             Maximum = Properties.Maximum;
             Step = Properties.Step;
             Properties.Appearance.ApplyTo(this);
@@ -408,29 +377,15 @@ namespace DevExpress.XtraEditors
         }
 
         public RepositoryItemRadioGroup Properties { get; } = new RepositoryItemRadioGroup();
-        public object MenuManager { get; set; }
         public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
-
-        public event EventHandler SelectedIndexChanged;
-        public event EventHandler EditValueChanged;
 
         private object _editValue;
 
+        /// <summary>The checked item's value.</summary>
         public object EditValue
         {
             get => _editValue;
-            set
-            {
-                _editValue = value;
-                ShowValue();
-                EditValueChanged?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        public int SelectedIndex
-        {
-            get => Array.FindIndex(_buttons, b => b.Checked);
-            set => EditValue = value >= 0 && value < Properties.Items.Count ? Properties.Items[value].Value : null;
+            set { _editValue = value; ShowValue(); }
         }
 
         private void ShowValue()
@@ -465,8 +420,6 @@ namespace DevExpress.XtraEditors
             var button = (RadioButton)sender;
             if (_syncing || !button.Checked) return;
             _editValue = Properties.Items[Array.IndexOf(_buttons, button)].Value;
-            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
-            EditValueChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void LayoutButtons()

@@ -16,7 +16,6 @@ namespace DevExpress.XtraEditors
             Appearance.Changed += (s, e) => Appearance.ApplyTo(this);
         }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
     }
 
     public class XtraUserControl : UserControl
@@ -78,13 +77,6 @@ namespace DevExpress.XtraEditors
 
     public class GroupControl : GroupBox, ISupportInitialize
     {
-        public GroupControl()
-        {
-            Appearance.Changed += (s, e) => Appearance.ApplyTo(this);
-        }
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceCaption { get; } = new AppearanceObject();
-        public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
         public Image CaptionImage { get; set; }
         public void BeginInit() { }
         public void EndInit() { }
@@ -98,7 +90,6 @@ namespace DevExpress.XtraEditors
             Appearance.Changed += (s, e) => Appearance.ApplyTo(this);
         }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
     }
 
     public class SplitContainerControl : SplitContainer

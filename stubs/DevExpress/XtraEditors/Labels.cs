@@ -11,8 +11,8 @@ using DevExpress.XtraEditors.Controls;
 namespace DevExpress.XtraEditors
 {
     public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
-    public enum ImageLocation { Default, TopCenter, TopLeft, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomCenter, BottomLeft, BottomRight }
-    public enum ImageAlignToText { None, LeftTop, LeftCenter, LeftBottom, RightTop, RightCenter, RightBottom, TopLeft, TopCenter, TopRight, BottomLeft, BottomCenter, BottomRight }
+    public enum ImageLocation { Default, TopCenter, MiddleCenter }
+    public enum ImageAlignToText { None, LeftCenter }
 
     public class LabelControl : Label
     {
@@ -113,9 +113,7 @@ namespace DevExpress.XtraEditors
         }
 
         public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
         public ImageOptions ImageOptions { get; } = new ImageOptions();
-        public bool AllowFocus { get => GetStyle(ControlStyles.Selectable); set => SetStyle(ControlStyles.Selectable, value); }
         public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
 
         public ImageLocation ImageLocation
@@ -142,13 +140,11 @@ namespace DevExpress.XtraEditors
 
         public CheckButton()
         {
-            base.Appearance = System.Windows.Forms.Appearance.Button;
+            Appearance = System.Windows.Forms.Appearance.Button;
             TextAlign = ContentAlignment.MiddleCenter;
-            Appearance.Changed += (s, e) => Appearance.ApplyTo(this);
             ImageOptions.Changed += (s, e) => Image = ImageOptions.Image;
         }
 
-        public new AppearanceObject Appearance { get; } = new AppearanceObject();
         public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
         public ImageOptions ImageOptions { get; } = new ImageOptions();
         public bool AllowFocus { get => GetStyle(ControlStyles.Selectable); set => SetStyle(ControlStyles.Selectable, value); }

@@ -13,26 +13,22 @@ using DevExpress.XtraEditors.Controls;
 
 namespace DevExpress.XtraEditors
 {
-    public enum HotTrackSelectMode { SelectItemOnHotTrack, SelectItemOnHotTrackEx, SelectItemOnClick }
+    public enum HotTrackSelectMode { SelectItemOnHotTrackEx }
 
     public class ListBoxDrawItemEventArgs : EventArgs
     {
-        internal ListBoxDrawItemEventArgs(Graphics graphics, Rectangle bounds, object item, int index, DrawItemState state, AppearanceObject appearance)
+        internal ListBoxDrawItemEventArgs(Graphics graphics, Rectangle bounds, object item, AppearanceObject appearance)
         {
             Graphics = graphics;
-            Cache = new GraphicsCache(graphics);
+            Cache = new GraphicsCache();
             Bounds = bounds;
             Item = item;
-            Index = index;
-            State = state;
             Appearance = appearance;
         }
         public Graphics Graphics { get; }
         public GraphicsCache Cache { get; }
         public Rectangle Bounds { get; }
         public object Item { get; }
-        public int Index { get; }
-        public DrawItemState State { get; }
         public AppearanceObject Appearance { get; }
         /// <summary>Set by a handler that painted the item itself.</summary>
         public bool Handled { get; set; }
@@ -52,7 +48,6 @@ namespace DevExpress.XtraEditors
         }
 
         private ListBoxDrawItemEventHandler _drawItem;
-        private string _toolTip;
 
         public ListBoxControl()
         {
@@ -61,9 +56,6 @@ namespace DevExpress.XtraEditors
 
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
-        public bool HotTrackItems { get; set; }
-        public HotTrackSelectMode HotTrackSelectMode { get; set; }
-        public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
 
         /// <summary>Sorts the items by their text.</summary>
         public SortOrder SortOrder
@@ -86,7 +78,7 @@ namespace DevExpress.XtraEditors
             appearance.Combine(Appearance);
             appearance.BackColor = selected ? SystemColors.Highlight : Appearance.BackColor.IsEmpty ? BackColor : Appearance.BackColor;
             appearance.ForeColor = selected ? SystemColors.HighlightText : Appearance.ForeColor.IsEmpty ? ForeColor : Appearance.ForeColor;
-            var args = new ListBoxDrawItemEventArgs(e.Graphics, e.Bounds, Items[e.Index], e.Index, e.State, appearance);
+            var args = new ListBoxDrawItemEventArgs(e.Graphics, e.Bounds, Items[e.Index], appearance);
             _drawItem?.Invoke(this, args);
             if (!args.Handled) DrawDefault(args);
         }
@@ -158,7 +150,6 @@ namespace DevExpress.XtraEditors
 
         public new CheckedListBoxItemCollection Items { get; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
         public bool HotTrackItems { get; set; }
         public HotTrackSelectMode HotTrackSelectMode { get; set; }
         public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
@@ -188,7 +179,7 @@ namespace DevExpress.XtraEditors
             item.CheckState = ice.NewValue;
             _mirroring = false;
             // WinForms asks before the change; the handler is told after it.
-            BeginInvokeIfCreated(() => ItemCheck?.Invoke(this, new Controls.ItemCheckEventArgs(ice.Index, ice.NewValue)));
+            BeginInvokeIfCreated(() => ItemCheck?.Invoke(this, new Controls.ItemCheckEventArgs()));
         }
 
         private void BeginInvokeIfCreated(Action action)

@@ -10,7 +10,7 @@ using DevExpress.XtraEditors.Mask;
 
 namespace DevExpress.XtraEditors.Repository
 {
-    public enum ExportMode { Default, Value, DisplayText }
+    public enum ExportMode { Default, Value }
 
     /// <summary>Settings of one editor. The editor that owns it re-applies them on every change.</summary>
     public class RepositoryItem : Component, ISupportInitialize
@@ -32,8 +32,6 @@ namespace DevExpress.XtraEditors.Repository
         public string Name { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public AppearanceObject AppearanceReadOnly { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceFocused { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceDisabled { get; } = new AppearanceObject();
         public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
         public bool AllowFocused { get; set; } = true;
         public bool AutoHeight { get; set; } = true;
@@ -42,7 +40,6 @@ namespace DevExpress.XtraEditors.Repository
         public BorderStyles BorderStyle { get => _borderStyle; set { _borderStyle = value; OnPropertiesChanged(); } }
         public string NullText { get => _nullText; set { _nullText = value; OnPropertiesChanged(); } }
         public FormatInfo EditFormat { get; } = new FormatInfo();
-        public FormatInfo DisplayFormat { get; } = new FormatInfo();
 
         public void BeginInit() { }
         public void EndInit() => OnPropertiesChanged();
@@ -51,16 +48,13 @@ namespace DevExpress.XtraEditors.Repository
     public class FormatInfo
     {
         public FormatType FormatType { get; set; }
-        public string FormatString { get; set; } = "";
     }
 
     public class RepositoryItemTextEdit : RepositoryItem
     {
         private char _passwordChar;
-        private int _maxLength;
         public MaskProperties Mask { get; } = new MaskProperties();
         public char PasswordChar { get => _passwordChar; set { _passwordChar = value; OnPropertiesChanged(); } }
-        public int MaxLength { get => _maxLength; set { _maxLength = value; OnPropertiesChanged(); } }
     }
 
     public class RepositoryItemMemoEdit : RepositoryItemTextEdit
@@ -138,20 +132,16 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemPictureEdit : RepositoryItem
     {
-        private PictureSizeMode _sizeMode;
-        public PictureSizeMode SizeMode { get => _sizeMode; set { _sizeMode = value; OnPropertiesChanged(); } }
         public bool ShowMenu { get; set; } = true;
     }
 
     public class RepositoryItemProgressBar : RepositoryItem
     {
-        private int _minimum, _maximum = 100, _step = 10;
-        public int Minimum { get => _minimum; set { _minimum = value; OnPropertiesChanged(); } }
+        private int _maximum = 100, _step = 10;
         public int Maximum { get => _maximum; set { _maximum = value; OnPropertiesChanged(); } }
         public int Step { get => _step; set { _step = value; OnPropertiesChanged(); } }
         public ProgressViewStyle ProgressViewStyle { get; set; }
         public Color StartColor { get; set; }
-        public Color EndColor { get; set; }
         public bool ShowTitle { get; set; }
     }
 

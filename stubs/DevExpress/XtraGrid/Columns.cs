@@ -11,8 +11,8 @@ using DevExpress.XtraGrid.Views.Base;
 
 namespace DevExpress.XtraGrid.Columns
 {
-    public enum AutoFilterCondition { Default, Like, Equals, Contains, BeginsWith }
-    public enum FilterPopupMode { Default, List, CheckedList, DateSmart }
+    public enum AutoFilterCondition { Default, Equals }
+    public enum FilterPopupMode { Default, List }
 
     /// <summary>A column: which field it shows, how, and where. A change re-lays the grid's columns.</summary>
     public class GridColumn

@@ -75,18 +75,26 @@ namespace DevExpress.XtraGrid
             set { base.AllowDrop = value; Surface.AllowDrop = value; }
         }
 
-        /// <summary>The rows: the data member's list when it names one, else the data source's list.</summary>
+        /// <summary>The data source's field that DataMember names, or null (then the source's own list is shown).</summary>
+        private PropertyDescriptor Member =>
+            _dataMember.Length > 0 ? ListBindingHelper.GetListItemProperties(_dataSource).Find(_dataMember, true) : null;
+
+        /// <summary>The rows: the data member's list, or the data source's list; null when there is none.</summary>
         internal IList GetList()
         {
             if (_dataSource == null) return null;
-            if (_dataMember.Length > 0)
-            {
-                var typed = _dataSource as ITypedList ?? (_dataSource as IListSource)?.GetList() as ITypedList;
-                var props = typed?.GetItemProperties(null) ?? ListBindingHelper.GetListItemProperties(_dataSource);
-                if (props.Find(_dataMember, true) != null && ListBindingHelper.GetList(_dataSource, _dataMember) is IList member)
-                    return member;
-            }
-            return ListBindingHelper.GetList(_dataSource) as IList;
+            return (Member != null ? ListBindingHelper.GetList(_dataSource, _dataMember) : ListBindingHelper.GetList(_dataSource)) as IList;
+        }
+
+        /// <summary>The fields of the rows, known from the member's type even while the source has no rows.</summary>
+        internal PropertyDescriptorCollection GetItemProperties()
+        {
+            if (_dataSource == null) return PropertyDescriptorCollection.Empty;
+            var member = Member;
+            if (member == null) return ListBindingHelper.GetListItemProperties(_dataSource);
+            var type = member.PropertyType;
+            var itemType = type.IsArray ? type.GetElementType() : type.GetProperty("Item", new[] { typeof(int) })?.PropertyType;
+            return itemType == null ? PropertyDescriptorCollection.Empty : TypeDescriptor.GetProperties(itemType);
         }
 
         public void RefreshDataSource()
@@ -167,7 +175,7 @@ namespace DevExpress.XtraGrid
         protected override void OnCellPainting(DataGridViewCellPaintingEventArgs e) { base.OnCellPainting(e); View?.OnCellPainting(e); }
         protected override void OnRowPostPaint(DataGridViewRowPostPaintEventArgs e) { base.OnRowPostPaint(e); View?.OnRowPostPaint(e); }
         protected override void OnCellValidating(DataGridViewCellValidatingEventArgs e) { base.OnCellValidating(e); View?.OnCellValidating(e); }
-        protected override void OnCurrentCellDirtyStateChanged(EventArgs e) { base.OnCurrentCellDirtyStateChanged(e); View?.OnCurrentCellDirtyStateChanged(); }
+        protected override void OnCellContentClick(DataGridViewCellEventArgs e) { base.OnCellContentClick(e); View?.OnCellContentClick(e); }
         protected override void OnCellMouseClick(DataGridViewCellMouseEventArgs e) { base.OnCellMouseClick(e); View?.OnCellMouseClick(e); }
         protected override void OnColumnHeaderMouseClick(DataGridViewCellMouseEventArgs e) { base.OnColumnHeaderMouseClick(e); View?.OnColumnHeaderMouseClick(e); }
         protected override void OnSelectionChanged(EventArgs e) { base.OnSelectionChanged(e); View?.OnSelectionChanged(); }

@@ -23,15 +23,14 @@ using DevExpress.XtraTab;
 
 namespace DevExpress.XtraGrid.Views.Base
 {
-    public enum ShowButtonModeEnum { Default, ShowAlways, ShowForFocusedRow, ShowForFocusedCell, ShowOnlyInEditor }
-    public enum GridAnimationType { Default, AnimateFocusedItem, AnimateAllContent, NeverAnimate }
+    public enum ShowButtonModeEnum { Default, ShowAlways }
+    public enum GridAnimationType { Default, AnimateFocusedItem }
 
     public class RowCellCustomDrawEventArgs : EventArgs
     {
         internal RowCellCustomDrawEventArgs(Graphics graphics, Rectangle bounds, AppearanceObject appearance, GridColumn column, int rowHandle, object cellValue, string displayText)
         {
             Graphics = graphics;
-            Cache = new GraphicsCache(graphics);
             Bounds = bounds;
             Appearance = appearance;
             Column = column;
@@ -40,14 +39,13 @@ namespace DevExpress.XtraGrid.Views.Base
             DisplayText = displayText;
         }
         public Graphics Graphics { get; }
-        public GraphicsCache Cache { get; }
         public Rectangle Bounds { get; }
         /// <summary>How the cell is painted unless Handled is set; a handler may change it.</summary>
         public AppearanceObject Appearance { get; }
         public GridColumn Column { get; }
         public int RowHandle { get; }
         public object CellValue { get; }
-        public string DisplayText { get; set; }
+        internal string DisplayText { get; }
         public bool Handled { get; set; }
     }
 
@@ -55,22 +53,18 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public class RowObjectCustomDrawEventArgs : EventArgs
     {
-        internal RowObjectCustomDrawEventArgs(Graphics graphics, Rectangle bounds, int rowHandle, object info, AppearanceObject appearance)
+        internal RowObjectCustomDrawEventArgs(Graphics graphics, Rectangle bounds, int rowHandle, object info)
         {
             Graphics = graphics;
-            Cache = new GraphicsCache(graphics);
             Bounds = bounds;
             RowHandle = rowHandle;
             Info = info;
-            Appearance = appearance;
         }
         public Graphics Graphics { get; }
-        public GraphicsCache Cache { get; }
         public Rectangle Bounds { get; }
         public int RowHandle { get; }
         /// <summary>For a group row, its GridGroupRowInfo.</summary>
         public object Info { get; }
-        public AppearanceObject Appearance { get; }
         public bool Handled { get; set; }
     }
 
@@ -93,21 +87,18 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public class CustomColumnDataEventArgs : EventArgs
     {
-        internal CustomColumnDataEventArgs(GridColumn column, int listSourceRowIndex, object row, object value, bool isGetData)
+        internal CustomColumnDataEventArgs(GridColumn column, int listSourceRowIndex, object value, bool isGetData)
         {
             Column = column;
             ListSourceRowIndex = listSourceRowIndex;
-            Row = row;
             Value = value;
             IsGetData = isGetData;
         }
         public GridColumn Column { get; }
         public int ListSourceRowIndex { get; }
-        public object Row { get; }
         /// <summary>Set by the handler when getting; the new value when setting.</summary>
         public object Value { get; set; }
         public bool IsGetData { get; }
-        public bool IsSetData => !IsGetData;
     }
 
     public delegate void CustomColumnDataEventHandler(object sender, CustomColumnDataEventArgs e);
@@ -175,13 +166,11 @@ namespace DevExpress.XtraGrid.Views.Base
         public bool ShowQuickCustomizeButton { get; set; } = true;
         public bool ShowLines { get; set; } = true;
         public GridAnimationType AnimationType { get; set; }
-        public bool ColumnAutoWidth { get; set; } = true;
     }
 
     public class ViewOptionsBehavior
     {
         public bool ReadOnly { get; set; }
-        public bool Editable { get; set; } = true;
         public bool AutoSelectAllInEditor { get; set; } = true;
         public bool AutoHorzWidth { get; set; }
         public bool AllowExpandCollapse { get; set; } = true;
@@ -216,7 +205,7 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             public string Key;
             public object Value;
-            public int Start, Count, DisplayIndex;
+            public int Count, DisplayIndex;
             public bool Expanded;
         }
 
@@ -258,13 +247,16 @@ namespace DevExpress.XtraGrid.Views.Base
             if (list != null) for (int i = 0; i < list.Count; i++) rows.Add(list[i]);
             var selection = IsMain ? SaveSelection() : null;
             _rows = rows.ToArray();
-            var props = list != null ? ListBindingHelper.GetListItemProperties(list) : PropertyDescriptorCollection.Empty;
+            var props = GridControl.GetItemProperties();
             // Check columns come from the fields' types, so new fields mean new columns.
             if (props.Count != _props.Count || props.Cast<PropertyDescriptor>().Where((p, i) => p.Name != _props[i].Name).Any()) _columnsDirty = true;
             _props = props;
             if (Columns.Count == 0 && _props.Count > 0)
             {
+                // A view without columns shows every field.
+                _sortLock++;
                 foreach (PropertyDescriptor p in _props) Columns.Add(new GridColumn { FieldName = p.Name, Visible = true });
+                _sortLock--;
             }
             Sort();
             BuildDisplay();
@@ -314,7 +306,7 @@ namespace DevExpress.XtraGrid.Views.Base
                 var key = Convert.ToString(value, CultureInfo.CurrentCulture) ?? "";
                 int j = i;
                 while (j < _order.Length && (Convert.ToString(GetValue(_order[j], groupColumn), CultureInfo.CurrentCulture) ?? "") == key) j++;
-                var group = new Group { Key = key, Value = value, Start = i, Count = j - i, DisplayIndex = Display.Count };
+                var group = new Group { Key = key, Value = value, Count = j - i, DisplayIndex = Display.Count };
                 group.Expanded = _expanded.TryGetValue(key, out var expanded) && expanded;
                 Groups.Add(group);
                 Display.Add(-Groups.Count);
@@ -330,7 +322,7 @@ namespace DevExpress.XtraGrid.Views.Base
             var row = _rows[listIndex];
             if (column.UnboundType != UnboundColumnType.Bound)
             {
-                var e = new CustomColumnDataEventArgs(column, listIndex, row, null, true);
+                var e = new CustomColumnDataEventArgs(column, listIndex, null, true);
                 CustomUnboundColumnData?.Invoke(this, e);
                 return e.Value;
             }
@@ -340,13 +332,12 @@ namespace DevExpress.XtraGrid.Views.Base
 
         private void SetValue(int listIndex, GridColumn column, object value)
         {
-            var row = _rows[listIndex];
             if (column.UnboundType != UnboundColumnType.Bound)
             {
-                CustomUnboundColumnData?.Invoke(this, new CustomColumnDataEventArgs(column, listIndex, row, value, false));
+                CustomUnboundColumnData?.Invoke(this, new CustomColumnDataEventArgs(column, listIndex, value, false));
                 return;
             }
-            _props[column.FieldName]?.SetValue(row, value);
+            _props[column.FieldName]?.SetValue(_rows[listIndex], value);
         }
 
         /// <summary>Converts an edited value to the type of the column's field.</summary>
@@ -530,7 +521,7 @@ namespace DevExpress.XtraGrid.Views.Base
                 c.MinimumWidth = Math.Max(2, column.MinWidth);
                 c.Width = Math.Max(c.MinimumWidth, column.Width);
                 c.FillWeight = Math.Max(1, column.Width);
-                c.AutoSizeMode = column.OptionsColumn.FixedWidth || !OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnMode.None : DataGridViewAutoSizeColumnMode.Fill;
+                c.AutoSizeMode = column.OptionsColumn.FixedWidth ? DataGridViewAutoSizeColumnMode.None : DataGridViewAutoSizeColumnMode.Fill;
                 c.Resizable = column.OptionsColumn.AllowSize && !column.OptionsColumn.FixedWidth ? DataGridViewTriState.True : DataGridViewTriState.False;
                 c.ReadOnly = painted || !column.OptionsColumn.AllowEdit || column.OptionsColumn.ReadOnly;
                 c.SortMode = DataGridViewColumnSortMode.Programmatic;
@@ -568,8 +559,7 @@ namespace DevExpress.XtraGrid.Views.Base
             var border = horz && vert ? DataGridViewCellBorderStyle.Single : horz ? DataGridViewCellBorderStyle.SingleHorizontal :
                 vert ? DataGridViewCellBorderStyle.SingleVertical : DataGridViewCellBorderStyle.None;
             if (s.CellBorderStyle != border) s.CellBorderStyle = border;
-            bool readOnly = OptionsBehavior.ReadOnly || !OptionsBehavior.Editable;
-            if (s.ReadOnly != readOnly) s.ReadOnly = readOnly;
+            if (s.ReadOnly != OptionsBehavior.ReadOnly) s.ReadOnly = OptionsBehavior.ReadOnly;
         }
 
         internal RepositoryItem EditorFor(int rowHandle, GridColumn column) => GetCellEditor(rowHandle, column, column.ColumnEdit);
@@ -590,33 +580,44 @@ namespace DevExpress.XtraGrid.Views.Base
             if (HandleAt(e.RowIndex) < 0) e.Cancel = true;
         }
 
-        /// <summary>The first change in an editor raises CellValueChanging; a check box is stored at once.</summary>
-        internal void OnCurrentCellDirtyStateChanged()
+        /// <summary>
+        /// A click on a check box raises CellValueChanging with the new value; unless a handler
+        /// calls HideEditor, the value is stored and CellValueChanged follows.
+        /// </summary>
+        internal void OnCellContentClick(DataGridViewCellEventArgs e)
         {
-            if (_refreshing || !Surface.IsCurrentCellDirty) return;
-            var cell = Surface.CurrentCell;
-            var column = ColumnAt(cell.ColumnIndex);
-            int h = HandleAt(cell.RowIndex);
+            int h = HandleAt(e.RowIndex);
+            var column = ColumnAt(e.ColumnIndex);
+            if (h < 0 || column == null || !(Surface.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn) || Surface.Columns[e.ColumnIndex].ReadOnly || Surface.ReadOnly) return;
+            var value = Surface[e.ColumnIndex, e.RowIndex].EditedFormattedValue is bool b && b;
             _inEditEvent = true;
             _hideRequested = false;
-            try
-            {
-                CellValueChanging?.Invoke(this, new CellValueChangedEventArgs(h, column, ToFieldValue(column, cell.EditedFormattedValue)));
-            }
-            catch (FormatException) { }
+            try { CellValueChanging?.Invoke(this, new CellValueChangedEventArgs(h, column, value)); }
             finally { _inEditEvent = false; }
-            if (_hideRequested) { Surface.CancelEdit(); Surface.EndEdit(); return; }
-            if (Surface.Columns[cell.ColumnIndex] is DataGridViewCheckBoxColumn) Surface.CommitEdit(DataGridViewDataErrorContexts.Commit);
+            if (!_hideRequested)
+            {
+                SetValue(_order[h], column, value);
+                CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(h, column, value));
+            }
+            // The editing state is dropped; the cell shows the stored value again.
+            Surface.CancelEdit();
+            Surface.EndEdit();
+            Surface.InvalidateCell(e.ColumnIndex, e.RowIndex);
         }
 
         private object ToFieldValue(GridColumn column, object formatted) =>
             formatted is bool ? formatted : ConvertValue(column, formatted);
 
-        /// <summary>ValidatingEditor checks an edited value; a refused one raises InvalidValueException.</summary>
+        /// <summary>
+        /// An edited text goes through CellValueChanging and ValidatingEditor; a refused one raises
+        /// InvalidValueException (shown as a message) and the editor stays open unless HideEditor is called.
+        /// </summary>
         internal void OnCellValidating(DataGridViewCellValidatingEventArgs e)
         {
-            if (_refreshing || !Surface.IsCurrentCellDirty) return;
+            int h = HandleAt(e.RowIndex);
             var column = ColumnAt(e.ColumnIndex);
+            if (_refreshing || h < 0 || column == null || !Surface.IsCurrentCellInEditMode || Surface.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn) return;
+            if ((e.FormattedValue as string ?? "") == DisplayText(GetValue(_order[h], column))) return;
             var args = new BaseContainerValidateEditorEventArgs(e.FormattedValue);
             try
             {
@@ -631,12 +632,19 @@ namespace DevExpress.XtraGrid.Views.Base
             _hideRequested = false;
             try
             {
-                if (args.Valid) ValidatingEditor?.Invoke(this, args);
-                if (args.Valid) { _pendingValue = args.Value; _hasPending = true; return; }
-                var invalid = new InvalidValueExceptionEventArgs(args.ErrorText, args.Value);
-                InvalidValueException?.Invoke(this, invalid);
-                if (invalid.ExceptionMode == ExceptionMode.DisplayError)
-                    MessageBox.Show(GridControl.FindForm(), invalid.ErrorText, invalid.WindowCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                if (args.Valid)
+                {
+                    CellValueChanging?.Invoke(this, new CellValueChangedEventArgs(h, column, args.Value));
+                    ValidatingEditor?.Invoke(this, args);
+                }
+                if (args.Valid && !_hideRequested) { _pendingValue = args.Value; _hasPending = true; return; }
+                if (!args.Valid)
+                {
+                    var invalid = new InvalidValueExceptionEventArgs(args.ErrorText);
+                    InvalidValueException?.Invoke(this, invalid);
+                    if (invalid.ExceptionMode == ExceptionMode.DisplayError)
+                        MessageBox.Show(GridControl.FindForm(), invalid.ErrorText, invalid.WindowCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
             finally
             {
@@ -650,8 +658,8 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             int h = HandleAt(e.RowIndex);
             var column = ColumnAt(e.ColumnIndex);
-            if (h < 0 || column == null) return;
-            var value = _hasPending ? _pendingValue : ToFieldValue(column, e.Value);
+            if (h < 0 || column == null || !_hasPending) return;
+            var value = _pendingValue;
             _hasPending = false;
             SetValue(_order[h], column, value);
             CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(h, column, value));
@@ -659,7 +667,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
         internal void OnSelectionChanged()
         {
-            if (!_refreshing) SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Refresh, InvalidRowHandle));
+            if (!_refreshing) SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
         }
 
         internal virtual void OnCellMouseClick(DataGridViewCellMouseEventArgs e)
@@ -719,6 +727,7 @@ namespace DevExpress.XtraGrid.Views.Base
             var value = GetValue(_order[h], column);
             var edit = EditorFor(h, column);
             var args = new RowCellCustomDrawEventArgs(e.Graphics, e.CellBounds, appearance, column, h, value, DisplayText(value));
+            var cache = new GraphicsCache();
             CustomDrawCell?.Invoke(this, args);
             if (args.Handled) { e.Handled = true; return; }
             if (Surface.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn)
@@ -726,7 +735,7 @@ namespace DevExpress.XtraGrid.Views.Base
                 e.CellStyle.BackColor = appearance.BackColor;
                 return;
             }
-            e.Graphics.FillRectangle(args.Cache.GetSolidBrush(appearance.BackColor), e.CellBounds);
+            e.Graphics.FillRectangle(cache.GetSolidBrush(appearance.BackColor), e.CellBounds);
             e.Paint(e.ClipBounds, DataGridViewPaintParts.Border);
             PaintContent(e.Graphics, Rectangle.Inflate(e.CellBounds, -2, -1), edit, value, args.DisplayText, appearance);
             e.Handled = true;
@@ -762,10 +771,10 @@ namespace DevExpress.XtraGrid.Views.Base
                     return;
                 case RepositoryItemProgressBar bar:
                     int position = value == null || value is DBNull ? 0 : Convert.ToInt32(value, CultureInfo.CurrentCulture);
-                    int range = Math.Max(1, bar.Maximum - bar.Minimum);
+                    int range = Math.Max(1, bar.Maximum);
                     var frame = Rectangle.Inflate(bounds, -1, -2);
                     g.DrawRectangle(SystemPens.ControlDark, frame);
-                    g.FillRectangle(SystemBrushes.Highlight, frame.X + 1, frame.Y + 1, (frame.Width - 1) * Math.Max(0, Math.Min(range, position - bar.Minimum)) / range, frame.Height - 1);
+                    g.FillRectangle(SystemBrushes.Highlight, frame.X + 1, frame.Y + 1, (frame.Width - 1) * Math.Max(0, Math.Min(range, position)) / range, frame.Height - 1);
                     return;
                 case RepositoryItemHyperLinkEdit link:
                     using (var font = new Font(appearance.Font, FontStyle.Underline))
@@ -860,20 +869,18 @@ namespace DevExpress.XtraGrid.Views.Grid
 {
     using DevExpress.XtraGrid.Views.Base;
 
-    public enum DrawFocusRectStyle { None, CellFocus, RowFocus, RowFullFocus }
+    public enum DrawFocusRectStyle { CellFocus, None }
 
     public class CustomRowCellEditEventArgs : EventArgs
     {
-        internal CustomRowCellEditEventArgs(int rowHandle, GridColumn column, RepositoryItem repositoryItem, object cellValue)
+        internal CustomRowCellEditEventArgs(int rowHandle, GridColumn column, RepositoryItem repositoryItem)
         {
             RowHandle = rowHandle;
             Column = column;
             RepositoryItem = repositoryItem;
-            CellValue = cellValue;
         }
         public int RowHandle { get; }
         public GridColumn Column { get; }
-        public object CellValue { get; }
         /// <summary>The editor that shows the cell; a handler may put another one here.</summary>
         public RepositoryItem RepositoryItem { get; set; }
     }
@@ -988,7 +995,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             for (int i = 0; i < Display.Count; i++)
             {
                 var bounds = IsMain && i < GridControl.Surface.RowCount ? GridControl.Surface.GetRowDisplayRectangle(i, false) : Rectangle.Empty;
-                info.RowsInfo.Add(Display[i] < 0 ? new GridGroupRowInfo { RowHandle = Display[i], Bounds = bounds } : new GridRowInfo { RowHandle = Display[i], Bounds = bounds });
+                info.RowsInfo.Add(Display[i] < 0 ? new GridGroupRowInfo { Bounds = bounds } : new GridRowInfo { Bounds = bounds });
             }
             return info;
         }
@@ -996,7 +1003,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         internal override RepositoryItem GetCellEditor(int rowHandle, GridColumn column, RepositoryItem edit)
         {
             if (CustomRowCellEdit == null) return edit;
-            var e = new CustomRowCellEditEventArgs(rowHandle, column, edit, GetRowCellValue(rowHandle, column));
+            var e = new CustomRowCellEditEventArgs(rowHandle, column, edit);
             CustomRowCellEdit(this, e);
             return e.RepositoryItem;
         }
@@ -1022,13 +1029,13 @@ namespace DevExpress.XtraGrid.Views.Grid
             var valueText = DisplayText(group.Value);
             var info = new GridGroupRowInfo
             {
-                RowHandle = rowHandle, Bounds = bounds, Column = column, Appearance = appearance,
+                Bounds = bounds, Column = column, Appearance = appearance,
                 GroupValueText = valueText, GroupText = (column?.Caption ?? "") + ": " + valueText
             };
-            var args = new RowObjectCustomDrawEventArgs(g, bounds, rowHandle, info, appearance);
+            var args = new RowObjectCustomDrawEventArgs(g, bounds, rowHandle, info);
             CustomDrawGroupRow?.Invoke(this, args);
             if (args.Handled) return;
-            g.FillRectangle(args.Cache.GetSolidBrush(appearance.BackColor), bounds);
+            g.FillRectangle(new GraphicsCache().GetSolidBrush(appearance.BackColor), bounds);
             var box = new Rectangle(bounds.X + 4, bounds.Y + (bounds.Height - 9) / 2, 8, 8);
             g.DrawRectangle(SystemPens.ControlDarkDark, box);
             g.DrawLine(SystemPens.ControlText, box.X + 2, box.Y + 4, box.Right - 2, box.Y + 4);
@@ -1043,7 +1050,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 {
     using DevExpress.XtraGrid.Views.Base.ViewInfo;
 
-    public enum GridHitTest { None, Row, RowCell, RowIndicator, Column, EmptyRow, GroupPanel }
+    public enum GridHitTest { None, Row, RowCell, RowIndicator, Column, EmptyRow }
 
     public class GridHitInfo
     {
@@ -1053,7 +1060,6 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         public GridColumn Column { get; internal set; }
         public bool InColumn => HitTest == GridHitTest.Column;
         public bool InRow => HitTest == GridHitTest.Row || HitTest == GridHitTest.RowCell || HitTest == GridHitTest.RowIndicator;
-        public bool InRowCell => HitTest == GridHitTest.RowCell;
     }
 
     public class GridViewInfo : BaseViewInfo
@@ -1063,7 +1069,6 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 
     public class GridRowInfo
     {
-        public int RowHandle { get; internal set; }
         public Rectangle Bounds { get; internal set; }
     }
 

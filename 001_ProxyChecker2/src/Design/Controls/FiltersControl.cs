@@ -569,7 +569,7 @@ namespace ProxyChecker2.Design.Controls {
         if (isEnabled) {
           Int32 result;
           using (var splash = new Splash(ProxyChecker2StringResources.подождите, true)) {
-            result = GlobalManager.NewDataManager.GetCountOfProxyWillDeletedWhenApply(new List<Filter>(new[] {filter}));
+            result = GlobalManager.NewDataManager.GetCountOfProxyWillDeletedWhenApply(new List<Filter>(new[] {filter}), null);
           }
           if (result > 0) {
             if (XtraMessageBox.Show(
@@ -580,7 +580,7 @@ namespace ProxyChecker2.Design.Controls {
                 ) == DialogResult.Yes
             ) {
               using (var splash = new Splash(ProxyChecker2StringResources.удаление, true)) {
-                GlobalManager.NewDataManager.DeleteProxiesForFilters(new List<Filter>(new[] {filter}));
+                GlobalManager.NewDataManager.DeleteProxiesForFilters(new List<Filter>(new[] {filter}), null);
               }
 
               // Proxies were removed from storage, so the proxy ids must be rebuilt.

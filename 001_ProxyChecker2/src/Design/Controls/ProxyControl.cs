@@ -233,7 +233,7 @@ namespace ProxyChecker2.Design.Controls
                                 // before either result window opens.
                                 ResourceDownloadInstance.DownloadDirectly(buffer, out debugInfo, out data, out status,
                                     out gzip, out url, out encoding,
-                                    true, true, null, redirect: true);
+                                    true, true, null);
                             }
                             // Only HTTP 200 shows the debug output; every other status, including
                             // 0 from a failed request, shows the "not available" error.

@@ -591,7 +591,7 @@ namespace ProxyChecker2.Design.Controls
                     }
 
                     if (resource.ProxySettings.CheckLive ==
-                        Resource.ProxySettingsStruct.CheckLiveEnum.Always)
+                        CheckState.Checked)
                     {
                         e.Appearance.Font = _boldFont;
                     }

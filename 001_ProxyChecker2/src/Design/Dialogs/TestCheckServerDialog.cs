@@ -128,7 +128,7 @@ namespace ProxyChecker2.Design.Dialogs
         }
 
         private static bool IsIPAddressEntry(string responce) =>
-           RegexStorage.Instance.GetRegex(pattern: @"((25[0-5])|(2[0-4]\d)|(1\d{2})|\d{2}|\d)\.(0*((25[0-5])|(2[0-4]\d)|(1\d{2})|\d{2}|\d))\.(0*((25[0-5])|(2[0-4]\d)|(1\d{2})|\d{2}|\d))\.(0*((25[0-5])|(2[0-4]\d)|(1\d{2})|\d{2}|\d))")
+           RegexStorage.Instance.GetRegex(@"((25[0-5])|(2[0-4]\d)|(1\d{2})|\d{2}|\d)\.(0*((25[0-5])|(2[0-4]\d)|(1\d{2})|\d{2}|\d))\.(0*((25[0-5])|(2[0-4]\d)|(1\d{2})|\d{2}|\d))\.(0*((25[0-5])|(2[0-4]\d)|(1\d{2})|\d{2}|\d))")
                   .Matches(input: responce).Count > 0; 
         
 

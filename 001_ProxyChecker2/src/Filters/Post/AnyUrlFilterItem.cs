@@ -146,7 +146,7 @@ namespace ProxyChecker2.Filters.Post
 			{
 				// Unlike the other filters, an existing settings control is reloaded from this
 				// item each time it is requested, so it shows the current rules.
-				_itemSettings.LoadSettingsFromItem();
+				((IFilterItemSettings)_itemSettings).LoadSettingsFromItem();
 				return _itemSettings;
 			}
 		}

@@ -1442,7 +1442,7 @@ namespace ProxyChecker2.Managers.Database
 		{
 			// If the source is unknown or has no recheck timeout, the default from settings is
 			// used without the MIN_CHECK_TIME floor.
-			var recheckTimeoutBase = GlobalManager.PCSettings.MinRecheckTime;
+			ulong recheckTimeoutBase = GlobalManager.PCSettings.MinRecheckTime;
 
 			if (_resources.ContainsKey(proxy.ParentResourceId))
 			{
@@ -1614,7 +1614,7 @@ namespace ProxyChecker2.Managers.Database
 							// The default recheck time applies only when the source sets no
 							// recheck timeout. Any set value is raised to at least MIN_CHECK_TIME
 							// seconds, and ProxyOneCheck replaces it with ONE_CHECK_TIME.
-							var recheckTimeoutBase = GlobalManager.PCSettings.MinRecheckTime;
+							ulong recheckTimeoutBase = GlobalManager.PCSettings.MinRecheckTime;
 
 							// _resources is indexed directly here, so a proxy whose source is no
 							// longer present throws. The catch below then ends the whole batch.
@@ -1717,7 +1717,7 @@ namespace ProxyChecker2.Managers.Database
 
 				if (proxyData != null)
 				{
-					var recheckTimeoutBase = GlobalManager.PCSettings.MinRecheckTime;
+					ulong recheckTimeoutBase = GlobalManager.PCSettings.MinRecheckTime;
 					// _resources is read here without the resource lock and indexed directly, so a
 					// missing source throws. The catch then makes the method return null.
 					if (_resources[proxyData.Rid].ProxyRecheckTimeout != null)
