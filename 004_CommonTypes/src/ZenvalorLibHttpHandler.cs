@@ -317,9 +317,9 @@ namespace CommonTypes
                     return connection;
 
                 var ssl = new SslStream(client.GetStream(), false, (sender, certificate, chain, errors) => true);
-                client.GetStream().ReadTimeout = client.GetStream().WriteTimeout = (int)Remaining(deadline).TotalMilliseconds;
-                ssl.AuthenticateAsClient(uri.DnsSafeHost, null, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);
-                return new Connection(client, ssl, key) { Deadline = deadline };
+                connection = new Connection(client, ssl, key) { Deadline = deadline };
+                connection.Wait(ssl.AuthenticateAsClientAsync(uri.DnsSafeHost, null, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false));
+                return connection;
             }
             catch
             {
@@ -504,7 +504,8 @@ namespace CommonTypes
         private static bool IsTimeout(Exception e)
         {
             for (; e != null; e = e.InnerException)
-                if (e is TimeoutException || e is SocketException s && s.SocketErrorCode == SocketError.TimedOut)
+                // Mono reports a socket read timeout as WouldBlock.
+                if (e is TimeoutException || e is SocketException s && (s.SocketErrorCode == SocketError.TimedOut || s.SocketErrorCode == SocketError.WouldBlock))
                     return true;
             return false;
         }
@@ -606,13 +607,22 @@ namespace CommonTypes
 
             public void Write(byte[] bytes)
             {
-                _stream.WriteTimeout = TimeoutMs();
-                _stream.Write(bytes, 0, bytes.Length);
+                Wait(_stream.WriteAsync(bytes, 0, bytes.Length));
             }
 
-            private int TimeoutMs()
+            /// <summary>
+            /// Waits for the operation until the deadline; past it the connection is closed,
+            /// which ends the operation.
+            /// </summary>
+            public void Wait(Task operation)
             {
-                return (int)Math.Min(int.MaxValue, Remaining(Deadline).TotalMilliseconds);
+                if (!((IAsyncResult)operation).AsyncWaitHandle.WaitOne(Remaining(Deadline)))
+                {
+                    Dispose();
+                    throw new TimeoutException("The server did not answer in time.");
+                }
+
+                operation.GetAwaiter().GetResult();
             }
 
             /// <summary>
@@ -623,8 +633,9 @@ namespace CommonTypes
                 if (_position == _length)
                 {
                     _position = 0;
-                    _stream.ReadTimeout = TimeoutMs();
-                    _length = _stream.Read(_buffer, 0, _buffer.Length);
+                    var read = _stream.ReadAsync(_buffer, 0, _buffer.Length);
+                    Wait(read);
+                    _length = read.Result;
                     if (_length <= 0)
                     {
                         _length = 0;

@@ -111,20 +111,22 @@ namespace CheckingProcessorHost
             try
             {
                 socket.ReceiveTimeout = socket.SendTimeout = Remaining(curl, watch);
-                Stream stream = new BufferedStream(new NetworkStream(socket, true));
+                var network = new NetworkStream(socket, true);
+                Stream stream = new BufferedStream(network);
                 var https = uri.Scheme == Uri.UriSchemeHttps;
                 if (curl.ProxyType == 4)
                     Socks4(stream, curl, uri);
                 else if (curl.ProxyType == 5)
                     Socks5(stream, curl, uri);
                 else if (https)
-                    Tunnel(stream, curl, uri, watch);
+                    Tunnel(stream, curl, uri);
                 if (!https)
                     return stream;
 
-                var ssl = new SslStream(stream, false, (sender, certificate, chain, errors) => true);
+                // The proxy sends nothing after its reply, so no byte is left in the buffer.
+                var ssl = new SslStream(network, false, (sender, certificate, chain, errors) => true);
                 ssl.AuthenticateAsClient(uri.DnsSafeHost, null, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);
-                return ssl;
+                return new BufferedStream(ssl);
             }
             catch
             {
@@ -283,7 +285,7 @@ namespace CheckingProcessorHost
         /// <summary>
         /// Opens a tunnel through the HTTP proxy with CONNECT.
         /// </summary>
-        private static void Tunnel(Stream stream, CurlWrapper curl, Uri uri, Stopwatch watch)
+        private static void Tunnel(Stream stream, CurlWrapper curl, Uri uri)
         {
             var target = uri.DnsSafeHost + ":" + uri.Port;
             var request = new StringBuilder($"CONNECT {target} HTTP/1.1\r\nHost: {target}\r\n");

@@ -257,6 +257,7 @@ namespace ProxyChecker.Tests
         private sealed class TestWebServer : IDisposable
         {
             private readonly HttpListener _listener = new HttpListener();
+            private readonly ManualResetEvent _stopped = new ManualResetEvent(false);
 
             public string Url { get; }
 
@@ -328,7 +329,7 @@ namespace ProxyChecker.Tests
                     }
                     else if (path == "/slow")
                     {
-                        Thread.Sleep(3000);
+                        _stopped.WaitOne(3000);
                         body = Encoding.ASCII.GetBytes("late");
                     }
                     else
@@ -350,6 +351,7 @@ namespace ProxyChecker.Tests
 
             public void Dispose()
             {
+                _stopped.Set();
                 _listener.Close();
             }
         }

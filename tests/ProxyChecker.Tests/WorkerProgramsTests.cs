@@ -213,6 +213,25 @@ namespace ProxyChecker.Tests
             Assert.True(process.WaitForExit(10000));
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CheckingProcessorWithoutATokenOfItsParentEndsAtOnce(bool tokenOfThisProcess)
+        {
+            // The command line names process 1 as the parent.
+            var startInfo = new ProcessStartInfo(Path.Combine(CheckScriptFixture.Out, "CheckingProcessor.exe"),
+                $"{new Random().Next(1000000, int.MaxValue - 1)} 1 -sp \"{SettingsLocationManager.Instance.BaseLocation}\"") {UseShellExecute = false};
+            startInfo.EnvironmentVariables.Remove("CYNEREX_ENV_PROT");
+            if (tokenOfThisProcess)
+                ProtectedTokenHelper.AddProtectToken(Process.GetCurrentProcess().Id, startInfo, "CYNEREX_ENV_PROT", "ZL");
+            CommonConfigHelper.WriteConfigIntoEnvironment(startInfo);
+
+            var process = Process.Start(startInfo);
+
+            Assert.True(process.WaitForExit(60000));
+            Assert.Equal(1, process.ExitCode);
+        }
+
         [Fact]
         public void ChannelTesterStartedAsTheConnectionCheckerDoesCountsChannelsToTheScript()
         {

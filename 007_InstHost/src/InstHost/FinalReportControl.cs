@@ -49,6 +49,11 @@ namespace InstHost
         /// </summary>
         public List<IProductInstallInstruction> ProductsRemoved { get; set; }
 
+        public FinalReportControl()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         ///     Обновить результаты
         /// </summary>

@@ -163,10 +163,11 @@ namespace InstHost
           if (description == null)
           {
             // A null entry means no other product was picked: the loaded product is removed in
-            // uninstall mode and otherwise updated in place, with no target product.
+            // uninstall mode and otherwise installed new (013's copy), as the engine updates only
+            // a product it is given.
             ProductLoaded.Status = AppSettings.Instance.Uninstall
               ? ProductInstructionStatusEnum.Uninstall
-              : ProductInstructionStatusEnum.Update;
+              : ProductInstructionStatusEnum.Install;
             ProductLoaded.UpdatedProduct = null;
           }
           else

@@ -112,12 +112,13 @@ namespace InstHost
 
         /// <summary>
         /// Runs once before first use, so the parameterless Load and Save always target
-        /// settings.ini in the application's base directory.
+        /// uninstSettings.xml in the application's base directory, the file CreateUninstallerAction
+        /// writes beside the uninstaller.
         /// </summary>
         static AppSettings()
         {
             defaultPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-                "settings.ini");
+                "uninstSettings.xml");
         }
     }
 }

@@ -378,9 +378,11 @@ namespace InstInterface.InstallerActions
             // The separator is appended so that a sibling whose name starts with the base name
             // does not pass. For example, "C:\App" becomes "C:\App\", which rejects
             // "C:\AppData\x". GetFullPath resolves ".." segments before the prefix test, and the
-            // comparison ignores case, as Windows paths do.
-            string fullBase = System.IO.Path.GetFullPath(baseDir).TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
-            string fullPath = System.IO.Path.GetFullPath(path);
+            // comparison ignores case, as Windows paths do. Backslashes are read as separators
+            // first, as Windows reads them; Mono keeps them in a path it doesn't see as rooted
+            // ("C:\App" there), so the two paths would differ in their separators.
+            string fullBase = System.IO.Path.GetFullPath(baseDir.Replace('\\', System.IO.Path.DirectorySeparatorChar)).TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
+            string fullPath = System.IO.Path.GetFullPath(path.Replace('\\', System.IO.Path.DirectorySeparatorChar));
             return fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase);
         }
 
