@@ -26,6 +26,15 @@ namespace ProxyChecker2
 		public IConfiguration Configuration { get; }
 
 		/// <summary>
+		/// Регистрация сервисов приложения. The program's managers are its own singletons
+		/// (GlobalManager) and none of its code resolves a service, so the container holds what the
+		/// host registers itself (configuration, environment, lifetime).
+		/// </summary>
+		public void ConfigureServices(IServiceCollection services)
+		{
+		}
+
+		/// <summary>
 		/// Настройка зависимостей для приложения.
 		/// </summary>
 		/// <param name="sp"> Текущий <see cref="IServiceProvider"/>. </param> 

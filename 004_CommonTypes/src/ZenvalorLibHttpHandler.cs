@@ -504,8 +504,7 @@ namespace CommonTypes
         private static bool IsTimeout(Exception e)
         {
             for (; e != null; e = e.InnerException)
-                // Mono reports a socket read timeout as WouldBlock.
-                if (e is TimeoutException || e is SocketException s && (s.SocketErrorCode == SocketError.TimedOut || s.SocketErrorCode == SocketError.WouldBlock))
+                if (e is TimeoutException || e is SocketException s && s.SocketErrorCode == SocketError.TimedOut)
                     return true;
             return false;
         }

@@ -52,7 +52,7 @@ namespace Chilkat
         }
 
         /// <summary>
-        /// Accepts without blocking a thread, so stopping the listener interrupts no call.
+        /// Accepts the next connection; stopping the listener ends the chain.
         /// </summary>
         private void Accept()
         {

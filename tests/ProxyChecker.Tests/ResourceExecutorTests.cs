@@ -274,17 +274,17 @@ namespace ProxyChecker.Tests
                 _listener.Start();
                 Start(() =>
                 {
-                    while (_listener.IsListening)
+                    try
                     {
-                        try
+                        while (true)
                         {
                             var context = _listener.GetContext();
                             Start(() => Serve(context));
                         }
-                        catch (Exception)
-                        {
-                            // Stopped.
-                        }
+                    }
+                    catch (Exception)
+                    {
+                        // Stopped.
                     }
                 });
             }
@@ -375,10 +375,6 @@ namespace ProxyChecker.Tests
                 Accept();
             }
 
-            /// <summary>
-            /// Accepts without blocking a thread: Mono aborts the test host when it interrupts a
-            /// blocked socket call of an AppDomain other than the first.
-            /// </summary>
             private void Accept()
             {
                 _listener.AcceptTcpClientAsync().ContinueWith(accepted =>

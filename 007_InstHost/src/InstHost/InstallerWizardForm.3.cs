@@ -119,8 +119,9 @@ namespace InstHost
                     Regex invalidPath = new Regex((string)nCtTagBWJ0JnOtGy3EY(11798));
                     bool isLoaded;
 
-                    // If it's a DOS absolute path, it should have a ':' in the second position.
-                    if (installPath.Length >= 3 && installPath[1] == ':' && !invalidPath.IsMatch(installPath))
+                    // If it's a DOS absolute path, it should have a ':' in the second position. On a
+                    // system without drive letters (Mono on Linux) an absolute path starts at the root.
+                    if ((installPath.Length >= 3 && installPath[1] == ':' || Path.VolumeSeparatorChar == '/' && Path.IsPathRooted(installPath)) && !invalidPath.IsMatch(installPath))
                     {
                         try
                         {

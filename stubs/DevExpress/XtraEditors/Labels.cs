@@ -62,7 +62,8 @@ namespace DevExpress.XtraEditors
 
         private void FitHeight()
         {
-            if (_autoSizeMode != LabelAutoSizeMode.Vertical || Width <= 0) return;
+            // A label docked to fill or to a side takes its height from its parent.
+            if (_autoSizeMode != LabelAutoSizeMode.Vertical || Width <= 0 || Dock == DockStyle.Fill || Dock == DockStyle.Left || Dock == DockStyle.Right) return;
             var size = TextRenderer.MeasureText(Text ?? "", Font, new Size(Width - Padding.Horizontal, int.MaxValue), TextFormatFlags.WordBreak);
             Height = size.Height + Padding.Vertical;
         }

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using CommonTypes;
 using DevExpress.XtraEditors;
 using ProxyChecker2.Managers;
+using ProxyChecker2.Utils;
 using ProxyChecker2.Properties;
 
 namespace ProxyChecker2.Design.Controls

@@ -49,6 +49,7 @@ namespace ProxyChecker2.Design.Controls
             awmFreeProxy = new SimpleButton { Text = ProxyChecker2StringResources.добавить_awm_прокси_в_программу, AutoSize = true };
             bOutputProxies = new SimpleButton { Text = "Выдача прокси", AutoSize = true };
 
+            _seLoadThreads.Properties.IsFloatValue = false;
             _seLoadThreads.Properties.MinValue = 1;
             _seLoadThreads.Properties.MaxValue = GlobalManager.PCSettings.GetMaxDownloadThreadCount();
             _seLoadThreads.EditValue = GlobalManager.PCSettings.LoadProxiesValueByUser;
@@ -150,7 +151,7 @@ namespace ProxyChecker2.Design.Controls
             _lastChecked = countOfChecked;
 
             TextForStatusResources = string.Format("{0}: {1}/{2}", ProxyChecker2StringResources.источники, _aliveResources, _resources);
-            TextForStatusProxies = string.Format("{0}: {1}/{2}", ProxyChecker2StringResources.живых_прокси, _alive, _proxies);
+            TextForStatusProxies = string.Format("{0}: {1}/{2}", ProxyChecker2StringResources.живых_прокси.TrimEnd(':'), _alive, _proxies);
             _lResources.Text = string.Format("{0}/{1}", _aliveResources, _resources);
             _lProxies.Text = string.Format("{0}: {1}", ProxyChecker2StringResources.всего, _proxies);
             _lAlive.Text = _alive.ToString();

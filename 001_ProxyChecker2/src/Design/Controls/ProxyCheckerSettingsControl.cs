@@ -28,10 +28,12 @@ namespace ProxyChecker2.Design.Controls
 
         public ProxyCheckerSettingsControl()
         {
+            _countPerProcessor.Properties.IsFloatValue = false;
             _countPerProcessor.Properties.MinValue = 30;
             _countPerProcessor.Properties.MaxValue = 1000;
             foreach (SpinEdit spin in new[] { _resourcesAutoStop, _proxiesAutoStop, _proxiesToCheckAutoStop })
             {
+                spin.Properties.IsFloatValue = false;
                 spin.Properties.MinValue = 0;
                 spin.Properties.MaxValue = int.MaxValue;
             }

@@ -263,7 +263,7 @@ namespace ProxyChecker2.Design.Controls
                     {
                         if (itemHolder.UpdateByObject != null)
                         {
-                            InvokeSelf(() => { itemHolder.UpdateByObject.Invoke(itemHolder.Param); });
+                            this.InvokeSelf(() => { itemHolder.UpdateByObject.Invoke(itemHolder.Param); });
                         }
                     }
                     catch (Exception exc)
@@ -441,7 +441,7 @@ namespace ProxyChecker2.Design.Controls
         /// </summary>
         private void TimerProgress_Tick(object sender, EventArgs e)
         {
-            InvokeSelf(() =>
+            this.InvokeSelf(() =>
             {
                 if (_currCheckIndex < _maxCheckIndex)
                 {
@@ -472,7 +472,7 @@ namespace ProxyChecker2.Design.Controls
         /// </summary>
         private void TimerLoadProgress_Tick(object sender, EventArgs e)
         {
-            InvokeSelf(() =>
+            this.InvokeSelf(() =>
             {
                 if (_currLoadIndex < _maxLoadIndex)
                 {

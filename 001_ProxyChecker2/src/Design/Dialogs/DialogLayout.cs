@@ -12,19 +12,24 @@ namespace ProxyChecker2.Design.Dialogs
     {
         public static TableLayoutPanel CreateTable()
         {
-            var table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoScroll = true, Padding = new Padding(8) };
+            var table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, RowCount = 1, AutoScroll = true, Padding = new Padding(8) };
             table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
+            // An empty last row takes the height the rows leave, so they stay at the top.
+            table.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
             return table;
         }
 
         /// <summary>
-        /// Adds a row; a null caption lets the editor span both columns.
+        /// Adds a row above the empty last one; a null caption lets the editor span both columns.
         /// </summary>
         public static void AddRow(TableLayoutPanel table, string caption, Control editor, SizeType sizeType = SizeType.AutoSize, float height = 0)
         {
-            int row = table.RowCount++;
-            table.RowStyles.Add(new RowStyle(sizeType, height));
+            int row = table.RowCount - 1;
+            table.RowStyles.Insert(row, new RowStyle(sizeType, height));
+            table.RowCount++;
+            if (sizeType == SizeType.Percent)
+                table.RowStyles[table.RowStyles.Count - 1] = new RowStyle(SizeType.Absolute, 0);
             editor.Dock = DockStyle.Fill;
             if (caption == null)
             {

@@ -32,6 +32,7 @@ namespace ProxyChecker2.Design.Wizards
             Text = ProxyChecker2StringResources.источник_прокси;
             ClientSize = new Size(600, 440);
             StartPosition = FormStartPosition.CenterParent;
+            _ceEditNow.Properties.AutoWidth = true;
             _ceEditNow.Properties.Caption = ProxyChecker2StringResources.настройки_источника + ": " + ProxyChecker2StringResources.редактировать.ToLower();
 
             var typePage = new WelcomeWizardPage { Text = ProxyChecker2StringResources.тип_прокси, IntroductionText = ProxyChecker2StringResources.выберите_желаемые_типы_прокси };

@@ -4,6 +4,7 @@ using System;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.DXErrorProvider;
 using Global.Ftp;
+using CyneRex.InterfacesLibrary.Enums.Ftp;
 using ProxyChecker2.Factorys;
 using ProxyChecker2.Managers;
 using ProxyChecker2.OutputTasks;

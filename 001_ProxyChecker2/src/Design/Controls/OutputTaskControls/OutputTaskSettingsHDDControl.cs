@@ -1,3 +1,4 @@
+using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using ProxyChecker2.Managers;
 using ProxyChecker2.OutputTasks;

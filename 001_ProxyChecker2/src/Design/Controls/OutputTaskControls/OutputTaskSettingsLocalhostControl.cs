@@ -26,6 +26,7 @@ namespace ProxyChecker2.Design.Controls.OutputTaskControls
 
         public OutputTaskSettingsLocalhostControl()
         {
+            _count.Properties.IsFloatValue = false;
             _count.Properties.MinValue = 0;
             _count.Properties.MaxValue = 1000000;
             _address.Properties.ReadOnly = true;
