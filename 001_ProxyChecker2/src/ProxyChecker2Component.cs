@@ -235,6 +235,7 @@ namespace ProxyChecker2
             // GlobalManager must be started before PCSettings, RQManager and the filter managers
             // are read below.
             GlobalManager.Start();
+            GlobalManager.StartOutputTasks();
 
             iResourceIsShowStatusBar.Checked = GlobalManager.PCSettings.IsShowStatusBarInResourcesControl;
 

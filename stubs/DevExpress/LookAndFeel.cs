@@ -17,7 +17,8 @@ namespace DevExpress.LookAndFeel
         public string SkinName { get; set; } = "";
         public bool UseDefaultLookAndFeel { get; set; } = true;
         public bool UseWindowsXPTheme { get; set; }
-        public string ActiveSvgPaletteName => "";
+        /// <summary>The skin palette the windows take their colours from (see Skin.CustomSvgPalettes).</summary>
+        public string ActiveSvgPaletteName { get; set; } = "";
     }
 
     public class DefaultLookAndFeel : Component
@@ -35,11 +36,25 @@ namespace DevExpress.Skins
         public static void EnableFormSkins() { }
     }
 
-    /// <summary>No skin is loaded: lookups give no palette and the system colours.</summary>
+    /// <summary>
+    /// No skin is drawn: a look-and-feel's skin (one per skin name) gives the system colours and
+    /// the palettes a program added to it.
+    /// </summary>
     public static class CommonSkins
     {
         public const string SkinSelection = "Selection";
-        public static Skin GetSkin(UserLookAndFeel lookAndFeel) => new Skin();
+        private static readonly Dictionary<string, Skin> Skins = new Dictionary<string, Skin>();
+
+        public static Skin GetSkin(UserLookAndFeel lookAndFeel)
+        {
+            lock (Skins)
+            {
+                string name = lookAndFeel?.SkinName ?? "";
+                if (!Skins.TryGetValue(name, out Skin skin))
+                    Skins[name] = skin = new Skin();
+                return skin;
+            }
+        }
     }
 
     public class Skin
@@ -49,10 +64,14 @@ namespace DevExpress.Skins
             new SkinElement { Color = { BackColor = name == CommonSkins.SkinSelection ? SystemColors.Highlight : SystemColors.Control } };
     }
 
-    /// <summary>The skin's palettes: none, so every lookup gives null.</summary>
+    /// <summary>The skin's palettes by name; an unknown name gives null.</summary>
     public class SvgPaletteCollection
     {
-        public SvgPalette this[string name] => null;
+        private readonly Dictionary<string, SvgPalette> _palettes = new Dictionary<string, SvgPalette>();
+
+        public SvgPalette this[string name] => name != null && _palettes.TryGetValue(name, out SvgPalette palette) ? palette : null;
+
+        public void Add(string name, SvgPalette palette) => _palettes[name] = palette;
     }
 
     public class SkinElement

@@ -300,14 +300,25 @@ namespace DevExpress.Utils.Svg
         public SvgImage(Stream stream) { }
     }
 
-    /// <summary>A skin's SVG colours; no skin is loaded, so it has none.</summary>
+    /// <summary>A skin's SVG colours by name; an unknown name gives null.</summary>
     public class SvgPalette
     {
-        public SvgColor this[string name] => null;
+        public List<SvgColor> Colors { get; } = new List<SvgColor>();
+
+        public SvgColor this[string name] => Colors.Find(c => c.Name == name);
     }
 
     public class SvgColor
     {
+        public SvgColor() { }
+
+        public SvgColor(string name, Color value)
+        {
+            Name = name;
+            Value = value;
+        }
+
+        public string Name { get; set; }
         public Color Value { get; set; }
     }
 }

@@ -16,6 +16,7 @@ namespace ProxyChecker.Tests
     /// The 008 instruction run through its engine as the installer program runs it: install,
     /// uninstall and rollback into a temporary folder, with packs made here.
     /// </summary>
+    [Collection("Installed product")]
     public class InstallerTests : IDisposable
     {
         private const string PackName = "ZenvalorProxyCheckerDemo-EN-v3.8.2.0.pack";

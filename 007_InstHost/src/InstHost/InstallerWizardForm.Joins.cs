@@ -88,7 +88,6 @@ namespace InstHost
         /// <summary>Forces the requirements to be checked again although the selection is unchanged.</summary>
         private bool _requirementsOutdated;
 
-        private Thread _testThread;
 
         /// <summary>
         /// True - если инсталляция еще не началась и пользователь прервал работу
@@ -148,14 +147,6 @@ namespace InstHost
         private bool KuPjProS3l { set { _isInstalling = value; } }
 
         #endregion
-
-        /// <summary>The stages of the self-test of the installed product (013's .8).</summary>
-        public enum TestingStateEnum
-        {
-            NotStarted,
-            Started,
-            Finished,
-        }
 
         #region Call-hiding helpers of .3 and .6, joined to the readable ones
 
@@ -746,11 +737,6 @@ namespace InstHost
                 components.Dispose();
             }
             base.Dispose(disposing);
-            // The test thread is aborted after the base disposal has run.
-            if (_testThread != null)
-            {
-                _testThread.Abort();
-            }
         }
 
         /// <summary>
