@@ -52,7 +52,7 @@ namespace ProxyChecker.Tests
 
                 x.Click(aliveFigure);
 
-                program.WaitFor(x, name => name == "Число в списке:");
+                program.WaitFor(x, name => name == "Число в списке:", 20);
                 Assert.Empty(x.FindViewable(name => name == "Живой список"));
             }
         }
@@ -83,9 +83,9 @@ namespace ProxyChecker.Tests
             /// <summary>
             /// Waits (the start takes some 20 s) until a window so named is on screen.
             /// </summary>
-            public System.Collections.Generic.List<IntPtr> WaitFor(X11Windows x, Func<string, bool> isName)
+            public System.Collections.Generic.List<IntPtr> WaitFor(X11Windows x, Func<string, bool> isName, int seconds = 120)
             {
-                for (int i = 0; i < 240; i++)
+                for (int i = 0; i < seconds * 2; i++)
                 {
                     var found = x.FindViewable(isName);
                     if (found.Count > 0)

@@ -4,10 +4,11 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
+using System.Threading;
 using System.Windows.Forms;
 using CommonTypes;
 using DevExpress.XtraEditors;
+using Global.ZenvalorExtensions;
 using ProxyChecker2.Properties;
 
 namespace ProxyChecker2.Design.Dialogs
@@ -121,7 +122,11 @@ namespace ProxyChecker2.Design.Dialogs
             return isValid;
         }
 
-        private async void TestButton_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Runs on a thread of its own (the pool may be busy with the checker's work) and shows the
+        /// verdict when it comes.
+        /// </summary>
+        private void TestButton_Click(object sender, EventArgs e)
         {
             if (!ValidateInput())
                 return;
@@ -131,15 +136,20 @@ namespace ProxyChecker2.Design.Dialogs
             CheckRuleType type = Types[_type.SelectedIndex];
             TimeSpan timeout = Timeout ?? DefaultTimeout;
             _testResult.Text = ProxyChecker2StringResources.подождите;
-            try
+            new Thread(() =>
             {
-                bool matched = await Task.Run(() => IsMatched(url, proxy, type, value, timeout));
-                _testResult.Text = ProxyChecker2StringResources.результат_теста + ": " + (matched ? ProxyChecker2StringResources.да : ProxyChecker2StringResources.нет);
-            }
-            catch (Exception ex)
-            {
-                _testResult.Text = ProxyChecker2StringResources.ошибка + ": " + ex.Message;
-            }
+                string result;
+                try
+                {
+                    result = ProxyChecker2StringResources.результат_теста + ": " +
+                             (IsMatched(url, proxy, type, value, timeout) ? ProxyChecker2StringResources.да : ProxyChecker2StringResources.нет);
+                }
+                catch (Exception ex)
+                {
+                    result = ProxyChecker2StringResources.ошибка + ": " + ex.Message;
+                }
+                this.InvokeSelf(() => _testResult.Text = result);
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>
