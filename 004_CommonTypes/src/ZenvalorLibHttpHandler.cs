@@ -92,7 +92,19 @@ namespace CommonTypes
 
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            return Task.Run(() => Send(request, cancellationToken), cancellationToken);
+            // The request runs on the caller's thread: blocking sockets with timeouts need no pool
+            // thread, which Mono's pool is slow to add under load.
+            var result = new TaskCompletionSource<HttpResponseMessage>();
+            try
+            {
+                result.SetResult(Send(request, cancellationToken));
+            }
+            catch (Exception e)
+            {
+                result.SetException(e);
+            }
+
+            return result.Task;
         }
 
         /// <summary>
@@ -304,8 +316,7 @@ namespace CommonTypes
             {
                 var host = hasProxy ? ProxyAddress : uri.DnsSafeHost;
                 var port = hasProxy ? ProxyPort : uri.Port;
-                if (!client.ConnectAsync(host, port).Wait(Remaining(deadline)))
-                    throw new TimeoutException($"Connecting to {host}:{port} timed out.");
+                ConnectBlocking(client.Client, host, port, deadline);
                 var connection = new Connection(client, client.GetStream(), key) { Deadline = deadline };
                 if (hasProxy && ProxyProtocol == ProxyProtocolV4.Socks4)
                     Socks4(connection, uri.DnsSafeHost, uri.Port);
@@ -318,7 +329,7 @@ namespace CommonTypes
 
                 var ssl = new SslStream(client.GetStream(), false, (sender, certificate, chain, errors) => true);
                 connection = new Connection(client, ssl, key) { Deadline = deadline };
-                connection.Wait(ssl.AuthenticateAsClientAsync(uri.DnsSafeHost, null, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false));
+                connection.Timed(() => ssl.AuthenticateAsClient(uri.DnsSafeHost, null, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false));
                 return connection;
             }
             catch
@@ -493,6 +504,31 @@ namespace CommonTypes
         /// <summary>
         /// The time left until the deadline; a TimeoutException once none is left.
         /// </summary>
+        /// <summary>
+        /// A non-blocking connect polled until the deadline; the socket is blocking again after it.
+        /// </summary>
+        private static void ConnectBlocking(Socket socket, string host, int port, DateTime deadline)
+        {
+            var address = IPAddress.TryParse(host, out var ip) ? ip
+                : Dns.GetHostAddresses(host).First(a => a.AddressFamily == socket.AddressFamily || socket.AddressFamily == AddressFamily.Unspecified);
+            socket.Blocking = false;
+            try
+            {
+                socket.Connect(address, port);
+            }
+            catch (SocketException e) when (e.SocketErrorCode == SocketError.WouldBlock || e.SocketErrorCode == SocketError.InProgress)
+            {
+                var micro = (int)Math.Min(int.MaxValue, Remaining(deadline).TotalMilliseconds * 1000);
+                if (!socket.Poll(micro, SelectMode.SelectWrite))
+                    throw new TimeoutException($"Connecting to {host}:{port} timed out.");
+                var error = (SocketError)(int)socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error);
+                if (error != SocketError.Success)
+                    throw new SocketException((int)error);
+            }
+
+            socket.Blocking = true;
+        }
+
         private static TimeSpan Remaining(DateTime deadline)
         {
             var left = deadline - DateTime.UtcNow;
@@ -606,22 +642,27 @@ namespace CommonTypes
 
             public void Write(byte[] bytes)
             {
-                Wait(_stream.WriteAsync(bytes, 0, bytes.Length));
+                Timed(() => _stream.Write(bytes, 0, bytes.Length));
             }
 
             /// <summary>
-            /// Waits for the operation until the deadline; past it the connection is closed,
-            /// which ends the operation.
+            /// Runs a blocking socket operation that may take at most the time left to the
+            /// deadline; past it the connection is closed.
             /// </summary>
-            public void Wait(Task operation)
+            public void Timed(Action operation)
             {
-                if (!((IAsyncResult)operation).AsyncWaitHandle.WaitOne(Remaining(Deadline)))
+                var left = (int)Math.Max(1, Math.Min(int.MaxValue, Remaining(Deadline).TotalMilliseconds));
+                _client.ReceiveTimeout = _client.SendTimeout = left;
+                try
+                {
+                    operation();
+                }
+                catch (IOException e) when (e.InnerException is SocketException se &&
+                                            (se.SocketErrorCode == SocketError.TimedOut || se.SocketErrorCode == SocketError.WouldBlock))
                 {
                     Dispose();
-                    throw new TimeoutException("The server did not answer in time.");
+                    throw new TimeoutException("The server did not answer in time.", e);
                 }
-
-                operation.GetAwaiter().GetResult();
             }
 
             /// <summary>
@@ -632,9 +673,7 @@ namespace CommonTypes
                 if (_position == _length)
                 {
                     _position = 0;
-                    var read = _stream.ReadAsync(_buffer, 0, _buffer.Length);
-                    Wait(read);
-                    _length = read.Result;
+                    Timed(() => _length = _stream.Read(_buffer, 0, _buffer.Length));
                     if (_length <= 0)
                     {
                         _length = 0;

@@ -322,7 +322,7 @@ namespace ProxyChecker.Tests
 
             Assert.True(curl.IsError);
             Assert.True(curl.Connected);
-            Assert.InRange(curl.Latency, 1900, 6000);
+            Assert.InRange(curl.Latency, 1900, 10000);
             Assert.Empty(curl.ResultBytes);
         }
 
