@@ -22,7 +22,8 @@ namespace CommonTypes
         }
 
         /// <summary>
-        /// Whether both lists hold equal items in the same order.
+        /// Whether both lists hold equal items in the same order; items that can be compared
+        /// (IComparable, such as filter items) are equal when CompareTo gives 0.
         /// </summary>
         public static bool Compare<T>(this List<T> source, List<T> other)
         {
@@ -32,7 +33,7 @@ namespace CommonTypes
                 return false;
             for (var i = 0; i < source.Count; i++)
             {
-                if (!Equals(source[i], other[i]))
+                if (source[i] is IComparable comparable ? comparable.CompareTo(other[i]) != 0 : !Equals(source[i], other[i]))
                     return false;
             }
 

@@ -156,9 +156,25 @@ namespace ProxyChecker2.BlackLists
 			}
 		}
 
+		/// <summary>
+		/// Writes the list in the JSON form Load reads; a failure is only logged.
+		/// </summary>
 		public void Save(string path)
 		{
-			return;
+			lock (Storage)
+			{
+				try
+				{
+					using (StreamWriter sw = new StreamWriter(path, false))
+					{
+						new JsonSerializer().Serialize(sw, Storage);
+					}
+				}
+				catch (Exception exception)
+				{
+					_log.Debug(exception, "Error in ResourceBlackList.Save");
+				}
+			}
 		}
 	}
 }

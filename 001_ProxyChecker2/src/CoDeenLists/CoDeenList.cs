@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.IO.Compression;
 using ProxyChecker2.Configuration;
 using NLog;
@@ -72,18 +73,57 @@ namespace ProxyChecker2.CoDeenLists
 			}
 		}
 
+		/// <summary>
+		/// Writes the addresses to path, one a line as Load reads them, and the pages they are
+		/// found on (CoDeenResList) to pathRes.
+		/// </summary>
 		public void Save(string path, string pathRes)
 		{
-			
+			lock (Storage)
+			{
+				try
+				{
+					File.WriteAllLines(path, Storage.Distinct());
+				}
+				catch (Exception exception)
+				{
+					_log.Debug(ProxyChecker2.Properties.ProxyChecker2StringResources.ошибка_в_codeenlistload_сообщение, exception.Message, exception.StackTrace);
+				}
+			}
+			new CoDeenResList(null).Save(pathRes);
 		}
 
+		/// <summary>
+		/// Adds, in the background, the hosts of the addresses found on the pages listed in path
+		/// (CoDeenResList; its built-in pages when the file has none).
+		/// </summary>
 		public void Download(string path)
 		{
-			
+			new System.Threading.Thread(DownloadThread) { IsBackground = true, Name = "CoDeenList.Download" }.Start(path);
 		}
 
 		private void DownloadThread(object o)
 		{
+			try
+			{
+				var resList = new CoDeenResList(null);
+				resList.Load((string)o);
+				resList.Download();
+				lock (Storage)
+				{
+					foreach (var address in resList.GetProxies())
+					{
+						string host = new Uri(address).Host;
+						if (!Storage.Contains(host))
+							Storage.Add(host);
+					}
+				}
+				IsReady = true;
+			}
+			catch (Exception exception)
+			{
+				_log.Debug(ProxyChecker2.Properties.ProxyChecker2StringResources.ошибка_в_codeenlistload_сообщение, exception.Message, exception.StackTrace);
+			}
 		}
 
 		/// <summary>

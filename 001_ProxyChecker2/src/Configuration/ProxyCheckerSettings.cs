@@ -40,6 +40,8 @@ namespace ProxyChecker2.Configuration
 			_data.SimpleCheckMode = false;
 			_data.MinRecheckTime = 300;
 			_data.DomainLockTime = 10;
+			_data.LoadProxiesValueByUser = GetMaxDownloadThreadCount();
+			_data.CheckProxiesValueByUser = 500;
 			_data.OutputTaskLocalhostPort = 1000;
 			_data.IsDeleteProxiesAfterExit = true;
 			_data.IsDeleteNonAnonimousProxy = false;

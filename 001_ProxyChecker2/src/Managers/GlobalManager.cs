@@ -139,6 +139,16 @@ namespace ProxyChecker2.Managers
 		/// </summary>
 		public static Lazy<ResourceThreadManager> RTManagerInternal = new Lazy<ResourceThreadManager>(() => new ResourceThreadManager());
 
+		/// <summary>
+		/// Plan of the source download threads, carried out on RTManager
+		/// </summary>
+		public static Lazy<ResourceDownloadThreadController> RDThreadControllerInternal = new Lazy<ResourceDownloadThreadController>(() => new ResourceDownloadThreadController());
+
+		/// <summary>
+		/// Thread count of the proxy check, handed on to PCManager's workers
+		/// </summary>
+		public static Lazy<ProxyChecker2.Proxies.ProxyCheckThreadController> PCThreadControllerInternal = new Lazy<ProxyChecker2.Proxies.ProxyCheckThreadController>(() => new ProxyChecker2.Proxies.ProxyCheckThreadController());
+
 		public static Lazy<ResourceBlackList> ResourceBlackListInternal = new Lazy<ResourceBlackList>(
 		delegate ()
 		{
@@ -255,6 +265,10 @@ namespace ProxyChecker2.Managers
 			ConnCheckerInternal.Value;	
 			
 		public static ResourceThreadManager RTManager => RTManagerInternal.Value;
+
+		public static ResourceDownloadThreadController RDThreadController => RDThreadControllerInternal.Value;
+
+		public static ProxyChecker2.Proxies.ProxyCheckThreadController PCThreadController => PCThreadControllerInternal.Value;
 
 		public static ResourceBlackList ResourceBlackList =>
 			ResourceBlackListInternal.Value;

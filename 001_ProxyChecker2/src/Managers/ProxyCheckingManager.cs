@@ -25,6 +25,7 @@ using Global.ZenvalorExtensions;
 using ProxyChecker2.Proxies;
 using ProxyChecker2.ProxyResources;
 using ProxyChecker2.Properties;
+using ProxyChecker2.Statistics;
 using CyneRex.ProtectedToken;
 using CyneRex.StreamManager;
 using Timer = System.Timers.Timer;
@@ -477,6 +478,10 @@ namespace ProxyChecker2.Managers
             Thread.Sleep(REFRESHINTERVAL);
             if (_processors == null) return;
             if (isStop) return;
+            // Proxies are checked while checking is switched on, or while a manual check runs.
+            GlobalManager.PCThreadController.CountOfThreads = GlobalManager.PCSettings.AutoCheckChecked || IsManualMode
+                ? GlobalManager.PCSettings.CheckProxiesValueByUser
+                : 0;
             ReturnJobByTimout();
             ReturnJobByStop();
             RestartProcsIfRequired();
@@ -1010,16 +1015,140 @@ namespace ProxyChecker2.Managers
 
         }
 
+        /// <summary>
+        /// Hands each ready worker below its restart limit its share of the queue (the manual queue
+        /// in manual mode): ThreadCount split evenly over the workers, less what the worker still
+        /// holds. Each proxy sent stays in the worker's Tasks until its verdict comes back, so
+        /// ReturnJob can queue it again if the worker fails first. A proxy whose source is gone is
+        /// taken from the queue and dropped; the others get their source's current settings.
+        /// </summary>
         private void SendProxiesToCheck()
         {
+            lock (_procListsSync)
+            {
+                if (_processors.Count == 0)
+                    return;
+                var queue = IsManualMode ? _manualTasks : _tasks;
+                foreach (var processor in _processors)
+                {
+                    lock (processor)
+                    {
+                        try
+                        {
+                            processor.WcfProcessor.Service.CanWork(true);
+                            if (processor.State.WorkState != CheckingProcessorState.WorkStateEnum.Ready ||
+                                processor.TasksCount >= processor.MaxTasksCount)
+                                continue;
+                            // For example, 500 threads over 2 workers gives a worker still holding
+                            // 50 proxies 200 more, or fewer if the queue is shorter.
+                            var count = Math.Min(_maxTasksCount / _processors.Count -
+                                                 processor.WcfProcessor.Service.GetTaskSize(), queue.Count);
+                            var tasks = new List<ProxyData>();
+                            var taken = 0;
+                            ProxyData data;
+                            while (taken < count && queue.TryDequeue(out data))
+                            {
+                                taken++;
+                                var resource = GlobalManager.RQManager.GetResourceById(data.ParentResourceId);
+                                if (resource == null || resource.ProxySettings == null)
+                                    continue;
+                                data.Settings = resource.ProxySettings.Clone();
+                                tasks.Add(data);
+                            }
+                            if (taken == 0)
+                                continue;
+                            processor.Tasks.AddRange(tasks);
+                            processor.TasksCount += tasks.Count;
+                            lock (_countOfCheckedSync)
+                                _estimatedCountOfChecked += taken;
+                            if (IsManualMode)
+                            {
+                                _manualProxiesSent += taken;
+                                ManualProgressInfo(false, false);
+                            }
+                            processor.WcfProcessor.Service.SetTasks(tasks);
+                            processor.LastUsingTime = DateTime.Now;
+                        }
+                        catch (Exception exc)
+                        {
+                            _log.Debug(exc, "Error in ProxyCheckingManager.SendProxiesToCheck");
+                        }
+                    }
+                }
+            }
         }
 
+        /// <summary>
+        /// Takes the verdicts from every worker. A verdict counts only for a proxy the worker holds
+        /// (found by Id); one for a proxy taken back from it meanwhile is dropped.
+        /// </summary>
         private void GetSolutions()
         {
+            lock (_procListsSync)
+            {
+                foreach (var processor in _processors)
+                {
+                    lock (processor)
+                    {
+                        try
+                        {
+                            foreach (var solution in processor.WcfProcessor.Service.GetSolutions())
+                            {
+                                var index = processor.Tasks.FindIndex(t => t.Id == solution.Id);
+                                if (index < 0)
+                                    continue;
+                                processor.Tasks.RemoveAt(index);
+                                _solutions.Enqueue(solution);
+                                CountOfChecked++;
+                            }
+                            processor.LastUsingTime = DateTime.Now;
+                        }
+                        catch (Exception exc)
+                        {
+                            _log.Debug(exc, "Error in ProxyCheckingManager.GetSolutions");
+                        }
+                    }
+                }
+            }
         }
 
+        /// <summary>
+        /// Hands the verdicts on. An alive proxy of a source in use goes to the alive list; a dead
+        /// one leaves it when its source deletes proxies that fail a check, or when this was its
+        /// last check before deletion. The rating follows the verdict, and the check data goes
+        /// through PPManager to DataManager.
+        /// </summary>
         private void AftercheckOperations()
         {
+            if (_solutions.Count == 0 || isStop)
+                return;
+            var usingDatas = new List<ProxyUsingData>();
+            ProxyData data;
+            while (_solutions.TryDequeue(out data))
+            {
+                var resource = GlobalManager.RQManager.GetResourceById(data.ParentResourceId);
+                var isLastCheck = data.CheckBeforeDeleteOld;
+                data.CheckBeforeDeleteOld = false;
+                ChangeRating.ProxyAfterCheck(data);
+                if (data.Alive && resource != null && resource.UseRes)
+                    PutToAliveList(data);
+                else if (!data.Alive && (isLastCheck ||
+                                         resource != null && resource.ForecastOfProxy == ProxySettings.ProxyForecast.Yield))
+                    RemoveFromAliveList(data);
+                if (isLastCheck)
+                    lock (_beforeDeleteOldList)
+                        _beforeDeleteOldList.Remove(data.Id);
+                // DataManager finds the proxy by this id; only the proxies of the cache carry it
+                // already, not those of a manual check.
+                data.UsingData.ParentProxyId = data.Id;
+                usingDatas.Add(data.UsingData);
+            }
+            if (IsManualMode)
+            {
+                _manualProxiesRecieved += usingDatas.Count;
+                ManualProgressInfo(false, false);
+            }
+            GlobalManager.PPManager.AddUsingDataForUpdate(usingDatas);
         }
 
         #endregion
@@ -1035,8 +1164,20 @@ namespace ProxyChecker2.Managers
             RemoveFromAliveList(p);
         }
 
+        /// <summary>
+        /// Puts an alive proxy in the list, unless its address is frozen until its next check or
+        /// the proxy was used after it went to be checked (the stored data is then newer).
+        /// </summary>
         private void PutToAliveList(ProxyData proxyData)
         {
+            lock (_freezeIpList)
+            {
+                if (_freezeIpList.Any(f => f.Item1.Equals(proxyData.RealIp) && f.Item2 == proxyData.Port))
+                    return;
+            }
+            if (!GlobalManager.NewDataManager.CheckUsingTime(proxyData.ParentResourceId, proxyData.Id, proxyData.UsingData))
+                return;
+            PutToAliveListBeforeStart(proxyData);
         }
         /// <summary>
         /// A proxy whose parent resource no longer exists fails the filters.
@@ -1064,12 +1205,20 @@ namespace ProxyChecker2.Managers
 
         /// <summary>
         /// Reported as offline when IncludeVariables has turned the extra flag off, whatever the
-        /// system says.
+        /// system says. Where wininet.dll is missing (Mono), the system's network availability
+        /// answers instead.
         /// </summary>
         private bool IsConnectedToInternet()
         {
             int desc;
-            return _lanStateAdditional && InternetGetConnectedState(out desc, 0);
+            try
+            {
+                return _lanStateAdditional && InternetGetConnectedState(out desc, 0);
+            }
+            catch (DllNotFoundException)
+            {
+                return _lanStateAdditional && InternetConnectionState.IsAvailable;
+            }
         }
 
         #endregion
@@ -1131,7 +1280,7 @@ namespace ProxyChecker2.Managers
 
                 string procTypePrefix = "PC_";
 
-                var fileToStart = Application.StartupPath + "\\" + _startingProcessName + ".exe";
+                var fileToStart = Path.Combine(Application.StartupPath, _startingProcessName + ".exe");
                 var startInfo = new ProcessStartInfo(
                     fileToStart,
                     string.Format("{0} {1} -sp \"{2}\"",

@@ -850,6 +850,11 @@ namespace ProxyChecker2.Managers
                 return;
             }
 
+            // The download threads run while loading is switched on or a manual load is going on.
+            GlobalManager.RDThreadController.CountOfThreads = GlobalManager.PCSettings.AutoLoadChecked || IsManualLoad
+                ? GlobalManager.PCSettings.LoadProxiesValueByUser
+                : 0;
+
             lock (this.syncRoot)
             {
                 // Ten is the cap on resources handed to the busy list at once; each loop below

@@ -533,9 +533,10 @@ namespace ProxyChecker2.ProxyResources
 				}
 
 				// A pattern that needs '@' for credentials cannot match text without '@', so
-				// parsing is skipped. This shortcut applies only when no second pattern is set,
-				// because that pass must still run.
-				if (parseRE.Contains('@') && !text.Contains('@') && string.IsNullOrEmpty(ps.ProxyOtherParseRE))
+				// parsing is skipped; an '@' in an optional group, "(...@)?", is not needed. This
+				// shortcut applies only when no second pattern is set, because that pass must
+				// still run.
+				if (parseRE.Contains('@') && !parseRE.Contains("@)?") && !text.Contains('@') && string.IsNullOrEmpty(ps.ProxyOtherParseRE))
 				{
 					return list;
 				}

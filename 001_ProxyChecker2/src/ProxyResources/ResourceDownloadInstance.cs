@@ -155,7 +155,9 @@ namespace ProxyChecker2.ProxyResources
 					int instanceNumber = 1;
 					string processName = "ResourceDownloaderPC";
 					string exePath;
-					exePath = string.Format("{0}\\ServiceProcesses\\{1}.exe", Application.StartupPath, processName);
+					// Joined with the system's separator: given a path with backslashes, Mono takes
+					// the wrong folder as the started program's own and misses its libraries.
+					exePath = System.IO.Path.Combine(Application.StartupPath, "ServiceProcesses", processName + ".exe");
 					string prefix = "PC_";
 					ChannelInfo channelInfo = new ChannelInfo
 					{

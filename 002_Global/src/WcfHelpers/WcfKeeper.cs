@@ -195,7 +195,9 @@ namespace Global.WcfHelpers
                 var call = (IMethodCallMessage) message;
                 try
                 {
-                    return new ReturnMessage(call.MethodBase.Invoke(_channel, call.Args), null, 0,
+                    // The arguments go back too, so that ref and out parameters reach the caller.
+                    var args = call.Args;
+                    return new ReturnMessage(call.MethodBase.Invoke(_channel, args), args, args.Length,
                         call.LogicalCallContext, call);
                 }
                 catch (TargetInvocationException e)

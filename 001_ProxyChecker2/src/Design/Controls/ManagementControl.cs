@@ -30,8 +30,8 @@ namespace ProxyChecker2.Design.Controls
         private readonly LabelControl _lProxies = CreateFigureLabel();
         private readonly LabelControl _lAlive = CreateFigureLabel();
         private readonly LabelControl _lState = new LabelControl { AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-        private readonly LabelControl _lCheckThreads = CreateLinkLabel();
-        private readonly LabelControl _lLiveTime = CreateLinkLabel();
+        private readonly LabelControl _lCheckThreads = CreateInfoLabel();
+        private readonly LabelControl _lLiveTime = CreateInfoLabel();
         private readonly SpinEdit _seLoadThreads = new SpinEdit { Width = 70 };
         private readonly MonitorControl _monitorResources = new MonitorControl { Dock = DockStyle.Fill };
         private readonly MonitorControl _monitorChecked = new MonitorControl { Dock = DockStyle.Fill };
@@ -54,8 +54,6 @@ namespace ProxyChecker2.Design.Controls
             _seLoadThreads.Properties.MaxValue = GlobalManager.PCSettings.GetMaxDownloadThreadCount();
             _seLoadThreads.EditValue = GlobalManager.PCSettings.LoadProxiesValueByUser;
             _seLoadThreads.ValueChanged += delegate { GlobalManager.PCSettings.LoadProxiesValueByUser = (int)_seLoadThreads.Value; };
-            _lCheckThreads.Click += LCheckThreads_Click;
-            _lLiveTime.Click += LLiveTime_Click;
             _monitorAlive.ColorScheme = MonitorControl.ColorSchemeStruct.WhiteBlueScheme;
 
             var resourcesIcon = CreateIcon(Resources.sources, ProxyChecker2StringResources.источники);
@@ -179,34 +177,6 @@ namespace ProxyChecker2.Design.Controls
             cbCheck.Enabled = isEnabled;
         }
 
-        private void LCheckThreads_Click(object sender, EventArgs e)
-        {
-            ProxyChecker2.Configuration.ProxyCheckerSettings settings = GlobalManager.PCSettings;
-            using (var dialog = new CheckDialog())
-            {
-                dialog.CheckCountMaxValue = settings.GetMaxCheckThreadCount();
-                dialog.CheckCount = Math.Max(1, Math.Min(settings.CheckProxiesValueByUser, dialog.CheckCountMaxValue));
-                dialog.ProxyLimit = settings.ProxiesLimitForPause;
-                if (dialog.ShowDialog(this) != DialogResult.OK)
-                    return;
-                settings.CheckProxiesValueByUser = dialog.CheckCount;
-                settings.ProxiesLimitForPause = dialog.ProxyLimit;
-            }
-            UpdateLabels();
-        }
-
-        private void LLiveTime_Click(object sender, EventArgs e)
-        {
-            using (var dialog = new ClearProxiesDialog())
-            {
-                dialog.TimeLimitMinutes = GlobalManager.PCSettings.ProxyLiveTime;
-                if (dialog.ShowDialog(this) != DialogResult.OK)
-                    return;
-                GlobalManager.PCSettings.ProxyLiveTime = dialog.TimeLimitMinutes;
-            }
-            UpdateLabels();
-        }
-
         private static string StateText(CheckBox checkBox)
         {
             return checkBox.Checked ? ProxyChecker2StringResources.включено : ProxyChecker2StringResources.отключено;
@@ -226,11 +196,9 @@ namespace ProxyChecker2.Design.Controls
             return label;
         }
 
-        private static LabelControl CreateLinkLabel()
+        private static LabelControl CreateInfoLabel()
         {
-            var label = new LabelControl { AutoSize = true, Cursor = Cursors.Hand, Margin = new Padding(3, 6, 3, 3) };
-            label.Appearance.Font = new Font("Tahoma", 8.25F, FontStyle.Underline);
-            return label;
+            return new LabelControl { AutoSize = true, Margin = new Padding(3, 6, 3, 3) };
         }
 
         private static PictureEdit CreateIcon(Image image, string toolTip)

@@ -41,16 +41,9 @@ namespace ProxyChecker2.Design.Controls
             _deleteAfterExit.Properties.Caption = "Удалять прокси при выходе из программы";
             _logAutoSearch.Properties.Caption = "Записывать журнал автопоиска";
             _useDotNet.Properties.Caption = "Проверять процессом CheckingProcessorDotNet";
-            var testServers = new SimpleButton { Text = ProxyChecker2StringResources.тест_соединения, AutoSize = true };
-            testServers.Click += delegate
-            {
-                using (var dialog = new TestCheckServerDialog(CheckServerAddressList))
-                    dialog.ShowDialog(this);
-            };
 
             TableLayoutPanel table = DialogLayout.CreateTable();
             DialogLayout.AddRow(table, ProxyChecker2StringResources.адрес_сервера, _checkServers);
-            DialogLayout.AddRow(table, "", testServers);
             DialogLayout.AddRow(table, "Прокси на процесс проверки", _countPerProcessor);
             DialogLayout.AddRow(table, ProxyChecker2StringResources.автопоиск + ": источников не больше", _resourcesAutoStop);
             DialogLayout.AddRow(table, ProxyChecker2StringResources.автопоиск + ": прокси не больше", _proxiesAutoStop);
@@ -65,11 +58,12 @@ namespace ProxyChecker2.Design.Controls
         }
 
         /// <summary>
-        /// The check script addresses, one a line.
+        /// The check script addresses, one a line (lines joined by "\r\n" as the settings store
+        /// them, whatever line breaks the platform's text box uses).
         /// </summary>
         public string CheckServerAddressList
         {
-            get { return _checkServers.Text; }
+            get { return string.Join("\r\n", _checkServers.Lines); }
             set { _checkServers.Text = value; }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using CommonTypes;
 using DevExpress.Utils;
@@ -377,8 +378,32 @@ namespace ProxyChecker2.Design.Controls
             }
         }
 
+        /// <summary>
+        /// Shows the alive list through the source rule when one is set, else through every checked
+        /// rule in turn (each keeps and sorts what the one before kept). The grid is bound again only
+        /// when the rows changed, so its position is kept between refreshes.
+        /// </summary>
         private void ReApplyRules()
         {
+            List<Proxy> proxies = GlobalManager.PCManager.CopyOfAliveList;
+            if (_tmpFilter != null)
+                proxies = _tmpFilter.ApplyTo(proxies);
+            else
+                foreach (CheckedListBoxItem item in checkedLBPostFilters.Items)
+                    if (item.CheckState == CheckState.Checked)
+                        proxies = ((Filter)item.Value).ApplyTo(proxies);
+
+            var shown = GlobalManager.ProxiesProvider.ShownInGridProxies;
+            if (!_isNeedReinitProxies && proxies.Count == shown.Count && !proxies.Where((p, i) => !ReferenceEquals(p, shown[i])).Any())
+                return;
+            _isNeedReinitProxies = false;
+            shown.Clear();
+            shown.AddRange(proxies);
+            CurrentBindedList = shown;
+            if (proxyProviderBindingSource.DataSource != GlobalManager.ProxiesProvider)
+                proxyProviderBindingSource.DataSource = GlobalManager.ProxiesProvider;
+            proxyGrid.RefreshDataSource();
+            ButtonsEnabledChanged?.Invoke(this, new ButtonsEnabledEventArgs(shown.Count > 0));
         }
 
         /// <summary>
@@ -424,6 +449,32 @@ namespace ProxyChecker2.Design.Controls
                 column.ImageIndex = icHeaders.Images.IndexOf(_additionalImages[data.Id]);
 
             return column;
+        }
+
+        /// <summary>
+        /// Keeps one column for each check rule of the settings, shown with the other additional
+        /// columns: a new rule gets its column and header image, a deleted rule loses its column.
+        /// </summary>
+        private void RefreshRuleColumns()
+        {
+            var rules = GlobalManager.PCSettings.CheckRules;
+            foreach (var id in _additionalColumns.Keys.Where(id => rules.All(r => r.Id != id)).ToList())
+            {
+                gridView1.Columns.Remove(_additionalColumns[id]);
+                _additionalColumns.Remove(id);
+                _additionalImages.Remove(id);
+                _isNeedReinitProxies = true;
+            }
+            foreach (var rule in rules.Where(r => !_additionalColumns.ContainsKey(r.Id)).ToList())
+            {
+                var favicon = rule.GridFavicon;
+                _additionalImages[rule.Id] = favicon;
+                icHeaders.Images.Add(favicon);
+                _additionalColumns.Add(rule.Id, CreateColumn(rule));
+                _isNeedReinitProxies = true;
+            }
+            foreach (var column in _additionalColumns.Values)
+                column.Visible = _showAdditionalColumns;
         }
 
 
@@ -499,6 +550,12 @@ namespace ProxyChecker2.Design.Controls
         public void RefreshData()
         {
             if (this.IsDisposed) return;
+            RefreshPostfiltersList();
+            RefreshRuleColumns();
+            ReApplyRules();
+            lCountInList.Text = CurrentBindedList.Count.ToString();
+            lCountAlive.Text = GlobalManager.PCManager.AliveListCount.ToString();
+            lCheckCount.Text = GlobalManager.PCManager.CountOfChecked.ToString();
         }
         #endregion
 

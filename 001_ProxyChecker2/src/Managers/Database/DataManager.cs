@@ -1370,14 +1370,58 @@ namespace ProxyChecker2.Managers.Database
 			return uniqueProxies;
 		}
 
+		/// <summary>
+		/// Dumps the proxies, resources and alive proxies to FilePath. Nothing is written before
+		/// ReadFromFile has run, so an earlier dump is not overwritten by an empty base.
+		/// </summary>
 		public void WriteToFile()
 		{
 			 if (_isLoadDataBase == false) 
 				 return;
+
+			try
+			{
+				System.Collections.Generic.List<NewProxyData> proxies;
+				try
+				{
+					_session.EnterReadLock();
+					proxies = _listByIp.Values.ToList();
+				}
+				finally
+				{
+					_session.ExitReadLock();
+				}
+
+				lock (_dumpManager)
+				{
+					_dumpManager.SaveData(FilePath, proxies, GetAllResources(), GlobalManager.PCManager.CopyOfAliveListData);
+				}
+			}
+			catch (System.Exception ex)
+			{
+				Log.Debug(ex, "Error in DataManager.WriteToFile");
+			}
 		}
 
+		/// <summary>
+		/// Loads the dump of FilePath: the resources, their proxies (those of unknown resources are
+		/// dropped, none is left marked as being processed) and the alive proxies.
+		/// </summary>
 		public void ReadFromFile()
 		{
+			try
+			{
+				_dumpManager.LoadData(FilePath, out var proxies, out var resources, out var aliveProxies);
+				InsertResources(resources);
+				InsertProxiesForLoading(CorrectProxy(proxies));
+				aliveProxies.ForEach(GlobalManager.PCManager.PutToAliveListBeforeStart);
+			}
+			catch (System.Exception ex)
+			{
+				Log.Debug(ex, "Error in DataManager.ReadFromFile");
+			}
+
+			_isLoadDataBase = true;
 		}
 
 		public System.Collections.Generic.List<NewProxyData> AllProxies => _listByIp.Values.ToList();

@@ -39,12 +39,27 @@ namespace ProxyChecker2.Managers.Database
                 InitCurInfo();
             }
 
+            /// <summary>
+            /// Writes into the folder filePath the layout of the records (Info.dat, see SaveCurInfo)
+            /// and the records (Data.dat): the proxies, the resources and the alive proxies, each as
+            /// a count and then the records, every record its fields in the order of the layout.
+            /// </summary>
             public void SaveData(string filePath, List<NewProxyData> proxies, List<Resource> resources, List<ProxyData> aliveProxies)
             {
+                Directory.CreateDirectory(filePath);
+                SaveCurInfo(Path.Combine(filePath, InfoFileName));
+                using (var bw = new BinaryWriter(File.Open(Path.Combine(filePath, DataFileName), FileMode.Create)))
+                {
+                    WriteRecords(bw, _curProxyInfo, proxies, GetProxyField);
+                    WriteRecords(bw, _curResourceInfo, resources, GetResourceField);
+                    WriteRecords(bw, _curAliveProxyInfo, aliveProxies, GetAliveProxyField);
+                }
             }
 
             /// <summary>
-            /// Возвращает пустые списки прокси, ресурсов и живых прокси
+            /// Reads what SaveData wrote, in the layout it was written with: a field that the
+            /// current layout no longer has is skipped, one that the file lacks keeps its default.
+            /// No files give empty lists; a damaged file gives the records read before the damage.
             /// </summary>
             public void LoadData(string filePath, out List<NewProxyData> proxies, out List<Resource> resources,
                 out List<ProxyData> aliveProxies)
@@ -52,6 +67,350 @@ namespace ProxyChecker2.Managers.Database
                 proxies = new List<NewProxyData>();
                 resources = new List<Resource>();
                 aliveProxies = new List<ProxyData>();
+                var dataPath = Path.Combine(filePath, DataFileName);
+                if (!File.Exists(dataPath))
+                    return;
+                try
+                {
+                    InitializeInfo(Path.Combine(filePath, InfoFileName));
+                    CompareInfo(out var proxyHash, out var resourceHash, out var aliveProxyHash);
+                    using (var br = new BinaryReader(File.OpenRead(dataPath)))
+                    {
+                        ReadRecords(br, _prevProxyInfo, _curProxyInfo, proxyHash, proxies, SetProxyField);
+                        ReadRecords(br, _prevResourceInfo, _curResourceInfo, resourceHash, resources, SetResourceField);
+                        ReadRecords(br, _prevAliveProxyInfo, _curAliveProxyInfo, aliveProxyHash, aliveProxies, SetAliveProxyField);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    _log.Debug(ex, "Error in DumpManager.LoadData");
+                }
+                proxies.ForEach(p => p.DefineId());
+                resources.ForEach(r => r.UpdateParams());
+            }
+
+            private const string InfoFileName = "Info.dat";
+
+            private const string DataFileName = "Data.dat";
+
+            /// <summary>
+            /// The check flags of a resource's proxy settings in one number (CheckStates of the
+            /// layout): two bits a flag, in this order, and EmptyCheck in bit 30.
+            /// </summary>
+            private static readonly string[] CheckFlags =
+            {
+                "CheckLive", "CheckPost", "CheckHTTPS", "CheckSpeed", "CheckSpam", "CheckBan", "CheckReferer",
+                "CheckCookie", "CheckLatency", "CheckAnonimouse", "CheckElite", "OneCheck", "UseSecondRequest"
+            };
+
+            /// <summary>
+            /// A fixed-size field holds a number (an enum, a flag as 0/1, a time span as ticks with
+            /// -1 for none) in its Size bytes; a String or Uri field a string; any other field of
+            /// variable size the object serialized, after its length. A field named X.Count is
+            /// followed by that many strings.
+            /// </summary>
+            private static void WriteRecords<T>(BinaryWriter bw, List<FieldInformation> info, List<T> records, Func<T, string, object> getField)
+            {
+                bw.Write(records.Count);
+                foreach (var record in records)
+                {
+                    foreach (var field in info)
+                    {
+                        var value = getField(record, field.Name);
+                        if (field.Size > 0)
+                            bw.Write(BitConverter.GetBytes(Convert.ToInt64(value)), 0, field.Size);
+                        else if (field.Type == "String" || field.Type == "Uri")
+                            bw.Write(NormalizeString((string)value));
+                        else
+                        {
+                            var bytes = ObjectToByteArray(value) ?? new byte[0];
+                            bw.Write(bytes.Length);
+                            bw.Write(bytes);
+                        }
+                        if (field.Name.EndsWith(".Count"))
+                            ((List<string>)getField(record, field.Name.Substring(0, field.Name.Length - 6))).ForEach(bw.Write);
+                    }
+                }
+            }
+
+            private static void ReadRecords<T>(BinaryReader br, List<FieldInformation> prevInfo, List<FieldInformation> curInfo, int[] hash,
+                List<T> records, Action<T, string, object> setField) where T : new()
+            {
+                int count = br.ReadInt32();
+                for (int i = 0; i < count; i++)
+                {
+                    var values = new object[prevInfo.Count];
+                    var lists = new Dictionary<string, List<string>>();
+                    for (int j = 0; j < prevInfo.Count; j++)
+                    {
+                        var field = prevInfo[j];
+                        if (field.Size > 0)
+                        {
+                            var bytes = br.ReadBytes(field.Size);
+                            values[j] = field.Size == 1 ? (sbyte)bytes[0]
+                                : field.Size == 2 ? BitConverter.ToInt16(bytes, 0)
+                                : field.Size == 4 ? BitConverter.ToInt32(bytes, 0)
+                                : BitConverter.ToInt64(bytes, 0);
+                        }
+                        else if (field.Type == "String" || field.Type == "Uri")
+                            values[j] = br.ReadString();
+                        else
+                        {
+                            var bytes = br.ReadBytes(br.ReadInt32());
+                            values[j] = bytes.Length == 0 ? null : ByteArrayToObject(bytes);
+                        }
+                        if (field.Name.EndsWith(".Count"))
+                        {
+                            var list = new List<string>();
+                            for (long k = Convert.ToInt64(values[j]); k > 0; k--)
+                                list.Add(br.ReadString());
+                            lists[field.Name.Substring(0, field.Name.Length - 6)] = list;
+                        }
+                    }
+
+                    var record = new T();
+                    for (int j = 0; j < curInfo.Count; j++)
+                    {
+                        if (hash[j] >= 0)
+                            setField(record, curInfo[j].Name, values[hash[j]]);
+                    }
+                    foreach (var list in lists)
+                        setField(record, list.Key, list.Value);
+                    records.Add(record);
+                }
+            }
+
+            private static long Ticks(TimeSpan? value)
+            {
+                return value?.Ticks ?? -1;
+            }
+
+            private static TimeSpan? TimeSpanOf(object ticks)
+            {
+                var value = Convert.ToInt64(ticks);
+                return value < 0 ? (TimeSpan?)null : new TimeSpan(value);
+            }
+
+            private static object GetProxyField(NewProxyData proxy, string name)
+            {
+                switch (name)
+                {
+                    case "RID": return proxy.Rid;
+                    case "Port": return proxy.Port;
+                    case "IP": return proxy.Ip;
+                    case "IsProcessing": return proxy.IsProcessing;
+                    case "NextCheckTime": return unchecked((long)proxy.NextCheckTime);
+                    case "LastUsingTime": return unchecked((long)proxy.LastUsingTime);
+                    case "Login": return proxy.Login;
+                    case "Password": return proxy.Password;
+                    case "Rating": return proxy.Rating;
+                    case "LastUsingTimeUsed": return unchecked((long)proxy.LastUsingTimeUsed);
+                    case "ProxyType": return (int)proxy.ProxyType;
+                    case "Url": return proxy.Url;
+                    case "RealIp": return proxy.RealIp;
+                }
+                return null;
+            }
+
+            private static void SetProxyField(NewProxyData proxy, string name, object value)
+            {
+                long number = value is string || value == null ? 0 : Convert.ToInt64(value);
+                switch (name)
+                {
+                    case "RID": proxy.Rid = (int)number; break;
+                    case "Port": proxy.Port = unchecked((ushort)number); break;
+                    case "IP": proxy.Ip = unchecked((uint)number); break;
+                    case "IsProcessing": proxy.IsProcessing = number != 0; break;
+                    case "NextCheckTime": proxy.NextCheckTime = unchecked((ulong)number); break;
+                    case "LastUsingTime": proxy.LastUsingTime = unchecked((ulong)number); break;
+                    case "Login": proxy.Login = (string)value; break;
+                    case "Password": proxy.Password = (string)value; break;
+                    case "Rating": proxy.Rating = (int)number; break;
+                    case "LastUsingTimeUsed": proxy.LastUsingTimeUsed = unchecked((ulong)number); break;
+                    case "ProxyType": proxy.ProxyType = (Global.Network.ProxyProtocolV4)number; break;
+                    case "Url": proxy.Url = (string)value; break;
+                    case "RealIp": proxy.RealIp = unchecked((uint)number); break;
+                }
+            }
+
+            private static object GetResourceField(Resource resource, string name)
+            {
+                var settings = resource.ProxySettings;
+                switch (name)
+                {
+                    case "RID": return resource.RID;
+                    case "URI": return resource.URI.OriginalString;
+                    case "DownloadTimeout": return resource.DownloadTimeout.Ticks;
+                    case "ParsingStatisticsString": return resource.ParsingStatisticsString;
+                    case "Rating": return resource.Rating;
+                    case "ExecJSRule": return (int)resource.ExecJSRule;
+                    case "IsJSTested": return resource.IsJSTested;
+                    case "UseJS": return resource.UseJS;
+                    case "TypeOfProxy": return (int)resource.TypeOfProxy;
+                    case "ProxyCheckTimeout": return Ticks(resource.ProxyCheckTimeout);
+                    case "IsDeleteOld": return resource.IsDeleteOld;
+                    case "CheckStates":
+                        int flags = settings.EmptyCheck ? 1 << 30 : 0;
+                        for (int i = 0; i < CheckFlags.Length; i++)
+                            flags |= (int)typeof(ProxySettings).GetProperty(CheckFlags[i]).GetValue(settings) << (2 * i);
+                        return flags;
+                    case "CountOfTry": return resource.CountOfTry ?? 0;
+                    case "TimeOutOfTry": return Ticks(resource.TimeOutOfTry);
+                    case "Labels": return string.Join(",", resource.Labels ?? new List<string>());
+                    case "ProxyWaitTimeout": return Ticks(resource.ProxyWaitTimeout);
+                    case "AddressBan": return resource.AddressBan;
+                    case "UseRes": return resource.UseRes;
+                    case "SecondRequestTime": return Ticks(resource.SecondRequestTime);
+                    case "CheckRulesString": return resource.CheckRulesString;
+                    case "AutoAdded": return resource.AutoAdded;
+                    case "ProxyRecheckTimeout": return Ticks(resource.ProxyRecheckTimeout);
+                    case "AnonymousName": return resource.AnonymousName;
+                    case "IsAnonymous": return resource.IsAnonymous;
+                    case "ForecastOfProxy": return (int)resource.ForecastOfProxy;
+                    case "IsParseRss": return resource.IsParseRss;
+                    case "IsParseRssLinks": return resource.IsParseRssLinks;
+                    case "RssAdded": return resource.RssAdded;
+                    case "IsUseLocalAddresses": return resource.IsUseLocalAddresses;
+                    case "IsDeleteOldFromAlive": return resource.IsDeleteOldFromAlive;
+                    case "IsDeleteOldFromDead": return resource.IsDeleteOldFromDead;
+                    case "DnsblTimeout": return settings.DnsblTimeout;
+                    case "DnsblBases.Count": return settings.DnsblBases?.Count ?? 0;
+                    case "DnsblBases": return settings.DnsblBases ?? new List<string>();
+                }
+                return null;
+            }
+
+            private static void SetResourceField(Resource resource, string name, object value)
+            {
+                var settings = resource.ProxySettings;
+                long number = value is string || value is List<string> || value == null ? 0 : Convert.ToInt64(value);
+                switch (name)
+                {
+                    case "URI": resource.URI = new Uri((string)value); break;
+                    case "DownloadTimeout": resource.DownloadTimeout = new TimeSpan(number); break;
+                    case "ParsingStatisticsString": resource.ParsingStatisticsString = (string)value; break;
+                    case "Rating": resource.Rating = (short)number; break;
+                    case "ExecJSRule": resource.ExecJSRule = (ExecJS)number; break;
+                    case "IsJSTested": resource.IsJSTested = number != 0; break;
+                    case "UseJS": resource.UseJS = number != 0; break;
+                    case "TypeOfProxy": resource.TypeOfProxy = (ProxySettings.ProxyType)number; break;
+                    case "ProxyCheckTimeout": resource.ProxyCheckTimeout = TimeSpanOf(number); break;
+                    case "IsDeleteOld": resource.IsDeleteOld = (int)number; break;
+                    case "CheckStates":
+                        settings.EmptyCheck = (number & (1 << 30)) != 0;
+                        for (int i = 0; i < CheckFlags.Length; i++)
+                            typeof(ProxySettings).GetProperty(CheckFlags[i]).SetValue(settings, (System.Windows.Forms.CheckState)((number >> (2 * i)) & 3));
+                        break;
+                    case "CountOfTry": resource.CountOfTry = (int)number; break;
+                    case "TimeOutOfTry": resource.TimeOutOfTry = TimeSpanOf(number); break;
+                    case "Labels": resource.Labels = new List<string>(((string)value).Split(new[] {','}, StringSplitOptions.RemoveEmptyEntries)); break;
+                    case "ProxyWaitTimeout": resource.ProxyWaitTimeout = TimeSpanOf(number); break;
+                    case "AddressBan": resource.AddressBan = (string)value; break;
+                    case "UseRes": resource.UseRes = number != 0; break;
+                    case "SecondRequestTime": resource.SecondRequestTime = TimeSpanOf(number); break;
+                    case "CheckRulesString": resource.CheckRulesString = (string)value; break;
+                    case "AutoAdded": resource.AutoAdded = number != 0; break;
+                    case "ProxyRecheckTimeout": resource.ProxyRecheckTimeout = TimeSpanOf(number); break;
+                    case "AnonymousName": resource.AnonymousName = (string)value; break;
+                    case "IsAnonymous": resource.IsAnonymous = number != 0; break;
+                    case "ForecastOfProxy": resource.ForecastOfProxy = (ProxySettings.ProxyForecast)number; break;
+                    case "IsParseRss": resource.IsParseRss = (int)number; break;
+                    case "IsParseRssLinks": resource.IsParseRssLinks = (int)number; break;
+                    case "RssAdded": resource.RssAdded = number != 0; break;
+                    case "IsUseLocalAddresses": resource.IsUseLocalAddresses = (int)number; break;
+                    case "IsDeleteOldFromAlive": resource.IsDeleteOldFromAlive = (int)number; break;
+                    case "IsDeleteOldFromDead": resource.IsDeleteOldFromDead = (int)number; break;
+                    case "DnsblTimeout": settings.DnsblTimeout = (int)number; break;
+                    case "DnsblBases": settings.DnsblBases = (List<string>)value; break;
+                }
+            }
+
+            private static uint IpToUInt(System.Net.IPAddress ip)
+            {
+                uint result = 0;
+                if (ip != null && ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                {
+                    var bytes = ip.GetAddressBytes();
+                    for (int i = 0; i < bytes.Length; i++)
+                        result |= (uint)bytes[i] << (8 * i);
+                }
+                return result;
+            }
+
+            private static System.Net.IPAddress UIntToIp(long number)
+            {
+                return new System.Net.IPAddress(BitConverter.GetBytes(unchecked((uint)number)));
+            }
+
+            private static object GetAliveProxyField(ProxyData proxy, string name)
+            {
+                switch (name)
+                {
+                    case "Id": return proxy.Id;
+                    case "ParentResourceId": return proxy.ParentResourceId;
+                    case "ip": return IpToUInt(proxy.Ip);
+                    case "url": return proxy.Url;
+                    case "port": return proxy.Port;
+                    case "login": return proxy.Login;
+                    case "password": return proxy.Password;
+                    case "Alive": return proxy.Alive;
+                    case "httpsSupport": return (int)proxy.HttpsSupport;
+                    case "postSupport": return (int)proxy.PostSupport;
+                    case "cookieSupport": return (int)proxy.CookieSupport;
+                    case "refererSupport": return (int)proxy.RefererSupport;
+                    case "anonymous": return (int)proxy.Anonymous;
+                    case "elite": return (int)proxy.Elite;
+                    case "speed": return proxy.Speed;
+                    case "latency": return proxy.Latency;
+                    case "proxyType": return (int)proxy.ProxyType;
+                    case "isSuspect": return (int)proxy.IsSuspect;
+                    case "countryCode": return proxy.CountryCode;
+                    case "countryName": return proxy.CountryName;
+                    case "countryIconNumber": return proxy.CountryIconNumber;
+                    case "Settings": return proxy.Settings;
+                    case "UsingData": return proxy.UsingData;
+                    case "Ban": return (int)proxy.Ban;
+                    case "IsGoogleSentCaptcha": return proxy.IsGoogleSentCaptcha;
+                    case "CheckedRules": return proxy.CheckedRules;
+                    case "RealIp": return IpToUInt(proxy.RealIp);
+                }
+                // Fields this build's ProxyData does not have.
+                return 0;
+            }
+
+            private static void SetAliveProxyField(ProxyData proxy, string name, object value)
+            {
+                long number = value is string || value == null || value is ProxySettings || value is ProxyUsingData ? 0 : Convert.ToInt64(value);
+                switch (name)
+                {
+                    case "Id": proxy.Id = number; break;
+                    case "ParentResourceId": proxy.ParentResourceId = (int)number; break;
+                    case "ip": proxy.Ip = UIntToIp(number); break;
+                    case "url": proxy.Url = (string)value; break;
+                    case "port": proxy.Port = (int)number; break;
+                    case "login": proxy.Login = (string)value; break;
+                    case "password": proxy.Password = (string)value; break;
+                    case "Alive": proxy.Alive = number != 0; break;
+                    case "httpsSupport": proxy.HttpsSupport = (FeatureStatusEnum)number; break;
+                    case "postSupport": proxy.PostSupport = (FeatureStatusEnum)number; break;
+                    case "cookieSupport": proxy.CookieSupport = (FeatureStatusEnum)number; break;
+                    case "refererSupport": proxy.RefererSupport = (FeatureStatusEnum)number; break;
+                    case "anonymous": proxy.Anonymous = (FeatureStatusEnum)number; break;
+                    case "elite": proxy.Elite = (FeatureStatusEnum)number; break;
+                    case "speed": proxy.Speed = (int)number; break;
+                    case "latency": proxy.Latency = (int)number; break;
+                    case "proxyType": proxy.ProxyType = (Global.Network.ProxyProtocolV4)number; break;
+                    case "isSuspect": proxy.IsSuspect = (FeatureStatusEnum)number; break;
+                    case "countryCode": proxy.CountryCode = (string)value; break;
+                    case "countryName": proxy.CountryName = (string)value; break;
+                    case "countryIconNumber": proxy.CountryIconNumber = (int)number; break;
+                    case "Settings": proxy.Settings = (ProxySettings)value ?? new ProxySettings(); break;
+                    case "UsingData": proxy.UsingData = (ProxyUsingData)value ?? new ProxyUsingData(); break;
+                    case "Ban": proxy.Ban = (FeatureStatusEnum)number; break;
+                    case "IsGoogleSentCaptcha": proxy.IsGoogleSentCaptcha = number != 0; break;
+                    case "CheckedRules": proxy.CheckedRules = (string)value; break;
+                    case "RealIp": proxy.RealIp = UIntToIp(number); break;
+                }
             }
 
             /// <summary>

@@ -43,9 +43,10 @@ namespace InstHost.Forms
                         catch { }
                     }
 
-                    // Set before Application.Run because Run blocks until the form closes; the
-                    // constructor would otherwise wait forever.
-                    _isReady = true;
+                    // Set once Application.Run has made the window (Run blocks until the form
+                    // closes): Message and Dispose reach the form through Invoke, which fails
+                    // before that, and a splash closed earlier would stay on screen.
+                    _form.HandleCreated += delegate { _isReady = true; };
                     Application.Run(_form);
                 }
                 catch

@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CommonTypes;
+using Global.Network;
+using Global.SettingsManager;
+using ProxyChecker2.Factories;
+using ProxyChecker2.Managers;
+using ProxyChecker2.Proxies;
+using ProxyChecker2.ProxyResources;
+using Xunit;
+
+namespace ProxyChecker.Tests
+{
+    /// <summary>
+    /// The checker as GlobalManager starts it, in this process, with a settings folder of its own:
+    /// the check script stand-in on port 80 of 127.0.0.1 (the checker learns this machine's
+    /// address there; binding the port needs root, as CI has), one source with the proxies of
+    /// .ci/proxy-servers and a closed port, and a check rule that only tinyproxy's outgoing address
+    /// passes. The workers are out/CheckingProcessor.exe, started as ProxyCheckingManager starts
+    /// them: only their folder is given, because here Application.StartupPath is the test host's.
+    /// </summary>
+    public class CheckerFixture : IDisposable
+    {
+        public const int HttpProxyPort = 13128;
+        public const int SocksProxyPort = 11085;
+
+        private readonly Process _script;
+
+        public CheckerFixture()
+        {
+            if (!Answers(80))
+            {
+                _script = Process.Start(new ProcessStartInfo(Path.Combine(CheckScriptFixture.Out, "stubs", "CheckScript.exe"), "80")
+                    {UseShellExecute = false});
+                for (var i = 0; i < 100 && !Answers(80); i++)
+                    Thread.Sleep(100);
+            }
+
+            // As Program.Main prepares the managers.
+            SettingsLocationManager.Instance.Init(Path.Combine(Path.GetTempPath(), "pc2check" + Guid.NewGuid().ToString("N")));
+            ProxyProviderFactoryDecorator.Instance.Init(new ProxyProviderFactory());
+            var settings = GlobalManager.PCSettings;
+            settings.CheckServerAddressList = "127.0.0.1/proxy.php";
+            settings.CheckProxiesValueByUser = 10;
+            settings.MaxCheckProcCount = 30;
+            settings.MinRecheckTime = 3;
+            Rule = new CheckRuleData
+                {Label = "tinyproxy", Url = "http://127.0.0.1/rule", Type = CheckRuleType.FirstRequestExists, Value = "127.0.0.2"};
+            settings.CheckRules.Add(Rule);
+
+            var checker = GlobalManager.PCManager;
+            checker.InitCPType();
+            typeof(ProxyCheckingManager).GetField("_startingProcessName", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(checker, Path.Combine(CheckScriptFixture.Out, "CheckingProcessor"));
+            GlobalManager.Start();
+
+            Resource = new Resource
+            {
+                ResourceSettings = ResourceSettings.CreatePredefined(new Uri("http://127.0.0.1:9/list.txt"), ProvidedProxyTypeEnum.PublicProxy),
+                ProxySettings = ProxySettings.CreatePredefined(ProvidedProxyTypeEnum.PublicProxy)
+            };
+            Resource.ProxySettings.CheckPost = CheckState.Checked;
+            Resource.ProxySettings.CheckRulesString = Rule.Id + ":0;";
+            Resource.ProxySettings.RecheckTimeout = null;
+            GlobalManager.RQManager.AddResources(new List<Resource> {Resource});
+
+            DeadPort = WorkerProgramsTests.FreePort();
+            Proxies = new[] {NewProxy(HttpProxyPort), NewProxy(SocksProxyPort, "proxyuser", "proxypass"), NewProxy(DeadPort)};
+            GlobalManager.PPManager.AddNewProxies(Proxies.ToList());
+            WaitUntil(() => GlobalManager.NewDataManager.SelectCountOfProxies(new List<int> {Resource.RID}) == 3, 30);
+        }
+
+        public CheckRuleData Rule { get; }
+
+        public Resource Resource { get; }
+
+        public Proxy[] Proxies { get; }
+
+        public int DeadPort { get; }
+
+        public void Dispose()
+        {
+            GlobalManager.PCSettings.AutoCheckChecked = false;
+            _script?.Kill();
+        }
+
+        /// <summary>A proxy of the source, as the source's download makes it.</summary>
+        public Proxy NewProxy(int port, string login = "", string password = "")
+        {
+            var proxy = new Proxy
+                {Ip = IPAddress.Loopback, RealIp = IPAddress.Loopback, Port = port, Login = login, Password = password};
+            proxy.DefineId();
+            proxy.ParentResourceId = Resource.RID;
+            return proxy;
+        }
+
+        /// <summary>The verdict of a proxy in the alive list, or null.</summary>
+        public ProxyData Alive(Proxy proxy)
+        {
+            return GlobalManager.PCManager.CopyOfAliveListData.FirstOrDefault(p => p.Id == proxy.Id);
+        }
+
+        /// <summary>The worker processes this process started.</summary>
+        public static List<int> Workers()
+        {
+            var marker = $" {Process.GetCurrentProcess().Id} -sp ";
+            var pids = new List<int>();
+            foreach (var dir in Directory.GetDirectories("/proc"))
+            {
+                try
+                {
+                    var commandLine = File.ReadAllText(Path.Combine(dir, "cmdline")).Replace('\0', ' ');
+                    if (commandLine.Contains("CheckingProcessor.exe") && commandLine.Contains(marker))
+                        pids.Add(int.Parse(Path.GetFileName(dir)));
+                }
+                catch (Exception)
+                {
+                    // Not a process, or it ended meanwhile.
+                }
+            }
+
+            return pids;
+        }
+
+        public static void WaitUntil(Func<bool> condition, int seconds)
+        {
+            var deadline = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < deadline, "timed out");
+                Thread.Sleep(250);
+            }
+        }
+
+        private static bool Answers(int port)
+        {
+            try
+            {
+                new TcpClient("127.0.0.1", port).Close();
+                return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Checking, through GlobalManager.PCManager as the program joins it: proxies of a source go
+    /// to CheckingProcessor.exe workers and their verdicts to the alive list, the rules and
+    /// DataManager.
+    /// </summary>
+    public class ProxyCheckingTests : IClassFixture<CheckerFixture>
+    {
+        private readonly CheckerFixture _checker;
+
+        public ProxyCheckingTests(CheckerFixture checker)
+        {
+            _checker = checker;
+        }
+
+        [Fact]
+        public void CheckNowPutsTheLiveProxiesWithProtocolAnonymityAndRulesInTheAliveList()
+        {
+            var manager = GlobalManager.PCManager;
+            manager.ClearAliveList();
+            var finished = false;
+            EventHandler<ProxyCheckingManager.ManualCheckingProgressInfoEventArgs> onProgress = (s, e) => finished |= e.IsFinish;
+            manager.ManualCheckingProgressInfo += onProgress;
+            try
+            {
+                manager.StartManualChecking(new List<Resource> {_checker.Resource});
+                CheckerFixture.WaitUntil(() => finished, 120);
+            }
+            finally
+            {
+                manager.ManualCheckingProgressInfo -= onProgress;
+            }
+
+            var http = _checker.Alive(_checker.Proxies[0]);
+            Assert.Equal(ProxyProtocolV4.Http, http.ProxyType);
+            Assert.Equal(FeatureStatusEnum.Yes, http.Anonymous);
+            Assert.Equal(IPAddress.Parse("127.0.0.2"), http.RealIp);
+            Assert.Contains(_checker.Rule.Id + ":0;", http.CheckedRules);
+            var socks = _checker.Alive(_checker.Proxies[1]);
+            Assert.Equal(ProxyProtocolV4.Socks5, socks.ProxyType);
+            Assert.Equal(FeatureStatusEnum.Yes, socks.Elite);
+            Assert.Contains(_checker.Rule.Id + ":2;", socks.CheckedRules);
+            Assert.Null(_checker.Alive(_checker.Proxies[2]));
+            Assert.Equal(2, manager.AliveListCountByRid(_checker.Resource.RID));
+        }
+
+        [Fact]
+        public void AutomaticCheckingGoesOnAfterAWorkerProcessDiesAndRatesTheProxiesInDataManager()
+        {
+            GlobalManager.PCSettings.AutoCheckChecked = true;
+            try
+            {
+                CheckerFixture.WaitUntil(() => CheckedSince(0), 60);
+                var worker = CheckerFixture.Workers().Single();
+
+                Process.GetProcessById(worker).Kill();
+                var killed = DateTimeUtil.ConvertToUint64(DateTime.Now);
+
+                CheckerFixture.WaitUntil(() => CheckerFixture.Workers().Any(pid => pid != worker), 60);
+                CheckerFixture.WaitUntil(() => CheckedSince(killed), 60);
+                var stored = GlobalManager.NewDataManager.AllProxies.ToDictionary(p => p.IpPort);
+                Assert.True(stored[_checker.Proxies[0].Id].Rating > 0);
+                Assert.True(stored[_checker.Proxies[1].Id].Rating > 0);
+                Assert.True(stored[_checker.Proxies[2].Id].Rating < 0);
+                Assert.NotNull(_checker.Alive(_checker.Proxies[1]));
+            }
+            finally
+            {
+                GlobalManager.PCSettings.AutoCheckChecked = false;
+            }
+        }
+
+        [Theory]
+        [InlineData(ProxySettings.ProxyForecast.Yield, false)]
+        [InlineData(ProxySettings.ProxyForecast.Nothing, true)]
+        public void ADeadVerdictTakesAProxyOutOfTheAliveListOnlyWhenItsSourceDeletesFailedProxies(
+            ProxySettings.ProxyForecast forecast, bool stays)
+        {
+            var settings = _checker.Resource.ProxySettings;
+            GlobalManager.PCSettings.AutoCheckChecked = true;
+            try
+            {
+                CheckerFixture.WaitUntil(() => _checker.Alive(_checker.Proxies[1]) != null, 60);
+                var changed = DateTimeUtil.ConvertToUint64(DateTime.Now);
+                // The source's settings as they are when a proxy is sent: SOCKS5 asked as HTTP fails.
+                settings.ForecastOfProxy = forecast;
+                settings.TypeOfProxy = ProxySettings.ProxyType.Http;
+
+                CheckerFixture.WaitUntil(() => CheckedSince(changed + 1), 60);
+                Assert.Equal(stays, _checker.Alive(_checker.Proxies[1]) != null);
+                Assert.NotNull(_checker.Alive(_checker.Proxies[0]));
+            }
+            finally
+            {
+                GlobalManager.PCSettings.AutoCheckChecked = false;
+                settings.TypeOfProxy = ProxySettings.ProxyType.Auto;
+                settings.ForecastOfProxy = ProxySettings.ProxyForecast.Nothing;
+            }
+        }
+
+        /// <summary>
+        /// Whether DataManager holds a check of every proxy of the source made after the time given.
+        /// </summary>
+        private bool CheckedSince(ulong time)
+        {
+            return GlobalManager.NewDataManager.AllProxies.Count(p => p.Rid == _checker.Resource.RID && p.LastCheckTime > time) == 3;
+        }
+    }
+}
