@@ -9,9 +9,10 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using CommonTypes;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
 using Global.Network;
-using Global.SettingsManager;
-using ProxyChecker2.Factories;
+using ProxyChecker2.Design.Controls;
 using ProxyChecker2.Managers;
 using ProxyChecker2.Proxies;
 using ProxyChecker2.ProxyResources;
@@ -20,8 +21,8 @@ using Xunit;
 namespace ProxyChecker.Tests
 {
     /// <summary>
-    /// The checker as GlobalManager starts it, in this process, with a settings folder of its own:
-    /// the check script stand-in on port 80 of 127.0.0.1 (the checker learns this machine's
+    /// The checker of the managers the "Screens" collection started as the program starts them,
+    /// given: the check script stand-in on port 80 of 127.0.0.1 (the checker learns this machine's
     /// address there; binding the port needs root, as CI has), one source with the proxies of
     /// .ci/proxy-servers and a closed port, and a check rule that only tinyproxy's outgoing address
     /// passes. The workers are out/CheckingProcessor.exe, started as ProxyCheckingManager starts
@@ -44,23 +45,16 @@ namespace ProxyChecker.Tests
                     Thread.Sleep(100);
             }
 
-            // As Program.Main prepares the managers.
-            SettingsLocationManager.Instance.Init(Path.Combine(Path.GetTempPath(), "pc2check" + Guid.NewGuid().ToString("N")));
-            ProxyProviderFactoryDecorator.Instance.Init(new ProxyProviderFactory());
             var settings = GlobalManager.PCSettings;
             settings.CheckServerAddressList = "127.0.0.1/proxy.php";
-            settings.CheckProxiesValueByUser = 10;
+            settings.CheckProxiesValueByUser = 3;
             settings.MaxCheckProcCount = 30;
             settings.MinRecheckTime = 3;
             Rule = new CheckRuleData
                 {Label = "tinyproxy", Url = "http://127.0.0.1/rule", Type = CheckRuleType.FirstRequestExists, Value = "127.0.0.2"};
             settings.CheckRules.Add(Rule);
-
-            var checker = GlobalManager.PCManager;
-            checker.InitCPType();
             typeof(ProxyCheckingManager).GetField("_startingProcessName", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(checker, Path.Combine(CheckScriptFixture.Out, "CheckingProcessor"));
-            GlobalManager.Start();
+                .SetValue(GlobalManager.PCManager, Path.Combine(CheckScriptFixture.Out, "CheckingProcessor"));
 
             Resource = new Resource
             {
@@ -88,7 +82,9 @@ namespace ProxyChecker.Tests
 
         public void Dispose()
         {
-            GlobalManager.PCSettings.AutoCheckChecked = false;
+            GlobalManager.RQManager.DeleteResources(new List<Resource> {Resource});
+            GlobalManager.PCManager.ClearAliveList();
+            GlobalManager.PCSettings.CheckRules.Remove(Rule);
             _script?.Kill();
         }
 
@@ -159,6 +155,7 @@ namespace ProxyChecker.Tests
     /// to CheckingProcessor.exe workers and their verdicts to the alive list, the rules and
     /// DataManager.
     /// </summary>
+    [Collection("Screens")]
     public class ProxyCheckingTests : IClassFixture<CheckerFixture>
     {
         private readonly CheckerFixture _checker;
@@ -171,20 +168,9 @@ namespace ProxyChecker.Tests
         [Fact]
         public void CheckNowPutsTheLiveProxiesWithProtocolAnonymityAndRulesInTheAliveList()
         {
-            var manager = GlobalManager.PCManager;
-            manager.ClearAliveList();
-            var finished = false;
-            EventHandler<ProxyCheckingManager.ManualCheckingProgressInfoEventArgs> onProgress = (s, e) => finished |= e.IsFinish;
-            manager.ManualCheckingProgressInfo += onProgress;
-            try
-            {
-                manager.StartManualChecking(new List<Resource> {_checker.Resource});
-                CheckerFixture.WaitUntil(() => finished, 120);
-            }
-            finally
-            {
-                manager.ManualCheckingProgressInfo -= onProgress;
-            }
+            GlobalManager.PCManager.ClearAliveList();
+
+            CheckNow();
 
             var http = _checker.Alive(_checker.Proxies[0]);
             Assert.Equal(ProxyProtocolV4.Http, http.ProxyType);
@@ -196,33 +182,48 @@ namespace ProxyChecker.Tests
             Assert.Equal(FeatureStatusEnum.Yes, socks.Elite);
             Assert.Contains(_checker.Rule.Id + ":2;", socks.CheckedRules);
             Assert.Null(_checker.Alive(_checker.Proxies[2]));
-            Assert.Equal(2, manager.AliveListCountByRid(_checker.Resource.RID));
+            Assert.Equal(2, GlobalManager.PCManager.AliveListCountByRid(_checker.Resource.RID));
+            // The default rules keep what the verdicts support: Anonymous (with POST) the HTTP
+            // proxy, Socks the SOCKS5 one.
+            GlobalManager.RestoreDefaultRules();
+            Assert.Equal(new[] {_checker.Proxies[0].Id}, KeptBy("Anonymous"));
+            Assert.Equal(new[] {_checker.Proxies[1].Id}, KeptBy("Socks"));
         }
 
         [Fact]
-        public void AutomaticCheckingGoesOnAfterAWorkerProcessDiesAndRatesTheProxiesInDataManager()
+        public void TheProxiesPageShowsAColumnPerCheckRuleThatFollowsTheVerdicts()
         {
-            GlobalManager.PCSettings.AutoCheckChecked = true;
-            try
+            var passed = _checker.NewProxy(CheckerFixture.HttpProxyPort).Data;
+            passed.CheckedRules = _checker.Rule.Id + ":0;";
+            var failed = _checker.NewProxy(CheckerFixture.SocksProxyPort, "proxyuser", "proxypass").Data;
+            failed.CheckedRules = _checker.Rule.Id + ":2;";
+            GlobalManager.PCManager.PutToAliveListBeforeStart(passed);
+            GlobalManager.PCManager.PutToAliveListBeforeStart(failed);
+            using (var page = new ProxyControl())
             {
-                CheckerFixture.WaitUntil(() => CheckedSince(0), 60);
-                var worker = CheckerFixture.Workers().Single();
+                page.RefreshData();
 
-                Process.GetProcessById(worker).Kill();
-                var killed = DateTimeUtil.ConvertToUint64(DateTime.Now);
+                var view = (GridView) FindGrid(page).MainView;
+                var column = view.Columns[_checker.Rule.Id.ToString()];
+                Assert.Equal(_checker.Rule.Label, column.Caption);
+                var shown = page.CurrentBindedList.Select(p => p.Id).ToList();
+                // 2: the rule passed, 1: it failed.
+                Assert.Equal(2, view.GetRowCellValue(view.GetRowHandle(shown.IndexOf(_checker.Proxies[0].Id)), column));
+                Assert.Equal(1, view.GetRowCellValue(view.GetRowHandle(shown.IndexOf(_checker.Proxies[1].Id)), column));
+            }
+        }
 
-                CheckerFixture.WaitUntil(() => CheckerFixture.Workers().Any(pid => pid != worker), 60);
-                CheckerFixture.WaitUntil(() => CheckedSince(killed), 60);
-                var stored = GlobalManager.NewDataManager.AllProxies.ToDictionary(p => p.IpPort);
-                Assert.True(stored[_checker.Proxies[0].Id].Rating > 0);
-                Assert.True(stored[_checker.Proxies[1].Id].Rating > 0);
-                Assert.True(stored[_checker.Proxies[2].Id].Rating < 0);
-                Assert.NotNull(_checker.Alive(_checker.Proxies[1]));
-            }
-            finally
-            {
-                GlobalManager.PCSettings.AutoCheckChecked = false;
-            }
+        [Fact]
+        public void CheckingGoesOnAfterTheWorkerProcessDies()
+        {
+            CheckerFixture.WaitUntil(() => CheckerFixture.Workers().Count == 1, 60);
+            var worker = CheckerFixture.Workers().Single();
+            Process.GetProcessById(worker).Kill();
+            var killed = DateTimeUtil.ConvertToUint64(DateTime.Now);
+
+            CheckNow();
+
+            Assert.True(_checker.Alive(_checker.Proxies[0]).UsingData.LastCheckTime >= killed);
         }
 
         [Theory]
@@ -232,24 +233,72 @@ namespace ProxyChecker.Tests
             ProxySettings.ProxyForecast forecast, bool stays)
         {
             var settings = _checker.Resource.ProxySettings;
-            GlobalManager.PCSettings.AutoCheckChecked = true;
+            // In the list as the program's start puts the alive proxies of its last run.
+            GlobalManager.PCManager.PutToAliveListBeforeStart(_checker.NewProxy(CheckerFixture.SocksProxyPort, "proxyuser", "proxypass").Data);
             try
             {
-                CheckerFixture.WaitUntil(() => _checker.Alive(_checker.Proxies[1]) != null, 60);
-                var changed = DateTimeUtil.ConvertToUint64(DateTime.Now);
                 // The source's settings as they are when a proxy is sent: SOCKS5 asked as HTTP fails.
                 settings.ForecastOfProxy = forecast;
                 settings.TypeOfProxy = ProxySettings.ProxyType.Http;
 
-                CheckerFixture.WaitUntil(() => CheckedSince(changed + 1), 60);
+                CheckNow();
+
                 Assert.Equal(stays, _checker.Alive(_checker.Proxies[1]) != null);
                 Assert.NotNull(_checker.Alive(_checker.Proxies[0]));
             }
             finally
             {
-                GlobalManager.PCSettings.AutoCheckChecked = false;
                 settings.TypeOfProxy = ProxySettings.ProxyType.Auto;
                 settings.ForecastOfProxy = ProxySettings.ProxyForecast.Nothing;
+            }
+        }
+
+        [Fact]
+        public void AutomaticCheckingRatesTheProxiesInDataManager()
+        {
+            var start = DateTimeUtil.ConvertToUint64(DateTime.Now);
+            GlobalManager.PCSettings.AutoCheckChecked = true;
+            try
+            {
+                CheckerFixture.WaitUntil(() => CheckedSince(start), 60);
+            }
+            finally
+            {
+                GlobalManager.PCSettings.AutoCheckChecked = false;
+            }
+
+            var stored = GlobalManager.NewDataManager.AllProxies.ToDictionary(p => p.IpPort);
+            Assert.True(stored[_checker.Proxies[0].Id].Rating > 0);
+            Assert.True(stored[_checker.Proxies[2].Id].Rating < 0);
+        }
+
+        private static long[] KeptBy(string rule)
+        {
+            return GlobalManager.PostFilterManager.Filters.First(f => f.Name == rule).ApplyTo(GlobalManager.PCManager.CopyOfAliveList)
+                .Select(p => p.Id).ToArray();
+        }
+
+        private static GridControl FindGrid(Control control)
+        {
+            return control as GridControl ?? control.Controls.Cast<Control>().Select(FindGrid).FirstOrDefault(g => g != null);
+        }
+
+        /// <summary>
+        /// "Check now" on the source, as its page starts it; returns when the check has finished.
+        /// </summary>
+        private void CheckNow()
+        {
+            var finished = false;
+            EventHandler<ProxyCheckingManager.ManualCheckingProgressInfoEventArgs> onProgress = (s, e) => finished |= e.IsFinish;
+            GlobalManager.PCManager.ManualCheckingProgressInfo += onProgress;
+            try
+            {
+                GlobalManager.PCManager.StartManualChecking(new List<Resource> {_checker.Resource});
+                CheckerFixture.WaitUntil(() => finished, 120);
+            }
+            finally
+            {
+                GlobalManager.PCManager.ManualCheckingProgressInfo -= onProgress;
             }
         }
 

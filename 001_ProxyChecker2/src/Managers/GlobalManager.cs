@@ -381,6 +381,10 @@ namespace ProxyChecker2.Managers
 			PreFilterManager.Dispose();
 			PostFilterManager.SaveFilters();
 			PostFilterManager.Dispose();
+			// Only tasks that were read at start are written back, so a run that never loaded
+			// them leaves the file as it was.
+			if (_isOutputTasksStarted)
+				ProxiesProvider.SaveTasks();
 
 			// The black IP list is loaded in Start but is not saved here.
 			CoDeenIPList.Save(Global.SettingsManager.SettingsLocationManager.Instance.GetFilePath(Global.SettingsManager.Enums.SettingsType.None, "CoDeenList.dat"), Global.SettingsManager.SettingsLocationManager.Instance.GetFilePath(Global.SettingsManager.Enums.SettingsType.None, "CoDeenResList.dat"));

@@ -149,8 +149,8 @@ namespace ProxyChecker2.OutputTasks
                 FtpBrowser br;
                 FtpExecutor.UploadFile(out br, Server, Port, type, new FtpAuthorization(Login, Pass),
                     new FtpProxies(), serverPath, localPath, true, false, FtpPathType.resource);
-                // Success is set only when UploadFile returns without throwing.
-                IsLastExecuteSuccess = true;
+                // UploadFile reports a failed login or transfer through ErrorDetected, not by throwing.
+                IsLastExecuteSuccess = !FtpExecutor.ErrorDetected;
             }
             catch (Exception)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ProxyChecker2.Interfaces;
 using ProxyChecker2.OutputTasks;
 using ProxyChecker2.Properties;
@@ -31,19 +32,42 @@ namespace ProxyChecker2.Proxies
             get { return _tasks; }
         }
 
+        /// <summary>
+        /// The first alive proxy of the rule, taken out of the alive list; null when there is none.
+        /// </summary>
         public Proxy GetProxy(string ruleName)
         {
-            return null;
+            return GetProxy(ruleName, 1, true).FirstOrDefault();
         }
 
         public Proxy GetRandomProxyWithoutDel(string ruleName)
         {
-            return null;
+            return GetProxy(ruleName, 1, false, true).FirstOrDefault();
         }
 
+        /// <summary>
+        /// The alive proxies that pass the rule, in the rule's sort order (or shuffled), at most
+        /// maxCount of them (0 takes all). An empty rule name takes every alive proxy; a name no
+        /// rule has gives none.
+        /// </summary>
         public List<Proxy> GetProxy(string ruleName, int maxCount, bool isRemove, bool isRandom = false)
         {
-            return new List<Proxy>();
+            lock (_syncGetProxyObj)
+            {
+                List<Proxy> proxies = GlobalManager.PCManager.CopyOfAliveList;
+                if (!string.IsNullOrEmpty(ruleName))
+                {
+                    var rule = GlobalManager.PostFilterManager.GetFilterByName(ruleName);
+                    proxies = rule == null ? new List<Proxy>() : rule.ApplyTo(proxies);
+                }
+                if (isRandom)
+                    proxies = proxies.OrderBy(p => _random.Next()).ToList();
+                if (maxCount > 0 && proxies.Count > maxCount)
+                    proxies.RemoveRange(maxCount, proxies.Count - maxCount);
+                if (isRemove)
+                    proxies.ForEach(GlobalManager.PCManager.RemoveFromAliveList);
+                return proxies;
+            }
         }
 
         public void RefreshStatus()

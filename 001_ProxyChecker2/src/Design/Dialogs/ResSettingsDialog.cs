@@ -108,9 +108,7 @@ namespace ProxyChecker2.Design.Dialogs
 
         private void SbOkClick(object sender, EventArgs e)
         {
-            Console.WriteLine("DBG ok multi=" + _isMulti);
             var ps = resourceSettingsControl1.GetProxySettings();
-            Console.WriteLine("DBG ps=" + (ps != null) + " rs=" + (resourceSettingsControl1.GetResourceSettings() != null));
             // A null from the control means its input failed to validate; the dialog stays open.
             if (ps == null)
             {
@@ -252,7 +250,6 @@ namespace ProxyChecker2.Design.Dialogs
                 // In multi mode no single result exists, so ResourceOut is cleared and the caller
                 // must rely on the list it passed in.
                 ResourceOut = null;
-                Console.WriteLine("DBG multi apply " + _resourceListIn.Count + " local=" + rs.IsUseLocalAddresses);
                 _resourceListIn.ForEach(r =>
                     {
                         lock (r)
