@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using InstGlobal.UserAuth;
 using SupportLib;
 using Xunit;
@@ -11,10 +13,19 @@ namespace ProxyChecker.Tests
     /// </summary>
     public class LicenceClientTests
     {
+        /// <summary>
+        /// The licence client is one instance per process, made on first use (the wizard's tests
+        /// make it too): the setting points it at the stand-in before any test runs.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void PointTheLicenceClientAtThisMachine()
+        {
+            SupportLibConf.Default.ReservedServers = "http://127.0.0.1:8731/service.asmx";
+        }
+
         [Fact]
         public void SignInAndDemoSignUpAreRefused()
         {
-            SupportLibConf.Default.ReservedServers = "http://127.0.0.1:8731/service.asmx";
             UserAreaFunctions.UserAreaLocalization.Localization = "en-US";
             var operations = new UserOperations();
             operations.Init();
@@ -31,5 +42,13 @@ namespace ProxyChecker.Tests
             // A refused demo sign-up leaves the account without a password.
             Assert.Null(demo.Password);
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }

@@ -307,8 +307,9 @@ namespace SupportLib
 
             locale = s.ToLower();
 
-            if (locale == "ru-ru") return LocalizationType.Ru;
-            if (locale == "en-us") return LocalizationType.En;
+            // Products name their locale "RU" or "EN"; users' settings use the culture name.
+            if (locale == "ru-ru" || locale == "ru") return LocalizationType.Ru;
+            if (locale == "en-us" || locale == "en") return LocalizationType.En;
             if (locale == "cn") return LocalizationType.Cn;
 
             return  LocalizationType.None;
