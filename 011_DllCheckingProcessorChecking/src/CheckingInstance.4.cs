@@ -120,6 +120,14 @@ namespace DllCheckingProcessor.Checking
 
 			lock (this.checkingProcessor.Tasks())
 			{
+				// A clear request drops what was held before it, not the tasks queued after it.
+				if (this.IsClearTasks)
+				{
+					this._proxies.Clear();
+
+					this.IsClearTasks = false;
+				}
+
 				// With no queued tasks and nothing held, the round ends before any settings are
 				// copied.
 				if (this.checkingProcessor.Tasks().Count == 0 && this._proxies.Count == 0)
@@ -181,15 +189,8 @@ namespace DllCheckingProcessor.Checking
 				return;
 			}
 
-			// The clear flag is checked both before and after the check round, because ClearTasks
-			// can set it at any moment.
-			if (this.IsClearTasks)
-			{
-				this._proxies.Clear();
-
-				this.IsClearTasks = false;
-			}
-
+			// The clear flag is checked again after the check round, because ClearTasks can set it
+			// at any moment.
             // проводим Checking
             #region Checking
 

@@ -2102,6 +2102,16 @@ namespace ProxyChecker2.Managers
             }
             foreach (var processor in processors)
             {
+                // The worker drops them too, or their verdicts would be taken for the manual ones.
+                try
+                {
+                    lock (processor)
+                        processor.WcfProcessor.Service.ClearTasks();
+                }
+                catch (Exception exc)
+                {
+                    _log.Trace(exc, "Error in PCManager.StartManualChecking");
+                }
                 ReturnJob(processor);
             }
             foreach (var proxy in proxies)
