@@ -38,7 +38,7 @@ namespace ProxyChecker.Tests
         [Fact]
         public void InstallPutsTheFilesInPlaceAndRegistersAndUninstallTakesThemAway()
         {
-            UsePayload(Zip("Settings/"), Zip("uninstall.dll"));
+            UsePayload(dir, Zip("Settings/"), Zip("uninstall.dll"));
             var processor = new Processor(dir);
 
             var install = Run(new Instructions.Instructions(), ProductInstructionStatusEnum.Install, processor);
@@ -64,7 +64,7 @@ namespace ProxyChecker.Tests
         {
             // The uninstaller pack lacks the uninstaller, so creating it fails after the product
             // was registered and extracted.
-            UsePayload(Zip("Settings/"), Zip("readme.txt"));
+            UsePayload(dir, Zip("Settings/"), Zip("readme.txt"));
             var processor = new Processor(dir);
             var install = Run(new Instructions.Instructions(), ProductInstructionStatusEnum.Install, processor);
             Assert.NotEmpty(processor.Errors);
@@ -113,7 +113,7 @@ namespace ProxyChecker.Tests
             return instruction;
         }
 
-        private static bool IsRegistered(out ProductDescription registered)
+        internal static bool IsRegistered(out ProductDescription registered)
         {
             List<ProductDescription> others;
             return SupportLib.Utils.CheckProductRegistration("CyneRex", "EN", "ZenvalorProxyChecker Demo", "3.8.2.0", out registered, out others);
@@ -123,7 +123,7 @@ namespace ProxyChecker.Tests
         /// The settings and uninstaller packs are resources of the installer image, which the
         /// installer program's build embeds; here they are handed to the resource provider.
         /// </summary>
-        private void UsePayload(byte[] settings, byte[] uninstall)
+        internal static void UsePayload(string dir, byte[] settings, byte[] uninstall)
         {
             using (var writer = new ResourceWriter(Path.Combine(dir, "payload.resources")))
             {
@@ -134,7 +134,7 @@ namespace ProxyChecker.Tests
                 .SetValue(null, ResourceManager.CreateFileBasedResourceManager("payload", dir, null));
         }
 
-        private static byte[] Zip(params string[] names)
+        internal static byte[] Zip(params string[] names)
         {
             var stream = new MemoryStream();
             using (var zip = new ZipOutputStream(stream))

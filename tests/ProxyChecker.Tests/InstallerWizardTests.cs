@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Resources;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraWizard;
-using ICSharpCode.SharpZipLib.Zip;
 using InstHost;
 using InstInterface;
 using SupportLib.Services;
@@ -32,8 +28,8 @@ namespace ProxyChecker.Tests
         {
             Directory.CreateDirectory(dir);
             // The instruction opens its product pack by a path relative to the working folder.
-            File.WriteAllBytes(PackName, Zip("Progs/ProxyChecker.exe", "Progs/Data/proxies.txt"));
-            UsePayload(Zip("Settings/"), Zip("uninstall.dll"));
+            File.WriteAllBytes(PackName, InstallerTests.Zip("Progs/ProxyChecker.exe", "Progs/Data/proxies.txt"));
+            InstallerTests.UsePayload(dir, InstallerTests.Zip("Settings/"), InstallerTests.Zip("uninstall.dll"));
         }
 
         public void Dispose()
@@ -54,7 +50,7 @@ namespace ProxyChecker.Tests
                 Assert.True(File.Exists(dir + "\\EN\\ZenvalorProxyChecker Demo\\3.8.2.0\\Progs\\ProxyChecker.exe"));
                 Assert.True(File.Exists(dir + "\\EN ZenvalorProxyChecker Demo 3.8.2.0\\uninstall.exe"));
                 ProductDescription registered;
-                Assert.True(IsRegistered(out registered));
+                Assert.True(InstallerTests.IsRegistered(out registered));
                 Assert.Equal(dir + "\\EN\\ZenvalorProxyChecker Demo\\3.8.2.0\\", registered.InstallDir);
             }
             finally
@@ -75,7 +71,7 @@ namespace ProxyChecker.Tests
             Assert.False(Directory.Exists(dir + "\\EN\\ZenvalorProxyChecker Demo\\3.8.2.0"));
             Assert.False(File.Exists(dir + "\\EN ZenvalorProxyChecker Demo 3.8.2.0\\uninstall.exe"));
             ProductDescription registered;
-            Assert.False(IsRegistered(out registered));
+            Assert.False(InstallerTests.IsRegistered(out registered));
         }
 
         /// <summary>
@@ -184,46 +180,6 @@ namespace ProxyChecker.Tests
                 foreach (T inner in FindAll<T>(child))
                     yield return inner;
             }
-        }
-
-        private static bool IsRegistered(out ProductDescription registered)
-        {
-            List<ProductDescription> others;
-            return SupportLib.Utils.CheckProductRegistration("CyneRex", "EN", "ZenvalorProxyChecker Demo", "3.8.2.0", out registered, out others);
-        }
-
-        /// <summary>
-        /// The settings and uninstaller packs, which the installer's build embeds in its
-        /// InstInterface, handed to the resource provider of the plain InstInterface here.
-        /// </summary>
-        private void UsePayload(byte[] settings, byte[] uninstall)
-        {
-            using (var writer = new ResourceWriter(Path.Combine(dir, "payload.resources")))
-            {
-                writer.AddResource("settings", settings);
-                writer.AddResource("uninstall", uninstall);
-            }
-            typeof(InstResources.ResourcesProvider).GetField("manager", BindingFlags.NonPublic | BindingFlags.Static)
-                .SetValue(null, ResourceManager.CreateFileBasedResourceManager("payload", dir, null));
-        }
-
-        private static byte[] Zip(params string[] names)
-        {
-            var stream = new MemoryStream();
-            using (var zip = new ZipOutputStream(stream))
-            {
-                zip.IsStreamOwner = false;
-                foreach (string name in names)
-                {
-                    zip.PutNextEntry(new ZipEntry(name));
-                    if (!name.EndsWith("/"))
-                    {
-                        byte[] data = Encoding.UTF8.GetBytes(name);
-                        zip.Write(data, 0, data.Length);
-                    }
-                }
-            }
-            return stream.ToArray();
         }
     }
 }
