@@ -14,6 +14,7 @@ using Global.Network;
 using ProxyChecker2;
 using ProxyChecker2.Design.Controls;
 using ProxyChecker2.Design.Controls.FilterItemControls;
+using ProxyChecker2.Design.Dialogs;
 using ProxyChecker2.Factories;
 using ProxyChecker2.Filters.Post;
 using ProxyChecker2.Filters.Pre;
@@ -149,6 +150,34 @@ namespace ProxyChecker.Tests
                 Assert.Equal(before + "\r\n127.0.0.1/proxy.php", GlobalManager.PCSettings.CheckServerAddressList);
                 Assert.EndsWith(",127.0.0.1/proxy.php", GlobalManager.PCSettings.Data.CheckServerAddress);
                 Assert.True(GlobalManager.PCSettings.IsLogAutoSearch);
+            });
+        }
+
+        [Fact]
+        public void TheAddSourceDialogRefusesAnEmptyAddressAndStaysOpen()
+        {
+            OnScreen(() => new Panel(), (panel, ui) =>
+            {
+                ui.Show();
+                var dialog = new ResSettingsDialog();
+                var resource = new Resource
+                {
+                    ResourceSettings = ResourceSettings.CreatePredefined(ProvidedProxyTypeEnum.PublicProxy),
+                    ProxySettings = ProxySettings.CreatePredefined(ProvidedProxyTypeEnum.PublicProxy)
+                };
+                var result = DialogResult.None;
+                bool openAfterOk = false;
+                ui.Gesture(x =>
+                {
+                    Point At(string button) => (Point)dialog.Invoke(new Func<Point>(() => Center(Find<SimpleButton>(dialog, button))));
+                    x.Click(At("sbOK"));
+                    Thread.Sleep(800);
+                    openAfterOk = (bool)dialog.Invoke(new Func<bool>(() => dialog.Visible));
+                    x.Click(At("sbCancel"));
+                }, delay: 1500, during: () => result = dialog.ShowForEditOne(resource));
+
+                Assert.True(openAfterOk);
+                Assert.Equal(DialogResult.Cancel, result);
             });
         }
 

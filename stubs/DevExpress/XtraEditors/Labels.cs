@@ -115,6 +115,21 @@ namespace DevExpress.XtraEditors
 
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public ImageOptions ImageOptions { get; } = new ImageOptions();
+
+        /// <summary>
+        /// Runs the Click handlers first and only then gives the form this button's DialogResult, so a
+        /// handler can refuse the close through the form's Closing event (Mono's Button sets it first).
+        /// </summary>
+        protected override void OnClick(EventArgs e)
+        {
+            var result = DialogResult;
+            DialogResult = DialogResult.None;
+            try { base.OnClick(e); }
+            finally { DialogResult = result; }
+            var form = FindForm();
+            if (form != null && result != DialogResult.None) form.DialogResult = result;
+        }
+
         public string ToolTip { get => _toolTip; set { _toolTip = value; ToolTipController.SetShared(this, value); } }
 
         public ImageLocation ImageLocation

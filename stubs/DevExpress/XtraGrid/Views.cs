@@ -320,19 +320,19 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             if (listIndex < 0 || listIndex >= _rows.Length || column == null) return null;
             var row = _rows[listIndex];
-            if (column.UnboundType != UnboundColumnType.Bound)
+            var property = _props[column.FieldName];
+            if (property == null && column.UnboundType != UnboundColumnType.Bound)
             {
                 var e = new CustomColumnDataEventArgs(column, listIndex, null, true);
                 CustomUnboundColumnData?.Invoke(this, e);
                 return e.Value;
             }
-            var property = _props[column.FieldName];
             return property == null || row == null ? null : property.GetValue(row);
         }
 
         private void SetValue(int listIndex, GridColumn column, object value)
         {
-            if (column.UnboundType != UnboundColumnType.Bound)
+            if (_props[column.FieldName] == null && column.UnboundType != UnboundColumnType.Bound)
             {
                 CustomUnboundColumnData?.Invoke(this, new CustomColumnDataEventArgs(column, listIndex, value, false));
                 return;
@@ -343,7 +343,7 @@ namespace DevExpress.XtraGrid.Views.Base
         /// <summary>Converts an edited value to the type of the column's field.</summary>
         private object ConvertValue(GridColumn column, object value)
         {
-            var type = column.UnboundType == UnboundColumnType.Bound ? _props[column.FieldName]?.PropertyType : null;
+            var type = _props[column.FieldName]?.PropertyType;
             if (type == null || value == null || type.IsInstanceOfType(value)) return value;
             var underlying = Nullable.GetUnderlyingType(type) ?? type;
             if (value is string s && s.Length == 0 && underlying != type) return null;
