@@ -23,7 +23,7 @@ namespace ProxyChecker.Tests
             Assert.True(WcfHelper.CreateChannel(out WcfKeeper<IChannelTester> keeper,
                 new ChannelInfo {EndPointAdress = $"net.pipe://localhost/CT{hash}/PC_Worker{hash}", ConnectTriesCount = 3},
                 null));
-            keeper.Service.SetInitInfo(Process.GetCurrentProcess().Id, "ProxyChecker2.exe");
+            keeper.Service.SetInitInfo(Process.GetCurrentProcess().Id, "ProxyChecker.exe");
             Assert.True(host.IsReady());
 
             ChannelState returned = null;

@@ -66,7 +66,7 @@ namespace ProxyChecker.Tests
                 new ChannelInfo {EndPointAdress = $"net.pipe://localhost/PC{index}/PC_Worker{index}", ConnectTriesCount = 3},
                 null));
             var service = keeper.Service;
-            service.SetInitInfo(Process.GetCurrentProcess().Id, "ProxyChecker2.exe");
+            service.SetInitInfo(Process.GetCurrentProcess().Id, "ProxyChecker.exe");
             service.SetSettings(new CheckingProcessorSettings {ThreadCount = 10});
             service.SetState(new CheckingProcessorState
             {

@@ -13,7 +13,7 @@ namespace ProxyChecker.Tests
     }
 
     /// <summary>
-    /// The main program as the README starts it (out/ProxyChecker2.exe, a fresh settings folder),
+    /// The main program as the README starts it (out/ProxyChecker.exe, a fresh settings folder),
     /// seen and driven through its windows on the test's X display.
     /// </summary>
     [Collection("Main window")]
@@ -64,7 +64,7 @@ namespace ProxyChecker.Tests
             public RunningProgram()
             {
                 Directory.CreateDirectory(_home);
-                var startInfo = new ProcessStartInfo(Path.Combine(CheckScriptFixture.Out, "ProxyChecker2.exe"))
+                var startInfo = new ProcessStartInfo(Path.Combine(CheckScriptFixture.Out, "ProxyChecker.exe"))
                 {
                     UseShellExecute = false,
                     WorkingDirectory = CheckScriptFixture.Out
