@@ -266,11 +266,14 @@ namespace ProxyChecker2
             MainForm = this;
 
             if (Variables.IsTestSystem)
+            {
                 ProxyCheckerService.Instance.Init();
+                ProxyCheckerService.OnSettingChange += delegate { BeginInvoke(new Action(ShowSettings)); };
+            }
 
             buttonProxyCopy.Visibility = buttonProxySave.Visibility = BarItemVisibility.Always;
 
-            proxyCheckerSettingsControl1.Init();
+            ShowSettings();
 
             ceIsMinimizeToTray.Checked = PSet.IsMinimazeToTray;
             ceIsDiasebleErrorReports.Checked = Preparing.ManageErrorReporting(ActionType.GetCurStatus) == Condition.Disabled;
@@ -293,6 +296,21 @@ namespace ProxyChecker2
             _proxyProviderTimer = new System.Timers.Timer(5000);
             _proxyProviderTimer.Elapsed += ProxyProviderTimer_Elapsed;
             _proxyProviderTimer.Start();
+        }
+
+        /// <summary>
+        /// Shows the saved switches, their labels and the thread counts: at start, and again when the
+        /// test service changes the settings. _ignoreEvents keeps the sync handlers out, as in
+        /// ButtonFullStartItemClick.
+        /// </summary>
+        private void ShowSettings()
+        {
+            _ignoreEvents = true;
+            _managementControl.cbAutoload.Checked = _resourcesControl.cbLoad.Checked = GlobalManager.PCSettings.AutoLoadChecked;
+            _managementControl.cbCheck.Checked = _resourcesControl.cbCheck.Checked = GlobalManager.PCSettings.AutoCheckChecked;
+            _managementControl.UpdateLabels();
+            _ignoreEvents = false;
+            proxyCheckerSettingsControl1.Init();
         }
 
         private void CeIsMinimizeToTray_CheckedChanged(object sender, EventArgs e)

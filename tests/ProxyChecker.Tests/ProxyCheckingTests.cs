@@ -226,6 +226,33 @@ namespace ProxyChecker.Tests
             Assert.True(_checker.Alive(_checker.Proxies[0]).UsingData.LastCheckTime >= killed);
         }
 
+        [Fact]
+        public void AManualCheckFinishesOnANewWorkerWhenItsWorkerDiesDuringIt()
+        {
+            CheckerFixture.WaitUntil(() => CheckerFixture.Workers().Count == 1, 60);
+            var killed = 0UL;
+            // The worker is ended as soon as the proxies are sent to it, before any verdict is back.
+            EventHandler<ProxyCheckingManager.ManualCheckingProgressInfoEventArgs> onSent = (s, e) =>
+            {
+                if (killed != 0 || e.IsStarting || e.Progress == 0)
+                    return;
+                killed = DateTimeUtil.ConvertToUint64(DateTime.Now);
+                Process.GetProcessById(CheckerFixture.Workers().Single()).Kill();
+            };
+            GlobalManager.PCManager.ManualCheckingProgressInfo += onSent;
+            try
+            {
+                CheckNow();
+            }
+            finally
+            {
+                GlobalManager.PCManager.ManualCheckingProgressInfo -= onSent;
+            }
+
+            Assert.NotEqual(0UL, killed);
+            Assert.True(_checker.Alive(_checker.Proxies[0]).UsingData.LastCheckTime >= killed);
+        }
+
         [Theory]
         [InlineData(ProxySettings.ProxyForecast.Yield, false)]
         [InlineData(ProxySettings.ProxyForecast.Nothing, true)]

@@ -1228,9 +1228,12 @@ namespace ProxyChecker2.Managers
         /// <summary>
         /// Moves every task the worker still holds back into the shared _tasks queue and lowers its
         /// TasksCount to match. It is called before a worker is retired, restarted or cleared.
+        /// During a manual check (once StartManualChecking has queued it) the tasks go back to
+        /// _manualTasks and count as not sent yet, so the check finishes on another worker.
         /// </summary>
         private void ReturnJob(CheckProcessorStruct processor)
         {
+            bool isManual = IsManualMode && !_isStartingManualMode;
             lock (_procListsSync)
             {
                 var index = _processors.IndexOf(processor);
@@ -1242,7 +1245,9 @@ namespace ProxyChecker2.Managers
                     // Walking backwards keeps RemoveAt valid while the list shrinks.
                     for (int i = processor.Tasks.Count - 1; i >= 0; i--)
                     {
-                        _tasks.Enqueue(processor.Tasks[i]);
+                        (isManual ? _manualTasks : _tasks).Enqueue(processor.Tasks[i]);
+                        if (isManual)
+                            _manualProxiesSent--;
                         processor.Tasks.RemoveAt(i);
                         processor.TasksCount--;
                     }

@@ -121,6 +121,7 @@ namespace ProxyChecker2.Design.Controls
         public void UpdateLabels()
         {
             ProxyChecker2.Configuration.ProxyCheckerSettings settings = GlobalManager.PCSettings;
+            _seLoadThreads.EditValue = settings.LoadProxiesValueByUser;
             _lCheckThreads.Text = ProxyChecker2StringResources.число_потоков + ": " + settings.CheckProxiesValueByUser;
             _lLiveTime.Text = ProxyChecker2StringResources.время_жизни_прокси + ": " + settings.ProxyLiveTime + " " + ProxyChecker2StringResources.мин;
             _lState.Text = string.Format("{0}: {1}    {2}: {3}    {4}: {5}    {6}: {7}",
