@@ -229,9 +229,9 @@ namespace CyneRex.FTP
 
         /// <summary>
         /// Accepts only a rooted path that goes deeper than its root. It rejects relative paths
-        /// (empty root) and paths rooted only by a separator, such as "\foo". It also rejects a
-        /// bare root such as "C:\". DownloadDirectory deletes the local folder only after this
-        /// check passes.
+        /// (empty root) and, on Windows, paths rooted only by a separator, such as "\foo" (under
+        /// Mono "/" is the root of every absolute path). It also rejects a bare root such as "C:\".
+        /// DownloadDirectory deletes the local folder only after this check passes.
         /// </summary>
         public static bool CheckValidPath(string path)
         {
@@ -241,8 +241,8 @@ namespace CyneRex.FTP
                 return false;
             }
 
-            if (root == string.Format("{0}", Path.DirectorySeparatorChar)
-                || root == string.Format("{0}", Path.AltDirectorySeparatorChar))
+            if (Path.DirectorySeparatorChar == '\\' && (root == string.Format("{0}", Path.DirectorySeparatorChar)
+                || root == string.Format("{0}", Path.AltDirectorySeparatorChar)))
             {
                 return false;
             }
@@ -847,6 +847,8 @@ namespace CyneRex.FTP
                     _ftp.GetFiles(item, localPath, FtpBatchTransferOptions.Recursive,
                         FtpActionOnExistingFiles.OverwriteAll);
                 }
+                _downloading = false;
+                _isWorking = false;
             }
             catch (Exception e)
             {

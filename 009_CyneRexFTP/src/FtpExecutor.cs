@@ -597,15 +597,13 @@ namespace CyneRex.FTP
                 {
                     if (ftpBrowser.Ready && ftpBrowser.IsConnect)
                     {
-                        // Only backslashes are used as separators here, unlike RenameFile. For
-                        // example, "x\y\old" with "new" gives "x\y\new". A forward-slash path such
-                        // as "x/y/old" is a single segment, so the prefix is empty and only "new"
-                        // is passed as the target.
-                        string[] old = oldName.Split(new string[] { @"\" }, StringSplitOptions.RemoveEmptyEntries);
+                        // Both separators are accepted, as in RenameFile. For example, "x\y/old"
+                        // with "new" gives "x/y/new".
+                        string[] old = oldName.Split(new string[] { @"\", "/" }, StringSplitOptions.RemoveEmptyEntries);
                         string path = string.Empty;
                         for (int i = 0; i < old.Length - 1; i++)
                         {
-                            path += $"{old[i]}\\";
+                            path += $"{old[i]}/";
                         }
                         ftpBrowser.Rename(oldName, path + newName, pathType);
                         ErrorDetected = ftpBrowser.ErrorDetected;

@@ -65,27 +65,47 @@ namespace ProxyChecker.Tests
             Assert.Empty(list);
         }
 
-        [Fact]
-        public void FolderJobsWorkUnderTheLoginFolderAndRenameKeepsTheFolder()
+        [Theory]
+        [InlineData(FileTransferProtocolTypeV4.FTP, 2121)]
+        [InlineData(FileTransferProtocolTypeV4.sFTP, 2222)]
+        public void FolderJobsWorkUnderTheLoginFolderAndRenamesKeepTheParentFolder(FileTransferProtocolTypeV4 protocol, int port)
         {
-            var file = Path.Combine(TempDir(), "a.txt");
-            File.WriteAllText(file, "a");
+            var local = TempDir();
+            File.WriteAllText(Path.Combine(local, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(local, "c.txt"), "c");
             var folder = "t" + Guid.NewGuid().ToString("N");
             var proxy = new FtpProxies();
 
-            FtpExecutor.CreateDirectory(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, $"{folder}/sub", false);
-            FtpExecutor.UploadFile(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, folder, file, false, false);
-            FtpExecutor.RenameFile(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, $"{folder}/a.txt", "b.txt", false);
+            FtpExecutor.CreateDirectory(out _, Host, port, protocol, User, proxy, $"{folder}/sub", false);
+            FtpExecutor.UploadFile(out _, Host, port, protocol, User, proxy, folder, Path.Combine(local, "a.txt"), false, false);
+            FtpExecutor.UploadFile(out _, Host, port, protocol, User, proxy, folder, Path.Combine(local, "c.txt"), false, false);
+            FtpExecutor.RenameFile(out _, Host, port, protocol, User, proxy, $"{folder}/a.txt", "b.txt", false);
+            FtpExecutor.RenameDirectory(out _, Host, port, protocol, User, proxy, $"{folder}/sub", "moved", false, FtpPathType.Stripped);
             Assert.False(FtpExecutor.ErrorDetected);
 
-            var list = FtpExecutor.GetList(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, folder, false, true, false);
+            var list = FtpExecutor.GetList(out _, Host, port, protocol, User, proxy, folder, false, true, false);
             list.Sort(StringComparer.Ordinal);
-            Assert.Equal(new[] { "b.txt", "sub" }, list);
+            Assert.Equal(new[] { "b.txt", "c.txt", "moved" }, list);
 
-            FtpExecutor.RemoveDirectory(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, folder, false);
+            // Every file of the list is fetched over the one connection.
+            var back = Path.Combine(local, "back");
+            Directory.CreateDirectory(back);
+            FtpExecutor.DownloadListOfFiles(out _, Host, port, protocol, User, proxy, new[] { $"{folder}/b.txt", $"{folder}/c.txt" }, back, false, false);
+            Assert.False(FtpExecutor.ErrorDetected);
+            Assert.Equal("a", File.ReadAllText(Path.Combine(back, "b.txt")));
+            Assert.Equal("c", File.ReadAllText(Path.Combine(back, "c.txt")));
+
+            // An absolute local folder (rooted at "/" under Mono) takes the remote folder.
+            var copy = Path.Combine(local, "copy");
+            Directory.CreateDirectory(copy);
+            FtpExecutor.DownloadDirectory(out _, Host, port, protocol, User, proxy, folder, copy, true, false);
+            Assert.False(FtpExecutor.ErrorDetected);
+            Assert.Equal("c", File.ReadAllText(Path.Combine(copy, folder, "c.txt")));
+
+            FtpExecutor.RemoveDirectory(out _, Host, port, protocol, User, proxy, folder, false);
             Assert.False(FtpExecutor.ErrorDetected);
             Assert.DoesNotContain(folder,
-                FtpExecutor.GetList(out _, Host, 2121, FileTransferProtocolTypeV4.FTP, User, proxy, "", false, true, false));
+                FtpExecutor.GetList(out _, Host, port, protocol, User, proxy, "", false, true, false));
         }
     }
 }

@@ -181,6 +181,41 @@ namespace ProxyChecker.Tests
             });
         }
 
+        [Fact]
+        public void TheBlackListOfSourcesRemovesTheAutoFoundSourcesItMatches()
+        {
+            Resource Source(string name) => new Resource
+            {
+                ResourceSettings = ResourceSettings.CreatePredefined(new Uri("http://127.0.0.1:9/" + name), ProvidedProxyTypeEnum.PublicProxy),
+                ProxySettings = ProxySettings.CreatePredefined(ProvidedProxyTypeEnum.PublicProxy)
+            };
+            // Labelled as auto-search labels the sources it adds.
+            Resource found = Source("found-list.txt");
+            found.ResourceSettings.Labels.Add("автодобавлен");
+            found.AutoAdded = true;
+            Resource own = Source("own-list.txt");
+            GlobalManager.RQManager.AddResources(new List<Resource> {found, own});
+            List<string> before = GlobalManager.ResourceBlackList.Storage;
+            GlobalManager.ResourceBlackList.SetList(new List<string> {"127\\.0\\.0\\.1:9/"});
+            try
+            {
+                OnScreen(() => new ResourceGridControl(), (sources, ui) =>
+                {
+                    ui.Show();
+                    // "Delete the sources?" is answered with Enter (Yes).
+                    ui.Gesture(x => x.Key(0xff0d), delay: 1500, during: sources.ApplyBlackListFilter);
+                });
+
+                Assert.DoesNotContain(found, GlobalManager.RQManager.Resources);
+                Assert.Contains(own, GlobalManager.RQManager.Resources);
+            }
+            finally
+            {
+                GlobalManager.ResourceBlackList.SetList(before);
+                GlobalManager.RQManager.DeleteResources(new List<Resource> {own});
+            }
+        }
+
         private static ProxyData Proxy(int id, int port, ProxyProtocolV4 type, int resourceId)
         {
             return new ProxyData {Id = id, Ip = IPAddress.Parse("127.0.0." + (10 + id)), Port = port, ProxyType = type, Alive = true, ParentResourceId = resourceId};

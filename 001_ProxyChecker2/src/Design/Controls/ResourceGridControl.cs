@@ -1038,14 +1038,15 @@ namespace ProxyChecker2.Design.Controls
         }
 
         /// <summary>
-        /// Only resources labelled "Auto" that are not busy are removed. They are removed only if
+        /// Only resources labelled "автодобавлен" (the label auto-search gives the sources it adds)
+        /// that are not busy are removed. They are removed only if
         /// their URI matches a blacklist entry, and the removal goes through DeleteSelected's
         /// confirmation.
         /// </summary>
         public void ApplyBlackListFilter()
         {
             var toRemove = ((List<Resource>)gridControl1.DataSource)
-                .Where(w => w.Labels.Contains("Auto") && !w.IsManualChecking && !w.IsManualLoading)
+                .Where(w => w.Labels.Contains("автодобавлен") && !w.IsManualChecking && !w.IsManualLoading)
                 .Where(w => GlobalManager.ResourceBlackList.IsEntry(w.sURI))
                 .ToList();
 
