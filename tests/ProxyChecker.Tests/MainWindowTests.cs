@@ -47,6 +47,8 @@ namespace ProxyChecker.Tests
             using (var program = new RunningProgram())
             using (var x = new X11Windows())
             {
+                // The three figures show "0" until the first refresh fills them in (sources "0/0").
+                program.WaitFor(x, name => name == "0/0");
                 IntPtr aliveFigure = program.WaitFor(x, name => name == "0").Single();
                 Assert.Empty(x.FindViewable(name => name == "Число в списке:"));
 
