@@ -63,6 +63,8 @@ namespace ProxyChecker.Tests
                         Thread.Sleep(100);
                     for (int i = 0; i < 50 && GlobalManager.NewDataManager.SelectCountOfProxies(new List<int> {source.RID, pasted.RID}) < 4; i++)
                         Thread.Sleep(100);
+                    // Once loaded, the sources wait for automatic loading, which is off.
+                    Thread.Sleep(2500);
 
                     Assert.Equal(new[] {"11.22.33.44:8080", "proxy.example.org:8000"},
                         GlobalManager.NewDataManager.GetProxies(new List<int> {source.RID}).Select(Address).OrderBy(a => a));

@@ -1420,7 +1420,13 @@ namespace ProxyChecker2.Managers
             {
                 // During manual loading resources are taken from the manual queue and the busy
                 // list is left untouched, so automatic downloads pause until manual loading ends
-                // or is aborted.
+                // or is aborted. With automatic loading off, the busy list waits too: the download
+                // threads still running just after a manual load would fetch its sources again.
+                if (!this.IsManualLoad && !GlobalManager.PCSettings.AutoLoadChecked)
+                {
+                    return null;
+                }
+
                 var queueRes = this.IsManualLoad ? this.manualLoadQueue : busyResources;
 
                 if (queueRes.Count > 0)
