@@ -25,6 +25,9 @@ namespace ResourceDownloaderPC
         public static void Main(string[] args)
         {
             int instance = int.Parse(args[0]);
+            // Mono's HttpWebRequest waits on a pool thread for work queued on the pool, which the
+            // host's calls may hold: with a pool of one thread per core, a fetch then stalls.
+            ThreadPool.SetMinThreads(32, 32);
             var service = new Downloader();
             service.SetParent(int.Parse(args[1]));
             ServiceHost host;

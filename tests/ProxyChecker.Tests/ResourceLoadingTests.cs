@@ -1,13 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using CommonTypes;
+using Global;
+using Global.Browser;
 using Global.Network;
+using Global.SettingsManager;
+using Global.WcfHelpers;
 using ProxyChecker2.BlackLists;
 using ProxyChecker2.Filters;
 using ProxyChecker2.Filters.Post;
@@ -81,6 +87,48 @@ namespace ProxyChecker.Tests
                     GlobalManager.PreFilterManager.Filters.Clear();
                     GlobalManager.PreFilterManager.Filters.AddRange(otherFilters);
                     GlobalManager.RQManager.DeleteResources(new List<Resource> {source, unreachable, pasted});
+                }
+            }
+        }
+
+        [Fact]
+        public void ASourceThatRunsScriptsLoadsItsPageThroughThePageDownloaderProgram()
+        {
+            // ResourceDownloadInstance starts ServiceProcesses/ResourceDownloaderPC.exe beside the
+            // program; here Application.StartupPath is the test host's, so the test starts the
+            // program's one as ResourceDownloadInstance does and hands the connection to it.
+            var startInfo = new ProcessStartInfo(Path.Combine(CheckScriptFixture.Out, "ServiceProcesses", "ResourceDownloaderPC.exe"),
+                $"1 {Process.GetCurrentProcess().Id} \"{GlobalSettings.TrashFolder}\" -sp \"{SettingsLocationManager.Instance.BaseLocation}\"") {UseShellExecute = false};
+            Assert.True(WcfHelper.RunAndConnectService(out Process downloader, new ProcessInfo {ProcessStartInfo = startInfo, StartProcessCount = 1},
+                out WcfKeeper<IResourceDownloadController> keeper, new ChannelInfo {EndPointAdress = "net.pipe://localhost/PC_RD1/PC_ResDownloader1", ConnectTriesCount = 6}));
+            PropertyInfo resDownloader = typeof(ResourceDownloadInstance).GetProperty("ResDownloader", BindingFlags.NonPublic | BindingFlags.Static);
+            resDownloader.SetValue(null, keeper);
+            using (var server = new PageServer("<p>12.34.56.78:8080</p><p>23.45.67.89:3128</p><p>page.example.org:8000</p>"))
+            {
+                var source = Resource.CreatePredefined(new Uri(server.Url), ProvidedProxyTypeEnum.PublicProxy);
+                source.ExecJSRule = ExecJS.WebBrowser;
+                // No pre-filter that another test left drops its proxies.
+                var otherFilters = GlobalManager.PreFilterManager.Filters.ToList();
+                GlobalManager.PreFilterManager.Filters.Clear();
+                try
+                {
+                    GlobalManager.RQManager.AddResources(new List<Resource> {source});
+                    GlobalManager.RQManager.StartManualLoading(new List<Resource> {source});
+                    for (int i = 0; i < 300 && GlobalManager.RQManager.IsManualLoad; i++)
+                        Thread.Sleep(100);
+                    for (int i = 0; i < 50 && GlobalManager.NewDataManager.SelectCountOfProxies(new List<int> {source.RID}) < 3; i++)
+                        Thread.Sleep(100);
+
+                    Assert.Equal(new[] {"12.34.56.78:8080", "23.45.67.89:3128", "page.example.org:8000"},
+                        GlobalManager.NewDataManager.GetProxies(new List<int> {source.RID}).Select(Address).OrderBy(a => a));
+                    Assert.Equal(ExecJS.WebBrowser, source.ExecJSRule);
+                }
+                finally
+                {
+                    GlobalManager.PreFilterManager.Filters.AddRange(otherFilters);
+                    GlobalManager.RQManager.DeleteResources(new List<Resource> {source});
+                    resDownloader.SetValue(null, null);
+                    downloader.Kill();
                 }
             }
         }
