@@ -332,12 +332,13 @@ namespace DevExpress.XtraGrid.Views.Base
 
         private void SetValue(int listIndex, GridColumn column, object value)
         {
-            if (_props[column.FieldName] == null && column.UnboundType != UnboundColumnType.Bound)
+            var property = _props[column.FieldName];
+            if (property == null && column.UnboundType != UnboundColumnType.Bound)
             {
                 CustomUnboundColumnData?.Invoke(this, new CustomColumnDataEventArgs(column, listIndex, value, false));
                 return;
             }
-            _props[column.FieldName]?.SetValue(_rows[listIndex], value);
+            property?.SetValue(_rows[listIndex], value);
         }
 
         /// <summary>Converts an edited value to the type of the column's field.</summary>
