@@ -26,8 +26,9 @@ namespace ProxyChecker.Tests
                 "<Settings><Setting Section=\"ZenviRex\" Group=\"Instance\" Key=\"high_priority_timeout\">100</Setting></Settings>");
 
             var host = StartCopy("/usr/bin/sleep", "ProxyChecker", "300", Path.Combine(root, "h"));
-            var busy = StartCopy("/usr/bin/yes", "CheckingProcessor", "", Path.Combine(root, "b"));
-            busy.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+            // A shell loop keeps a core busy on its own; a writer such as yes only runs as fast as
+            // this host reads its pipe.
+            var busy = StartCopy("/bin/sh", "CheckingProcessor", "-c \"while :; do :; done\"", Path.Combine(root, "b"));
             var idle = StartCopy("/usr/bin/sleep", "CheckingProcessor", "300", Path.Combine(root, "i"));
             var psi = new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BaseMonitor.exe"))
                 {UseShellExecute = false};
