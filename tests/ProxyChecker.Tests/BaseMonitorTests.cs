@@ -13,7 +13,7 @@ namespace ProxyChecker.Tests
             Directory.CreateDirectory(dir);
             var path = Path.Combine(dir, name);
             File.Copy(program, path, true);
-            return Process.Start(new ProcessStartInfo(path, args) {UseShellExecute = false, RedirectStandardOutput = true});
+            return Process.Start(new ProcessStartInfo(path, args) {UseShellExecute = false});
         }
 
         [Fact]
