@@ -224,11 +224,13 @@ namespace ProxyChecker2.CoDeenLists {
 					if (!String.IsNullOrEmpty(str)) {
 						MatchCollection run = RegexStorage.Instance.GetRegex(@"(?<proxy>http[s]?://[^""'\<>\s]+),?\s?").Matches(str);
 						
+						lock (Proxies)
 						for (int i = 0; (i < run.Count); i++) {
 							// Contains is a linear scan, so de-duplication costs grow with the
 							// list size.
-							if (!Proxies.Contains(run[i].Groups[0].Value)) {
-								Proxies.Add(run[i].Groups[0].Value);
+							string proxy = run[i].Groups["proxy"].Value.TrimEnd(',');
+							if (!Proxies.Contains(proxy)) {
+								Proxies.Add(proxy);
 							}
 						}
 					}
