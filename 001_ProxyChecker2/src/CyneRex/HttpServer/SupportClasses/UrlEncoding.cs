@@ -21,14 +21,14 @@ namespace CyneRex.HttpServer.SupportClasses
                 }
 
                 /// <summary>
-                /// Maps a character code to its escape as '%' followed by uppercase hex without
-                /// padding. For example, 0x2F becomes "%2F" and 0x0A becomes "%A".
+                /// Maps a character code to its escape as '%' followed by two uppercase hex
+                /// digits. For example, 0x2F becomes "%2F" and 0x0A becomes "%0A".
                 /// </summary>
                 private static string[] InitHexTable()
                 {
                         string[] t = new string[0x100];
                         for (int i = 0; i < 0xff; i++)
-                                t[i] = '%' + string.Format("{0:X}", i);
+                                t[i] = '%' + string.Format("{0:X2}", i);
                         return t;
                 }
 
