@@ -136,6 +136,10 @@ namespace CyneRex.UniPacker
 					{
 						rcs.FromXmlString(senderKey);
 					}
+					else
+					{
+						rcs.ImportParameters(new RSAParameters { Modulus = modulus, Exponent = exponent });
+					}
 
 					using (var sha1 = new SHA1CryptoServiceProvider())
 						result.IsSigned = rcs.VerifyData(encryptedBytes, sha1, signedBytes);
