@@ -322,7 +322,7 @@ namespace InstUniPacker
                     {
                         var cm = new byte[32768];
                         readCount = breader.Read(cm, 0, 32768);
-                        cp.AddRange(cm);
+                        cp.AddRange(cm.Take(readCount));
                     }
 
                     result.DecriptionResult = HexDecode(cp.ToArray());

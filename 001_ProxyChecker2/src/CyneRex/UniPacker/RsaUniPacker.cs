@@ -313,11 +313,11 @@ namespace CyneRex.UniPacker
                     var BW = new BinaryReader(cs);
                     List<Byte> data = new List<byte>();
                     int readed = 32768;
-                    while (readed == 32768)
+                    while (readed > 0)
                     {
                         Byte[] tempo = new byte[32768];
                         readed = BW.Read(tempo, 0, 32768);
-                        data.AddRange(tempo);
+                        data.AddRange(tempo.Take(readed));
                     }
                     returnValue.DecriptionResult = ByteArrayToHexString(data.ToArray());
                 }
