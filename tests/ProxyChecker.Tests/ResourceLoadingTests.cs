@@ -194,6 +194,23 @@ namespace ProxyChecker.Tests
         }
 
         [Fact]
+        public void ALabelRuleWithNoLabelsComesBackWithNoLabels()
+        {
+            // With no labels chosen the rule passes every labelled source.
+            var saved = new FilterManager {PathToFilters = Path.GetTempFileName()};
+            var anyLabel = new Filter {Name = "any label", IsEnabled = true};
+            anyLabel.Items.Add(new LabelFilterItem {Labels = new List<string>()});
+            saved.Filters.Add(anyLabel);
+            saved.SaveFilters();
+
+            var loaded = new FilterManager {PathToFilters = saved.PathToFilters};
+            loaded.LoadFilters();
+
+            Assert.Empty(((LabelFilterItem) loaded.Filters.Single().Items.Single()).Labels);
+            File.Delete(saved.PathToFilters);
+        }
+
+        [Fact]
         public void SourcesTheirProxiesAndTheBlackListOfSourcesComeBackAfterARestart()
         {
             string folder = Path.Combine(Path.GetTempPath(), "pc2dump" + Guid.NewGuid().ToString("N"));

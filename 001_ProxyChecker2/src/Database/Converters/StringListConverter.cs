@@ -19,9 +19,8 @@ namespace ProxyChecker2.Database.Converters
 
         public object ConvertFromStorageType(object value)
         {
-            // DBNull becomes an empty list. A stored empty string becomes a list holding one empty
-            // string.
-            if (!(value is DBNull))
+            // DBNull and a stored empty string become an empty list.
+            if (!(value is DBNull) && (string)value != "")
                 return new List<string>(((string)value).Split(';'));
             return new List<string>();
         }
