@@ -101,7 +101,7 @@ namespace ProxyChecker2.Design.Controls
             get { return _length; }
             set
             {
-                if (_length < 2 || _length > 1000)
+                if (value < 2 || value > 1000)
                     return;
 
                 _length = value;
@@ -241,7 +241,7 @@ namespace ProxyChecker2.Design.Controls
                 }
 
                 // Drawing max line.
-                float maxLine = height - 1 - (float) (MaxDiagramValue*height/maxScale);
+                float maxLine = height - 1 - (float) (MaxDiagramValue*(height - 1)/maxScale);
                 graphics.DrawLine(_linePen, 0, maxLine, width, maxLine);
 
                 // Graph.
