@@ -110,18 +110,17 @@ namespace ProxyChecker2.Design.Controls.OutputTaskControls
                 }
             }
 
-            // Unlike hover, both branches here index svgPalette directly and have no fallback when
-            // a color is missing.
+            // Like hover, both branches keep the default color when the palette or color is missing.
             if (_isSelected)
             {
                 Color selectedBackColor = Color.FromArgb(200, 202, 205);
                 if (ThemeManager.ThemeVariables.IsDarkMode)
                 {
-                    selectedBackColor = svgPalette["Paint Shadow"].Value;
+                    selectedBackColor = svgPalette?["Paint Shadow"]?.Value ?? selectedBackColor;
                 }
                 else
                 {
-                    selectedBackColor = svgPalette["Accent Paint"].Value;
+                    selectedBackColor = svgPalette?["Accent Paint"]?.Value ?? selectedBackColor;
                 }
 
                 using (SolidBrush accentBrush = new SolidBrush(selectedBackColor))
@@ -157,7 +156,7 @@ namespace ProxyChecker2.Design.Controls.OutputTaskControls
 
             System.Drawing.Brush brFore, brBack;
 
-            Color foreColor = svgPalette["Brush High"].Value;
+            Color foreColor = svgPalette?["Brush High"]?.Value ?? ForeColor;
 
             // A single brush is used for both labels and values; it is disposed once under each
             // name at the end.
@@ -266,7 +265,7 @@ namespace ProxyChecker2.Design.Controls.OutputTaskControls
             Font font7 = new Font("Tahoma", 7f);
 
             System.Drawing.Brush brush;
-            brush = new SolidBrush(svgPalette["Brush High"].Value);
+            brush = new SolidBrush(foreColor);
 
             int imgSize = 20;
             int lh = 3;
