@@ -650,7 +650,7 @@ namespace ProxyChecker2.Design.Controls
             "ke", "kg", "kh", "ki", "km", "kn", "kp", "kr", "kw", "ky", "kz", "la", "lb", "lc", "li", "lk", "lr", "ls", "lt", "lu", "lv", "ly",
             "ma", "mc", "md", "mg", "mh", "mk", "ml", "mm", "mn", "mo", "mp", "mq", "mr", "ms", "mt", "mu", "mv", "mw", "mx", "my", "mz",
             "na", "nc", "ne", "nf", "ng", "ni", "nl", "no", "np", "nr", "nu", "nz", "om",
-            "pa", "pe", "pf", "pg", "ph", "pk", "pl", "pm", "pn", "pr", "ps", "pt", "pw", "py", "qa", "ro", "ru", "rw",
+            "pa", "pe", "pf", "pg", "ph", "pk", "pl", "pm", "pn", "pr", "ps", "pt", "pw", "py", "qa", "ro", "rs", "ru", "rw",
             "sa", "sb", "sc", "sc", "sd", "se", "sg", "sh", "si", "sk", "sl", "sm", "sn", "so", "sr", "st", "sv", "sy", "sz",
             "tc", "td", "tf", "tg", "th", "tj", "tk", "tl", "tm", "tn", "to", "tr", "tt", "tv", "tw", "tz",
             "ua", "ug", "um", "us", "uy", "uz", "va", "vc", "ve", "vg", "vi", "vn", "vu", "wa", "wf", "ws", "ye", "yt", "za", "zm", "zw"
@@ -1209,11 +1209,11 @@ namespace ProxyChecker2.Design.Controls
             cbRating.Buttons.AddRange(new EditorButton[] { new EditorButton(ButtonPredefines.Combo) });
             cbRating.Items.AddRange(new ImageComboBoxItem[]
             {
-                new ImageComboBoxItem("1", "1", 1),
-                new ImageComboBoxItem("2", "2", 2),
-                new ImageComboBoxItem("3", "3", 3),
-                new ImageComboBoxItem("4", "4", 4),
-                new ImageComboBoxItem("5", "5", 5)
+                new ImageComboBoxItem("1", "1", 0),
+                new ImageComboBoxItem("2", "2", 1),
+                new ImageComboBoxItem("3", "3", 2),
+                new ImageComboBoxItem("4", "4", 3),
+                new ImageComboBoxItem("5", "5", 4)
             });
             cbRating.Name = "cbRating";
             cbRating.SmallImages = ratingStars;
