@@ -542,7 +542,7 @@ namespace ProxyChecker2.Design.Controls
         /// </summary>
         private void GridAccounts_DragDrop(object sender, DragEventArgs e)
         {
-            var hi = gridView1.CalcHitInfo(PointToClient(new Point(e.X, e.Y)));
+            var hi = gridView1.CalcHitInfo(gridControl1.PointToClient(new Point(e.X, e.Y)));
             if (hi.HitTest != GridHitTest.EmptyRow &&
                 hi.HitTest != GridHitTest.Column)
             {
