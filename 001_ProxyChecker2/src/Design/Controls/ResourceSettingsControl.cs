@@ -105,7 +105,7 @@ namespace ProxyChecker2.Design.Controls
                 // they need to be set again afterwards.
                 new List<CheckEdit>
                 {
-                    ceRemoveOld, ceRemoveOldLive, ceCheckSpeed, ceCheckOnSpam, ceCheckHttps, ceCheckPOST, ceCheckGoogle,
+                    ceRemoveOld, ceRemoveOldLive, ceRemoveOldDead, ceCheckSpeed, ceCheckOnSpam, ceCheckHttps, ceCheckPOST, ceCheckGoogle,
                     ceSecondRequest, ceIsOnlyOneCheck, ceParseRss, ceParseRssLinks, ceUseLocalAddresses, ceDeleteImmediately
                 }.ForEach(ce =>
                 {
