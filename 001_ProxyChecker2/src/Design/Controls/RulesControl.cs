@@ -400,8 +400,8 @@ namespace ProxyChecker2.Design.Controls
 
             var indexFilter = -1;
 
-            // The match is by reference. A _loadedFilter that was cloned on load never equals a
-            // list entry, so that case falls through to SaveNewFilter.
+            // Filter's == compares name and items, so the clone made on load matches its list
+            // entry. A _loadedFilter with no equal entry falls through to SaveNewFilter.
             for (int i = 0; i < _filterManager.Filters.Count; ++i)
             {
                 if (_filterManager.Filters[i] == _loadedFilter)
