@@ -46,6 +46,7 @@ namespace ProxyChecker2.Design.Dialogs
             resourceSettingsControl1.IsMulti = _isMulti = false;
             resourceSettingsControl1.IsCommon = _isCommon = false;
             resourceSettingsControl1.IsAnonymous = _isAnonymous = false;
+            ResourceOut = new Resource();
             return ShowDialog();
         }
         
