@@ -169,6 +169,13 @@ namespace ProxyChecker2.Design.Dialogs
             {
                 if ( _addrIndex + 1 < _addrList.Count )
                 {
+                    // Wait until the previous address's threads have ended before reusing the
+                    // shared WebClients and completion flags.
+                    if ( ( _t1 != null && _t1.IsAlive ) || ( _t2 != null && _t2.IsAlive ) )
+                    {
+                        _secondsCounter = 0;
+                        return;
+                    }
                     _addrIndex++;
                     pictureEditHttp.Image = Resources.ajax_loader;
                     pictureEditHttps.Image = Resources.ajax_loader;
