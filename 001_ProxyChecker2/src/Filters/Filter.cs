@@ -140,9 +140,12 @@ namespace ProxyChecker2.Filters
             {
                 if (_items.Count == 0)
                     return "";
-                // Items are joined with OR here, while IsPass requires every item to pass. With no
-                // items the result is an empty string, not "()".
-                return "(" + string.Join(" OR ", _items.ConvertAll(item => item.SQLString(sqlItemName)).ToArray()) + ")";
+                // Items are joined with AND here, as IsPass requires every item to pass. Items with
+                // an empty SQL string are skipped; with none left the result is an empty string, not "()".
+                var parts = _items.ConvertAll(item => item.SQLString(sqlItemName)).FindAll(s => !string.IsNullOrEmpty(s));
+                if (parts.Count == 0)
+                    return "";
+                return "(" + string.Join(" AND ", parts.ToArray()) + ")";
             }
 
             /// <summary>
