@@ -384,12 +384,12 @@ namespace ProxyChecker2.Filters.Pre
             {
                 var net = subnet as SubnetWithMask;
                 var netD = subnet as SubnetViaDiapason;
+                var netS = subnet as SubnetWithoutMask;
 
                 if (net != null)
                 {
                     // Each term is negated when RuleForSubnets is true, and the terms are then
                     // joined with AND, which is the reverse of IsPass for the same flag.
-                    // Single-address subnets produce no term.
                     var sqlString = "(" + (_ruleForSubnets ? " NOT " : "") + "(" + itemName + "Ip0 & " + net.Mask[0] +
                                     " = " + (net.Address[0] & net.Mask[0]) + " AND " + itemName + "Ip1 & " + net.Mask[1] +
                                     " = " + (net.Address[1] & net.Mask[1]) + " AND " + itemName + "Ip2 & " + net.Mask[2] +
@@ -403,6 +403,15 @@ namespace ProxyChecker2.Filters.Pre
                     var sqlString = "(" + (_ruleForSubnets ? " NOT " : "") + "(" + netD.Start +
                                     " <= (Ip0 * 16777216 + Ip1 * 65536 + Ip2 * 256 + Ip3) AND (Ip0 * 16777216 + Ip1 * 65536 + Ip2 * 256 + Ip3) <= " +
                                     netD.End + "))";
+
+                    subnetsSQL.Add(sqlString);
+                }
+                else if (netS != null)
+                {
+                    var sqlString = "(" + (_ruleForSubnets ? " NOT " : "") + "(" + itemName + "Ip0 = " + netS.Address[0] +
+                                    " AND " + itemName + "Ip1 = " + netS.Address[1] +
+                                    " AND " + itemName + "Ip2 = " + netS.Address[2] +
+                                    " AND " + itemName + "Ip3 = " + netS.Address[3] + "))";
 
                     subnetsSQL.Add(sqlString);
                 }
