@@ -1166,14 +1166,14 @@ namespace ProxyChecker2.Managers.Database
 			System.Boolean canCancel = false
 		)
 		{
+			var isNotDoCancel = !canCancel;
+
 			try
 			{
-				var isNotDoCancel = !canCancel;
-
 				if (canCancel)
 				{
 					// With canCancel the method gives up without waiting and returns false when
-					// the lock is busy. The finally still calls ExitWriteLock in that case.
+					// the lock is busy. The finally then leaves the lock and the count untouched.
 					isNotDoCancel = _session.TryEnterWriteLock();
 				}
 				else
@@ -1239,8 +1239,11 @@ namespace ProxyChecker2.Managers.Database
 			}
 			finally
 			{
-				CalcCountProxies();
-				_session.ExitWriteLock();
+				if (isNotDoCancel)
+				{
+					CalcCountProxies();
+					_session.ExitWriteLock();
+				}
 			}
 
 			return true;
@@ -1806,7 +1809,7 @@ namespace ProxyChecker2.Managers.Database
 
 		private void InitThreads()
 		{
-			_threadDumpBase = new System.Threading.Thread(ThreadDumpBaseElapsed) { Name = "DataManager.DumpBase" };
+			_threadDumpBase = new System.Threading.Thread(ThreadDumpBaseElapsed) { Name = "DataManager.DumpBase", IsBackground = true };
 			_threadDumpBase.Start();
 		}
 
