@@ -164,6 +164,8 @@ namespace ProxyChecker2.Managers
                             Statistics.Instance.SetStat(Statistics.StatType.cycle, 7);
                             Log.Trace("STOPPED(Stopings >= StopingsLimit) {0}", ProxyTypeAndNumberAndServiceMonitor.ProxyIpValue(st.GetProxy().Address));
                             BadProxySQLManager.SaveBadProxy(st.GetProxy());
+                            RemoveFromCheckingList(st);
+                            CheckingProcessors.RemoveAt(index);
                         }
                     }
                     catch (Exception ex)
