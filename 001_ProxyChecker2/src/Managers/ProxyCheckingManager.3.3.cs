@@ -298,13 +298,14 @@ namespace ProxyChecker2.Managers
             }
             if (this.IsManualMode)
             {
-                this.checkedQueueSize += this.succesQueue.Count;
+                this.checkedQueueSize += usingDatas.Count;
                 this.UpdateQueueSize(false, false);
             }
-            // Drains the queue after the count above was read. Items added by another thread
-            // between the loop and this point are dropped without being converted.
-            while (this.succesQueue.TryDequeue(out var checkedItem))
+            // Dequeues only the items converted above. Items added by another thread after the
+            // loop stay queued for the next pass.
+            for (var n = 0; n < usingDatas.Count; n++)
             {
+                this.succesQueue.TryDequeue(out var checkedItem);
             }
             if (this.isStop)
             {
