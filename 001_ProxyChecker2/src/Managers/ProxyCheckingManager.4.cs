@@ -64,6 +64,7 @@ namespace ProxyChecker2.Managers
                                 number = queue.Count;
                             if (number == 0)
                                 continue;
+                            listUsingData.Clear();
                             for (int index1 = 0; index1 < number; ++index1)
                             {
                                 ProxyData element;
@@ -79,9 +80,12 @@ namespace ProxyChecker2.Managers
                                     checker.HandledProxyData.Add(listUsingData.Last());
                                 }
                             }
-                            // The counters and statistics below use number, the dequeued count.
-                            // That count includes proxies not sent because their source has no
-                            // test settings.
+                            number = listUsingData.Count;
+                            if (number == 0)
+                                continue;
+                            // The counters and statistics below use number, the count of proxies sent.
+                            // Proxies not sent because their source has no test settings are not
+                            // counted.
                             lock (ProxyCollectingAndCheckingProcessLock)
                                 ProxyCheckingTasksLeft += number;
                             if (IsManualMode)
@@ -330,7 +334,10 @@ namespace ProxyChecker2.Managers
                     // requeued proxy also lowers the unsolved count by one.
                     for (int index = number - 1; index >= 0; --index)
                     {
-                        AutomatedProxyCheckingQueue.Enqueue(checker.HandledProxyData[index]);
+                        (IsManualMode ? ManualProxyCheckingQueue : AutomatedProxyCheckingQueue).Enqueue(checker.HandledProxyData[index]);
+                        // A requeued manual proxy is counted again when it is sent again.
+                        if (IsManualMode)
+                            CountOfAllChecked--;
                         checker.HandledProxyData.RemoveAt(index);
                         checker.AssignedTasksUnsolvedCount--;
                     }
