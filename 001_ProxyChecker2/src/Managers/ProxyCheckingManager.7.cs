@@ -15,10 +15,10 @@ using System.Net.Http.Headers;
 namespace ProxyChecker2.Managers
 {
     /// <summary>
-    /// Declares no members of its own, so every check it runs uses behaviour inherited from
-    /// BaseStream unchanged.
+    /// This part declares no members of its own; the rest of the class is declared in its
+    /// other part and inherited from BaseStream.
     /// </summary>
-    public class ProxyCheckingManager : CyneRex.StreamManager.BaseStream
+    public partial class ProxyCheckingManager : CyneRex.StreamManager.BaseStream
     {
     }
 }
