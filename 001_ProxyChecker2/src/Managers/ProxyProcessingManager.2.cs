@@ -277,13 +277,16 @@ namespace ProxyChecker2.Managers
                 }
             }
 
-            // UsedProxyIds is static and filled outside any lock, and Contains is a linear scan,
+            // UsedProxyIds is static and filled under its own lock, and Contains is a linear scan,
             // so the cost rises as the list grows.
-            foreach (Proxy prox in result)
+            lock (UsedProxyIds)
             {
-                if (!UsedProxyIds.Contains(prox.Id))
+                foreach (Proxy prox in result)
                 {
-                    UsedProxyIds.Add(prox.Id);
+                    if (!UsedProxyIds.Contains(prox.Id))
+                    {
+                        UsedProxyIds.Add(prox.Id);
+                    }
                 }
             }
 
