@@ -314,11 +314,14 @@ namespace ProxyChecker2.Managers
 
             // issuedProxyIds is static and only ever grows here; the Contains check keeps each id
             // once, at a linear cost per lookup.
-            foreach (Proxy p in searchedProxies)
+            lock (issuedProxyIds)
             {
-                if (!issuedProxyIds.Contains(p.Id))
+                foreach (Proxy p in searchedProxies)
                 {
-                    issuedProxyIds.Add(p.Id);
+                    if (!issuedProxyIds.Contains(p.Id))
+                    {
+                        issuedProxyIds.Add(p.Id);
+                    }
                 }
             }
             return searchedProxies;
