@@ -228,12 +228,15 @@ namespace ProxyChecker2.Managers
                     StatsCollector.Instance.IncreaseStats(StatType.CacheCount, -n);
                 }
             }
-            foreach (var proxy in result)
+            lock (takenProxyIds)
             {
-                // Ids are recorded once each, so a proxy taken twice leaves a single entry.
-                if (!takenProxyIds.Contains(proxy.Id)) //ипы не должны повторяться                                    
-                    takenProxyIds.Add(proxy.Id);
+                foreach (var proxy in result)
+                {
+                    // Ids are recorded once each, so a proxy taken twice leaves a single entry.
+                    if (!takenProxyIds.Contains(proxy.Id)) //ипы не должны повторяться                                    
+                        takenProxyIds.Add(proxy.Id);
 
+                }
             }
 
             return result;
