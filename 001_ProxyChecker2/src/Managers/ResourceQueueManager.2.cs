@@ -73,14 +73,13 @@ namespace ProxyChecker2.Managers
         }
 
         /// <summary>
-        /// Locks the list object itself, not locker, so this count does not wait for the queue
-        /// operations.
+        /// Takes locker, so this count waits for resources being added or deleted.
         /// </summary>
         public int CountOfAliveResources
         {
             get
             {
-                lock (resourceList)
+                lock (locker)
                 {
                     int result = 0;
                     resourceList.ForEach(r => result += r.LastState == Resource.LastDownloadResultState.Success ? 1 : 0);
@@ -1115,11 +1114,14 @@ namespace ProxyChecker2.Managers
                 throw new ArgumentNullException("ReturnResource ResourceResurce is null");
             }
 
-            if (ResourcesToDelete.Contains(resource))
+            lock (locker)
             {
-                Resource.DeleteResourcesFromDb(new List<Resource>() { resource });
-                ResourcesToDelete.Remove(resource);
-                return;
+                if (ResourcesToDelete.Contains(resource))
+                {
+                    Resource.DeleteResourcesFromDb(new List<Resource>() { resource });
+                    ResourcesToDelete.Remove(resource);
+                    return;
+                }
             }
 
             lock (locker)
