@@ -183,9 +183,8 @@ namespace ProxyChecker2.Managers
         {
             get
             {
-                // The count locks the list itself rather than syncRoot, so it does not wait for
-                // the other operations of the manager.
-                lock (resources)
+                // The count locks syncRoot, the same lock under which the list is changed.
+                lock (syncRoot)
                 {
                     var result = 0;
 
@@ -1336,17 +1335,16 @@ namespace ProxyChecker2.Managers
                 throw new ArgumentNullException(nameof(resource));
             }
 
-            // A resource marked for deletion while it was being downloaded is deleted from the
-            // database only now, when its download returns, and it is not put back into any queue.
-            if (this.resourcesToDelete.Contains(resource))
-            {
-                Resource.DeleteResourcesFromDb(new List<Resource> { resource });
-                this.resourcesToDelete.Remove(resource);
-                return;
-            }
-
             lock (this.syncRoot)
             {
+                // A resource marked for deletion while it was being downloaded is deleted from the
+                // database only now, when its download returns, and it is not put back into any queue.
+                if (this.resourcesToDelete.Contains(resource))
+                {
+                    Resource.DeleteResourcesFromDb(new List<Resource> { resource });
+                    this.resourcesToDelete.Remove(resource);
+                    return;
+                }
                 // Only used resources get a new download time; for example, with a download
                 // timeout of 10 minutes a resource returned at 12:00 becomes due again after
                 // 12:10.
