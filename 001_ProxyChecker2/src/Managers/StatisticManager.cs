@@ -185,17 +185,16 @@ namespace ProxyChecker2.Managers
                 List<AnalizeWay> ways = new List<AnalizeWay>();
                 foreach (AnalizeData data in datas)
                 {
-                    // Starts from the first route even if that route does not satisfy the data, so
-                    // Ways must be non-empty. An empty list throws here, the catch logs it and the
-                    // method returns null.
-                    AnalizeWay nearestWay = _graph.Ways[0];
+                    // Only routes that satisfy the data are considered. When none does, the entry
+                    // stays null and that filter adds no route weight to the profit.
+                    AnalizeWay nearestWay = null;
                     foreach (AnalizeWay way in _graph.Ways)
                     {
                         if (way.Satisfy(data))
                         {
                             // The comparison is strict, so on equal weight the route found earlier
                             // is kept.
-                            if (way.Weight < nearestWay.Weight)
+                            if (nearestWay == null || way.Weight < nearestWay.Weight)
                             {
                                 nearestWay = way;
                             }
@@ -269,7 +268,7 @@ namespace ProxyChecker2.Managers
                             // result depends on the order of routes and proxies.
                             _values[index].Value -= compare;
                         }
-                        profits[i] += ways[j].Weight * compare;
+                        profits[i] += (ways[j] != null ? ways[j].Weight : 0) * compare;
                     }
                     // The comparison is strict, so ties keep the lowest route index. Route 0 wins
                     // when every profit is equal.
@@ -337,10 +336,11 @@ namespace ProxyChecker2.Managers
         {
             try
             {
-                // Both lookups use reference equality. If either is not found, the index is -1,
-                // the indexer throws, and the method returns false.
+                // cur is the served route's own Data; dest is the filter's, built afresh, so it is
+                // found by name. If either is not found, the index is -1, the indexer throws, and
+                // the method returns false.
                 int wayIndex = _graph.Ways.FindIndex(p => p.Data == cur);
-                int index = _excess.Table[wayIndex].FindIndex(p => p.Data == dest);
+                int index = _excess.Table[wayIndex].FindIndex(p => p.Name == dest.Name);
                 _excess.Table[wayIndex][index].Query.Add(new StatisticCost.TimeStamp() { Count = value, Time = DateTime.Now });
                 return true;
             }
@@ -417,12 +417,12 @@ namespace ProxyChecker2.Managers
             int remainingCount = count;
             foreach (AnalizeData analizeData in canServe)
             {
-                if (_aliveDict.ContainsKey(rule.Name))
+                if (_aliveDict.ContainsKey(analizeData.Name))
                 {
-                    int realCount = Math.Min(count, _aliveDict[rule.Name].Count);
+                    int realCount = Math.Min(remainingCount, _aliveDict[analizeData.Name].Count);
                     for (int i = 0; i < realCount; i++)
                     {
-                        resultList.Add(_aliveDict[rule.Name][i]);
+                        resultList.Add(_aliveDict[analizeData.Name][i]);
                     }
                     if (isDelete)
                     {
@@ -430,10 +430,10 @@ namespace ProxyChecker2.Managers
                         // copied from the front of the list.
                         for (int i = 0; i < realCount; i++)
                         {
-                            _aliveDict[rule.Name].RemoveAt(0);
+                            _aliveDict[analizeData.Name].RemoveAt(0);
                         }
                     }
-                    AddExcessValue(data, analizeData, realCount);
+                    AddExcessValue(analizeData, data, realCount);
                     remainingCount -= realCount;
                     // The loop stops once the request is fully served. Otherwise it goes on to the
                     // next candidate and records another surplus value.
