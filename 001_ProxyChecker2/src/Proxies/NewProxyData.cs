@@ -116,7 +116,7 @@ namespace ProxyChecker2.Proxies
 		public string Url { get; set; } = string.Empty;
 
 		/// <summary>
-		/// ProxyType is not copied, so clones keep the default type.
+		/// ProxyType is copied so clones keep the source protocol.
 		/// </summary>
 		public virtual object Clone()
 		{
@@ -127,6 +127,7 @@ namespace ProxyChecker2.Proxies
 			result2.Port = this.Port;
 			result2.RealIp = this.RealIp;
 			result2.Url = this.Url;
+			result2.ProxyType = this.ProxyType;
 			result2.Login = this.Login;
 			result2.Password = this.Password;
 			result2.IsProcessing = this.IsProcessing;
@@ -169,6 +170,11 @@ namespace ProxyChecker2.Proxies
 				result = ((object)this == other || this.IpPort == other.IpPort);
 			}
 			return result;
+		}
+
+		public override int GetHashCode()
+		{
+			return this.IpPort.GetHashCode();
 		}
 
 		public void DefineId()
