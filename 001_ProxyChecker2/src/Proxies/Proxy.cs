@@ -565,8 +565,8 @@ namespace ProxyChecker2.Proxies
 			}
 			set
 			{
-				// The setter writes Latency, not Speed.
-				this._proxyData.Latency = value;
+				// The setter writes Speed.
+				this._proxyData.Speed = value;
 			}
 		}
 
