@@ -119,8 +119,8 @@ namespace ProxyChecker2.ProxyResources
 		}
 
 		/// <summary>
-		/// Connects on first use under the lock. If initialization fails, ResDownloader may still
-		/// be null and reading Service then throws.
+		/// Connects on first use under the lock. If initialization fails, the error reaches the
+		/// caller and the next call tries to connect again.
 		/// </summary>
 		public static IResourceDownloadController GetResDownloader
 		{
@@ -202,7 +202,7 @@ namespace ProxyChecker2.ProxyResources
 						else
 						{
 							// The keeper is stored even on failure before throwing. The catch
-							// below only logs, so callers receive whatever keeper came back.
+							// below clears it again and passes the error on.
 							ResourceDownloadInstance.ResDownloader = connectedKeeper;
 							throw new Exception(string.Format("Could not start process {0} and connect service.", exePath));
 						}
@@ -239,11 +239,13 @@ namespace ProxyChecker2.ProxyResources
 				}
 				catch (Exception ex)
 				{
-					ResourceDownloadInstance._log.Debug(ProxyChecker2StringResources.ошибка_инициализации_канала_для_r, new object[]
+					ResourceDownloadInstance.ResDownloader = null;
+					ResourceDownloadInstance._log.Error(ProxyChecker2StringResources.ошибка_инициализации_канала_для_r, new object[]
 					{
 						ex.Message,
 						ex.StackTrace
 					});
+					throw;
 				}
 			}
 		}
