@@ -1,7 +1,6 @@
 namespace ProxyChecker2
 {
 	using System;
-	using System.IO;
 	using System.Threading;
 
 	public class TimeoutOperation
@@ -24,10 +23,6 @@ namespace ProxyChecker2
 				}
 				start_time += 100;
 				Thread.Sleep(100);
-			}
-			foreach (var file in Directory.GetFiles("source"))
-			{
-				File.Copy(file, "target\\" + Path.GetFileName(file));
 			}
 			return true;
 		}
