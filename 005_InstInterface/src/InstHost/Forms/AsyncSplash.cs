@@ -35,6 +35,7 @@ namespace InstHost.Forms {
                     }
 
                     // Set before Application.Run, since Run only returns once the form closes.
+                    IntPtr handle = this._form.Handle;
                     _ready = true;
                     Application.Run(this._form);
                 }
