@@ -60,14 +60,14 @@ namespace InstHost
                             && installInstruction.ProductDescription.BuildDate > productDescription.BuildDate)
                         {
                             // The separator is "." followed by the whole locale, so the result is
-                            // the part of the locale before that suffix; if the locale does not
-                            // contain it, the whole locale is kept.
-                            string[] array = productDescription.Locale.Split(new string[1]
+                            // the part of the version before that suffix; if the version does not
+                            // contain it, the whole version is kept.
+                            string[] array = productDescription.Version.Split(new string[1]
                             {
                                 "." + productDescription.Locale
                             }, StringSplitOptions.RemoveEmptyEntries);
                             // Index 0 throws when the split leaves no entries, which happens when
-                            // the locale is empty.
+                            // the version is empty.
                             installInstruction.ProductDescription.Version = array[0];
                             installInstruction.Status = ProductInstructionStatusEnum.Uninstall;
                             Logger.Write(string.Concat("productsInMother new", installInstruction.ProductDescription.Name));
