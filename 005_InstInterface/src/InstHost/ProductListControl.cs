@@ -184,6 +184,7 @@ namespace InstHost {
                 // items never runs the selection logic against a half-built index list.
                 lbx_ProductList.SelectedIndexChanged -= productList_SelectedIndexChanged;
                 lbx_ProductList.Items.Clear();
+                _prodListNewVersion.Clear();
 
                 if (!AppSettings.Instance.Uninstall) {
                     if (ProductLoaded.Status != ProductInstructionStatusEnum.None) {
@@ -208,7 +209,8 @@ namespace InstHost {
                         }
                     } else {
                         lbl_ProductName.Text = string.Format(@">> {0} v{1} - {2}",
-                            ProductLoaded.ProductDescription);
+                            ProductLoaded.ProductDescription, ProductLoaded.ProductDescription.Version,
+                            ProductLoaded.ProductDescription.InstallDir);
                         lbx_ProductList.Visible = false;
                         lbl_ProductName.Visible = true;
                     }
