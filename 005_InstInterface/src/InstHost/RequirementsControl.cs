@@ -168,6 +168,8 @@ namespace InstHost
                     gridItemList.Add(new GridItem(req.ExternalLink, "link"));
                 }
             }
+            try
+            {
             this.Invoke(new MethodInvoker(() =>
             {
                 gridControl.Visible = true;
@@ -184,11 +186,18 @@ namespace InstHost
                         SetShutdownPrivilege();
                         // Reboots after a 10 second timeout without forcing applications closed.
                         // The privilege must be enabled first, or the call is refused.
-                        InitiateSystemShutdownEx(null, null, 10, false, true);
+                        InitiateSystemShutdownEx(null, null, 10, false, true, 0);
                         Application.Exit();
                     }
                 }
             }));
+            }
+            catch (InvalidOperationException)
+            {
+                // The window was closed while requirements were being gathered.
+                if (!IsDisposed && !Disposing)
+                    throw;
+            }
 
             if (Program.TestSystem)
                 InstallerService.Instance.ExecutedCommand = InstallerServiceCommand.None;
@@ -351,7 +360,8 @@ namespace InstHost
                 string lpMessage,
                 int dwTimeout,
                 bool bForceAppsClosed,
-                bool bRebootAfterShutdown
+                bool bRebootAfterShutdown,
+                int dwReason
             );
 
         void View_CustomRowCellEdit(object sender, CustomRowCellEditEventArgs e)
