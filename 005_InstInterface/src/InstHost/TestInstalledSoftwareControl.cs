@@ -30,8 +30,8 @@ namespace InstHost
             // The control starts in question mode, so the Test and Skip buttons show before any
             // progress display.
             IsShowQuestion = true;
-            // The handler stays attached to a static event, so the service holds this control
-            // alive and can call into it after Dispose.
+            // The handler is attached to a static event and detached in Dispose, so the service
+            // does not hold this control alive after Dispose.
             SupportLib.Services.InstallerService.OnCommand +=
                 InstallerService_OnCommand;
         }
@@ -74,6 +74,10 @@ namespace InstHost
         protected override void Dispose(bool disposing) {
             if (disposing && (components != null)) {
                 components.Dispose();
+            }
+            if (disposing) {
+                SupportLib.Services.InstallerService.OnCommand -=
+                    InstallerService_OnCommand;
             }
             base.Dispose(disposing);
         }
