@@ -117,8 +117,10 @@ namespace InstInterface.InstallerActions
                     String dir = Path.GetDirectoryName(FcH.SourcePath.FullName);
                     if (!Directory.Exists(dir))
                         Directory.CreateDirectory(dir);
-                    // Move fails if a file already sits at the original path. The catch then stops
-                    // the rollback, and any later entries stay in the backup folder.
+                    // A file already at the original path is removed first so the backup can be
+                    // moved back over it.
+                    if (File.Exists(FcH.SourcePath.FullName))
+                        File.Delete(FcH.SourcePath.FullName);
                     File.Move(FcH.BackupPath.FullName, FcH.SourcePath.FullName);
                 }
             }
