@@ -120,7 +120,7 @@ namespace InstInterface.InstallerActions
                     {
                         object objVersion = clientVersion.GetValue("Version");
                         var iInstall = (int)clientVersion.GetValue("Install");
-                        if (((string)objVersion).StartsWith("4.5") && iInstall == 1)
+                        if (new Version((string)objVersion) >= new Version(4, 5) && iInstall == 1)
                             versions.Add(".NET Framework 4.5");
                     }
                 }
