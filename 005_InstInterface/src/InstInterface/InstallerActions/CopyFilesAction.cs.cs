@@ -82,7 +82,7 @@ namespace InstInterface.InstallerActions
                 // target folders in place.
                 foreach (var fsInfo in RelativePathList)
                 {
-                    String targetPath = TargetDir + "\\" + fsInfo.Name;
+                    String targetPath = TargetDir + "\\" + fsInfo;
 
                     // Если у файла нет поддиректории - не создаем папку
                     if (!(fsInfo is DirectoryInfo))
