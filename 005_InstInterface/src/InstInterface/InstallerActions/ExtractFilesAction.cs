@@ -46,9 +46,15 @@ namespace InstInterface.InstallerActions
         /// <summary>
         /// Holds everything Do created or wrote, in creation order: the new target folder,
         /// directories from entries, parent folders made for files, and every extracted file,
-        /// including ones kept because Overwrite was false. Undo deletes exactly this list.
+        /// including ones kept because Overwrite was false (they are registered with the product).
+        /// Undo deletes this list but for those kept files.
         /// </summary>
         private readonly List<FileSystemInfo> paths = new List<FileSystemInfo>();
+
+        /// <summary>
+        /// Files this run wrote; Undo deletes only these.
+        /// </summary>
+        private readonly List<string> writtenFiles = new List<string>();
 
         /// <summary>
         /// True, если необходимо выполнить регистрацию распакованных файлов. DLL и EXE файлы
@@ -78,6 +84,7 @@ namespace InstInterface.InstallerActions
         public override bool Do()
         {
             paths.Clear();
+            writtenFiles.Clear();
 
             // Only a folder created here is recorded. An existing target folder is never added to
             // paths, so Undo leaves it in place.
@@ -225,16 +232,21 @@ namespace InstInterface.InstallerActions
                         {
                             using (FileStream fs = fi.Create())
                             {
-                                byte[] buffer = new byte[zipStream.Length];
-                                zipStream.Read(buffer, 0, buffer.Length);
-                                fs.Write(buffer, 0, buffer.Length);
+                                byte[] buffer = new byte[4096];
+                                int count;
+                                while ((count = zipStream.Read(buffer, 0, buffer.Length)) > 0)
+                                {
+                                    fs.Write(buffer, 0, count);
+                                }
 
                                 fs.Close();
                             }
+
+                            // Only a file actually written here is deleted by Undo, so an
+                            // existing file kept because Overwrite was false stays.
+                            writtenFiles.Add(fi.FullName);
                         }
 
-                        // An existing file is added even when Overwrite is false and it was not
-                        // rewritten, so Undo will delete it too.
                         paths.Add(fi);
                         filesCounter++;
 
@@ -323,9 +335,20 @@ namespace InstInterface.InstallerActions
             }
             else
             {
-                // This call is outside the try block, so a missing or locked archive file throws
-                // out of Do instead of returning false.
-                s = File.Open(ArchivePath, FileMode.Open);
+                // The archive is only read. A missing or locked archive file makes Do return false.
+                try
+                {
+                    s = File.Open(ArchivePath, FileMode.Open, FileAccess.Read, FileShare.Read);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Write(Name + " failed! " + ex, Logger.MessageStatus.Error);
+                    if (Processor != null)
+                    {
+                        Processor.InstallProcessError("Archive not found");
+                    }
+                    s = null;
+                }
             }
             return s;
         }
@@ -364,7 +387,8 @@ namespace InstInterface.InstallerActions
             {
                 try
                 {
-                    File.Delete(files[i].FullName);
+                    if (writtenFiles.Contains(files[i].FullName))
+                        File.Delete(files[i].FullName);
                 }
                 catch (Exception ex)
                 {
