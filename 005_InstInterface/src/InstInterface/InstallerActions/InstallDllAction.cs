@@ -162,6 +162,16 @@ namespace InstInterface.InstallerActions
                         Processor.ReportProgress(string.Format("Start optimalization for dll {0}... ",Path.GetFileName(s)), StartPercent,false);
 
                     proc.Start();
+                    // Output is drained while the tool runs, so a full pipe cannot block it.
+                    string output = "";
+                    try
+                    {
+                        StreamReader reader = new StreamReader(proc.StandardOutput.BaseStream);
+                        output = reader.ReadToEnd();
+                    }
+                    catch
+                    {
+                    }
                     // Waits with no timeout, so a tool that hangs stops the installer on this
                     // library.
                     proc.WaitForExit();
@@ -170,9 +180,8 @@ namespace InstInterface.InstallerActions
                         string errorStr = "";
                         try
                         {
-                            // Output is read only after the process exits.
-                            StreamReader reader = new StreamReader(proc.StandardOutput.BaseStream);
-                            errorStr = reader.ReadToEnd();
+                            // Output was read before the process exited.
+                            errorStr = output;
 
                         }
                         catch
