@@ -37,10 +37,10 @@ namespace InstInterface.InstallerActions
                     // silently so one failure does not stop the loop.
                     try
                     {
-                        // This is a substring match on the full path, so any process whose
-                        // executable path contains the installation folder path is killed,
-                        // including ones in sibling folders whose names start with the same text.
-                        if (process.MainModule.FileName.Contains(Path.GetFullPath(WorkingDirectory)))
+                        // Only processes whose executable lies inside the installation folder
+                        // (the folder path followed by a separator) are killed.
+                        string folder = Path.GetFullPath(WorkingDirectory).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                        if (process.MainModule.FileName.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
                         {
                             Logger.Write("Остановка процесса " + process.ProcessName);
                             process.Kill();
