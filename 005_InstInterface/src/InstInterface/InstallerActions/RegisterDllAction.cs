@@ -28,8 +28,8 @@ namespace InstInterface.InstallerActions
 
         public override bool Do()
         {
-            String path2 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\System32";
-            String path = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\SysWOW64";
+            String path2 = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\System32\\";
+            String path = System.Environment.GetEnvironmentVariable("SystemRoot") + "\\SysWOW64\\";
 
             // System32 is handled first, and a failure there skips SysWOW64 entirely.
             if (!registerDll(path2, LibDirectory, LibName)) return false;
@@ -61,8 +61,7 @@ namespace InstInterface.InstallerActions
             try
             {
                 // Paths are joined by plain concatenation, so fromDirectory must end with a path
-                // separator; systemDirectory never does, so the target name is glued to the folder
-                // name.
+                // separator, as systemDirectory does.
                 File.Copy(fromDirectory + libName, systemDirectory + libName, true);
             }
             catch (System.Exception exp)
