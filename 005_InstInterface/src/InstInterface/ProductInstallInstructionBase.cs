@@ -213,14 +213,13 @@ namespace InstInterface
 		/// <returns>The image</returns>
 		public Image Base64ToImage ( string base64String )
 		{
-			// Throws FormatException on invalid Base64 input. The image is read from the stream
-			// while it is still open inside the using block.
+			// Throws FormatException on invalid Base64 input. The stream is left open, because
+			// the image reads from it for as long as the image is in use.
 			byte[] defBinary = Convert.FromBase64String(base64String);
-			using ( MemoryStream ms = new MemoryStream(defBinary, 0, defBinary.Length) )
-			{
-				ms.Write(defBinary, 0, defBinary.Length);
-				return Image.FromStream(ms, true);
-			}
+			MemoryStream ms = new MemoryStream(defBinary, 0, defBinary.Length);
+			ms.Write(defBinary, 0, defBinary.Length);
+			ms.Position = 0;
+			return Image.FromStream(ms, true);
 		}
 
 
@@ -269,11 +268,11 @@ namespace InstInterface
 			else
 			{
 				string[] pathParts = UpdatedProduct.InstallDir.Split(new string[] {"/"}, StringSplitOptions.RemoveEmptyEntries);
-				// Keeps all but the last three segments of the installed folder, so
-				// "C:/Apps/Data/en_Prod_1.0" (four parts) becomes "C:", the root that
-				// InstallProductPath rebuilds from. Fewer than three parts gives a negative count
+				// Keeps all but the last two segments of the installed folder, so
+				// "C:/Apps/Data/en_Prod_1.0" (four parts) becomes "C:/Apps", the root that
+				// InstallProductPath rebuilds from. Fewer than two parts gives a negative count
 				// and throws.
-				InstructionProcessor.InstallPath = string.Join("/", pathParts, 0, pathParts.Length - 3);
+				InstructionProcessor.InstallPath = string.Join("/", pathParts, 0, pathParts.Length - 2);
 			}
 
 			actions.AddRange(UpdateActions());
@@ -347,10 +346,9 @@ namespace InstInterface
 					postActionsThread.Start();
 
 					int waitSeconds = 0;
-					// The loop checks only for ThreadState.Running, so it exits as soon as
-					// PostActions is no longer in that state (for example, while it sleeps or
-					// waits). It does not wait for the work to finish.
-					while ( postActionsThread.ThreadState == ThreadState.Running )
+					// The loop polls while the thread is alive, so it waits for PostActions to
+					// finish even while it sleeps or waits.
+					while ( postActionsThread.IsAlive )
 					{
 						Thread.Sleep(1000);
 						waitSeconds++;
