@@ -21,7 +21,7 @@ namespace InstInterface
             string[] VNK = sourceKey.GetValueNames();
             for (int i = 0; i < VNK.Length; ++i)
             { string valueName = VNK[i];
-                object value = sourceKey.GetValue(valueName);
+                object value = sourceKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 // Storing the kind keeps types such as DWord versus String when the value is
                 // written back.
                 RegistryValueKind kind = sourceKey.GetValueKind(valueName);
@@ -47,19 +47,19 @@ namespace InstInterface
             // The hive is chosen by the prefix of the stored full name; the remainder after
             // removing the prefix is passed to CreateSubKey.
             if (dump.Name.StartsWith(@"HKEY_CLASSES_ROOT"))
-            {newKey = Registry.ClassesRoot.CreateSubKey(dump.Name.Replace(@"HKEY_CLASSES_ROOT", ""));}
+            {newKey = Registry.ClassesRoot.CreateSubKey(dump.Name.Substring(@"HKEY_CLASSES_ROOT".Length).TrimStart('\\'));}
             else
             {if (dump.Name.StartsWith(@"HKEY_CURRENT_CONFIG"))
-            {newKey = Registry.CurrentConfig.CreateSubKey(dump.Name.Replace(@"HKEY_CURRENT_CONFIG", ""));}
+            {newKey = Registry.CurrentConfig.CreateSubKey(dump.Name.Substring(@"HKEY_CURRENT_CONFIG".Length).TrimStart('\\'));}
             else
             {if (dump.Name.StartsWith(@"HKEY_CURRENT_USER"))
-            {newKey = Registry.CurrentUser.CreateSubKey(dump.Name.Replace(@"HKEY_CURRENT_USER", ""));}
+            {newKey = Registry.CurrentUser.CreateSubKey(dump.Name.Substring(@"HKEY_CURRENT_USER".Length).TrimStart('\\'));}
             else
             {if (dump.Name.StartsWith(@"HKEY_LOCAL_MACHINE"))
-            {newKey = Registry.LocalMachine.CreateSubKey(dump.Name.Replace(@"HKEY_LOCAL_MACHINE", ""));}
+            {newKey = Registry.LocalMachine.CreateSubKey(dump.Name.Substring(@"HKEY_LOCAL_MACHINE".Length).TrimStart('\\'));}
             else
             {if (dump.Name.StartsWith(@"HKEY_USERS"))
-            {newKey = Registry.Users.CreateSubKey(dump.Name.Replace(@"HKEY_USERS", ""));}}}}}
+            {newKey = Registry.Users.CreateSubKey(dump.Name.Substring(@"HKEY_USERS".Length).TrimStart('\\'));}}}}}
             // A name matching none of the five hives gives null and nothing is written.
             if (newKey == null)
             { return null; }
