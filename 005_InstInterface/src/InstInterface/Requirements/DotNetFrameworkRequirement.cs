@@ -58,19 +58,11 @@ namespace InstInterface.Requirements
                             if (_release >= 378389) _versions.Add("4.5");
                             if (_release >= 378675) _versions.Add("4.5.1");
                             if (_release >= 379893) _versions.Add("4.5.2");
-                            // This branch is taken only when Major equals both 6 and 3, which can
-                            // never be true, so the lower thresholds below are never used.
-                            if ((Environment.OSVersion.Version.Major == 6) && (Environment.OSVersion.Version.Major == 3))
-                            {
-                                if (_release >= 393295) _versions.Add("4.6");
-                                if (_release >= 394254) _versions.Add("4.6.1");
-                                if (_release >= 394802) _versions.Add("4.6.2");
-                            } else
-                            {
-                                if (_release >= 393297) _versions.Add("4.6");
-                                if (_release >= 394271) _versions.Add("4.6.1");
-                                if (_release >= 394806) _versions.Add("4.6.2");
-                            }
+                            // The Windows 10 numbers are the lowest of each version and lie above
+                            // every Release of the version before, so they hold on any OS.
+                            if (_release >= 393295) _versions.Add("4.6");
+                            if (_release >= 394254) _versions.Add("4.6.1");
+                            if (_release >= 394802) _versions.Add("4.6.2");
                         }
                     }
                 }
