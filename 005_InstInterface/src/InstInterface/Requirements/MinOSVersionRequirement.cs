@@ -51,7 +51,9 @@ namespace InstInterface.Requirements
                 // Environment.OSVersion.Version, which has a service pack only if the running OS
                 // reports one in its revision.
                 _ver = new System.Version(Int32.Parse(_minVersion[0]), Int32.Parse(_minVersion[1]), _build, ServicePack);
-                isAvailable = Environment.OSVersion.Version.CompareTo(_ver) >= 0;
+                var _os = Environment.OSVersion.Version;
+                int _cmp = new System.Version(_os.Major, _os.Minor).CompareTo(new System.Version(_ver.Major, _ver.Minor));
+                isAvailable = _cmp > 0 || (_cmp == 0 && _os.MajorRevision >= ServicePack);
 
                 Logger.Write("Requirements.Define: " + Name + " - " + isAvailable);
             }
