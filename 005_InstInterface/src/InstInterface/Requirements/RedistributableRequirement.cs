@@ -213,7 +213,7 @@ namespace InstInterface.Requirements
                             isAvailable = false;
                             isWarning = true;
                             BreakProccess = true;
-                            WarningText = string.Format(ErrorReinstallFramework, Version);
+                            WarningText = string.Format(Loc.ErrorReinstallFramework, Version);
                             ExternalLink = Link;
                         }
                         else
