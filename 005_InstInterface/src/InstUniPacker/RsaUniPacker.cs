@@ -382,7 +382,7 @@ namespace InstUniPacker
 
                         count = br.Read(bf, 0, 32768);
 
-                        ell.AddRange(bf);
+                        ell.AddRange(bf.Take(count));
                     }
 
                     result.DecriptionResult = BytesToString(ell.ToArray());
