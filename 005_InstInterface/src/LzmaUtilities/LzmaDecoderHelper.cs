@@ -37,7 +37,7 @@ namespace LzmaUtilities {
                     // Everything after the 13 header bytes is handed to the decoder.
                     long inSize = input.Length - input.Position;
                     decoder.Code(input, output, inSize, outSize, null);
-                    return output.GetBuffer();
+                    return output.ToArray();
                 }
                 finally {
                     if (output != null) {
