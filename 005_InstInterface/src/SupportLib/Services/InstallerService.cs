@@ -136,7 +136,7 @@ using InstInterface;
             byte[] buffer = new byte[1024];
             IntPtr pipe = CreateNamedPipe("\\\\.\\pipe\\360529F6-98BD-473D-86E9-573FAAD95AAC", 3u, 0u, 1u, 16384u, 16384u, 0u, IntPtr.Zero);
             isThreadClosed = false;
-            while (pipe != IntPtr.Zero || !isThreadClosed)
+            while (pipe != IntPtr.Zero && pipe != new IntPtr(-1) && !isThreadClosed)
             {
                if (!ConnectNamedPipe(pipe, IntPtr.Zero) && GetLastError() != 535u)
                {
