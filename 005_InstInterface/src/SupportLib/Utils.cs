@@ -104,14 +104,15 @@ namespace SupportLib
 				// without touching the registry.
 				if (ioE.Message.Contains("This implementation is not part of the Windows Platform FIPS validated"))
 				{
+					try
+					{
 					using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\Lsa", true))
 					{
 						if (null != regKey)
 						{
-							// The value is cast straight to int, so it must be stored as a DWORD;
-							// a missing value or another type throws here and escapes this method,
-							// because only InvalidOperationException is caught.
-							if (0 != (int)regKey.GetValue("FIPSAlgorithmPolicy"))
+							// The value is read as a DWORD; a missing value or another type is
+							// treated as 0, so the method returns false.
+							if (0 != ((regKey.GetValue("FIPSAlgorithmPolicy") as int?) ?? 0))
 							{
 								// Writing to HKLM\...\Lsa needs write access to that key; the hash
 								// is then retried in the same process to see whether the changed
@@ -137,6 +138,11 @@ namespace SupportLib
 							}
 							return false;
 						}
+					}
+					}
+					catch (System.Security.SecurityException)
+					{
+						return false;
 					}
 				}
 				return false;
