@@ -125,7 +125,7 @@ namespace InstHost
 		{
 			if (AppSettings.CurrentSettings().Uninstall)
 			{
-				m5tEwFT4tB.Text = "Uninstallation is complete";
+				m5tEwFT4tB.Text = "This uninstallation consists of:";
 				s5DEEsrVJG.Text = "Select the Products you want to be uninstalled and click [Next] button";
 				T8m2mta1H6.Text = "Uninstallation is now complete! Click Exit to quit from Installer";
 			}
