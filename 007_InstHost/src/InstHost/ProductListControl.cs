@@ -195,6 +195,7 @@ namespace InstHost
         // selection handler against a half-filled _productNodes.
         lbxProducts.SelectedIndexChanged -= lbxProducts_SelectedIndexChanged;
         lbxProducts.Items.Clear();
+        _productNodes.Clear();
 
         if (!AppSettings.Instance.Uninstall)
         {
