@@ -161,7 +161,7 @@ namespace InstHost
                         // Asks for a reboot with a 10 second timeout without forcing apps to
                         // close, then exits the installer. It relies on the shutdown privilege
                         // enabled just before.
-                        InitiateSystemShutdownEx(null, null, 10, false, true);
+                        InitiateSystemShutdownEx(null, null, 10, false, true, 0x80040002u);
                         Application.Exit();
                     }
                 }
@@ -318,7 +318,7 @@ namespace InstHost
         #region Api
 
         [DllImport("advapi32.dll", EntryPoint = "InitiateSystemShutdownEx")]
-        private static extern int InitiateSystemShutdownEx(string lpMachineName, string lpMessage, int dwTimeout, bool bForceAppsClosed, bool bRebootAfterShutdown);
+        private static extern int InitiateSystemShutdownEx(string lpMachineName, string lpMessage, int dwTimeout, bool bForceAppsClosed, bool bRebootAfterShutdown, uint dwReason);
 
         [DllImport("advapi32.dll", ExactSpelling = true, SetLastError = true)]
         internal static extern bool AdjustTokenPrivileges(IntPtr htok, bool disall,
