@@ -129,6 +129,10 @@ namespace SupportLib
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                SupportLib.Services.InstallerService.OnCommand -= new EventHandler<SupportLib.Services.ServiceCommandArgs>(LoggedInControl_OnCommand);
+            }
             base.Dispose(disposing);
         }
 
