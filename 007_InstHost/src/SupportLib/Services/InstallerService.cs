@@ -13,7 +13,7 @@ namespace SupportLib.Services
     /// </summary>
     public class InstallerService
     {
-        private static bool stopNow;
+        private static volatile bool stopNow;
         private InstallerServiceCommand _executedCommand;
         private bool _licenseReceived;
         private static InstallerService _instance;
@@ -94,7 +94,7 @@ namespace SupportLib.Services
                 IntPtr handle = CreateNamedPipe(pipeName, 0x00000003, 0x00000000, 1, 16384 * 1,
                     16384 * 1, 0, IntPtr.Zero);
                 stopNow = false;
-                while (handle != IntPtr.Zero && !stopNow)
+                while (handle != IntPtr.Zero && handle != new IntPtr(-1) && !stopNow)
                 {
                     if (ConnectNamedPipe(handle, IntPtr.Zero) || GetLastError() == 535)
                     {
@@ -139,7 +139,7 @@ namespace SupportLib.Services
                         DisconnectNamedPipe(handle);
                     }
                 }
-                if (handle != IntPtr.Zero)
+                if (handle != IntPtr.Zero && handle != new IntPtr(-1))
                 {
                     DisconnectNamedPipe(handle);
                 }
@@ -199,7 +199,7 @@ namespace SupportLib.Services
         /// </summary>
         public void Init()
         {
-            new Thread(thread_proc).Start();
+            new Thread(thread_proc) { IsBackground = true }.Start();
         }
 
         /// <summary>
