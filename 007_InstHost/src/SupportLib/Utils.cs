@@ -263,7 +263,7 @@ namespace SupportLib
 						// "C:\App\x.dll" but not "C:\Other\y.dll".
 						fsInfo.FindAll((item) =>
 							{
-								string str = obj.installDir + @"\";
+								string str = (obj.installDir ?? "").TrimEnd('\\') + @"\";
 
 								// This collapses a triple backslash to a single one, so an
 								// InstallDir ending in a double backslash still forms a usable
