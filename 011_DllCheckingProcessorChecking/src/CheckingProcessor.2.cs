@@ -505,7 +505,7 @@ namespace DllCheckingProcessor.Checking
         /// <param name="settings">Новые настройки</param>
         public void SetSettings(CheckingProcessorSettings settings)
         {
-            lock (mCPSettings)
+            lock (mCPSettingsLock)
             {
                 mCPSettings = settings;
             }
@@ -526,6 +526,7 @@ namespace DllCheckingProcessor.Checking
         /// Настройки обработчика
         /// </summary>
         private CheckingProcessorSettings mCPSettings;
+        private readonly object mCPSettingsLock = new object();
         /// <summary>
         /// Задачи на проверку
         /// </summary>
