@@ -91,14 +91,14 @@ namespace DllCheckingProcessor.Checking
 				}
 
 				// The process kills itself once RelaxTimeout seconds have passed since the last
-				// non-empty SetTasks and both queues are empty. A RelaxTimeout of 0 turns this
+				// non-empty SetTasks, both queues are empty and the instance holds no tasks. A RelaxTimeout of 0 turns this
 				// off.
 				if ((DateTime.Now - _startTime).TotalSeconds > _settings.RelaxTimeout)
 				{
 					var delete = true;
 					lock (_tasksQueue)
 					{
-						if (_tasksQueue.Count > 0) delete = false;
+						if (_tasksQueue.Count > 0 || _instance.AllTaskSize > 0) delete = false;
 					}
 					lock (_solutionQueue)
 					{
@@ -243,9 +243,11 @@ namespace DllCheckingProcessor.Checking
 			var done = false;
 			var time = false;
 			var rIps = new List<System.Net.IPAddress>(2);
-			// The request runs on its own thread and reports back through _scriptAddress, _result
-			// and _antictrlloop.
-			var trad = new Thread(GetRequestWithoutProxy) { Priority = ThreadPriority.BelowNormal };
+			// The request runs on its own thread and reports back through locals owned by this
+			// call.
+			var result = "";
+			var failed = true;
+			var trad = new Thread(() => failed = !RequestWithoutProxy(scriptAddress, out result)) { Priority = ThreadPriority.BelowNormal };
 			trad.Start();
 			var startWait = DateTime.Now;
 			// Polls every 100 ms and gives up after 30 seconds, returning null without waiting any
@@ -259,11 +261,11 @@ namespace DllCheckingProcessor.Checking
 					time = true;
 			}
 
-			if (!done || _antictrlloop)
+			if (!done || failed)
 				return null;
 			// Each match of the settings' pattern must parse as an IP address, or Parse throws.
 			var regx = new Regex(CpSettings().Clone().RegExpForIp);
-			var matches = regx.Matches(_result);
+			var matches = regx.Matches(result);
 			for (var i = 0; i < matches.Count; i++)
 			{
 				rIps.Add(System.Net.IPAddress.Parse(matches[i].Value));
@@ -275,10 +277,17 @@ namespace DllCheckingProcessor.Checking
 
 		public void GetRequestWithoutProxy()
 		{
-			_result = "";
+			string result;
+			_antictrlloop = !RequestWithoutProxy(_scriptAddress, out result);
+			_result = result;
+		}
+
+		private static bool RequestWithoutProxy(string scriptAddress, out string result)
+		{
+			result = "";
 			try
 			{
-				var uri = new Uri(_scriptAddress);
+				var uri = new Uri(scriptAddress);
 				string serverResponse = null;
 				// Sends a bare HTTP GET for "/" over a socket to port 80 of the host. ReadToEnd
 				// returns only once the server closes the connection.
@@ -289,6 +298,7 @@ namespace DllCheckingProcessor.Checking
 					streamWriter.WriteLine("GET / HTTP/1.1");
 					streamWriter.WriteLine("Host: {0}", uri.Host);
 					streamWriter.WriteLine("Version: HTTP/1.1");
+					streamWriter.WriteLine("Connection: close");
 					streamWriter.WriteLine("");
 					streamWriter.Flush();
 
@@ -304,19 +314,19 @@ namespace DllCheckingProcessor.Checking
 				{
 					// Takes the last IPv4 match, so an address in the body wins over any in the
 					// headers.
-					_result = matches[matches.Count - 1].Value;
-					_antictrlloop = false;
+					result = matches[matches.Count - 1].Value;
+					return true;
 				}
 				else
 				{
-					// No address or any failure sets _antictrlloop, which makes GetMyRealIp return
+					// No address or any failure returns false, which makes GetMyRealIp return
 					// null.
-					_antictrlloop = true;
+					return false;
 				}
 			}
 			catch
 			{
-				_antictrlloop = true;
+				return false;
 			}
 		}
 
