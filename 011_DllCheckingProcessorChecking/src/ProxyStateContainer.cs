@@ -464,13 +464,23 @@ namespace DllCheckingProcessor.Checking
             // Next prepares at most one request per call. The phases run in a fixed order: HTTPS,
             // POST, speed, ban, DNSBL, then the rules. Each phase waits until the ones before it
             // are no longer Pending.
-            if (Finished)
+            if (Finished && !IsNeedReset)
                 return;
 
             bool isContinue = true;
 
             if (IsNeedReset)
+            {
+                Finished = false;
+                PostState = TestState.Pending;
+                HttpsState = TestState.Pending;
+                BanState = TestState.Pending;
+                SpamState = TestState.Pending;
+                SpeedState = TestState.Pending;
+                IsHttpsAliveTried = false;
+                WorkPhase = RequestPhase.None;
                 isContinue = StartAliveCheck();
+            }
 
             if (!isContinue)
                 return;
@@ -1072,15 +1082,15 @@ namespace DllCheckingProcessor.Checking
                 WasAlive = true;
                 Data.Alive = true;
 
-                if (Data.Ip == null)
-                    return SetResult(false);
-
                 //Совпадает ли внешний IP с адресом прокси
-                Data.IsSuspect = FeatureStatusEnum.Yes;
+                if (Data.Ip != null)
+                {
+                    Data.IsSuspect = FeatureStatusEnum.Yes;
 
-                for (int i = 0; i < ips.Count; i++)
-                    if (Data.Ip.ToString().Trim() == ips[i].ToString().Trim())
-                        Data.IsSuspect = FeatureStatusEnum.No;
+                    for (int i = 0; i < ips.Count; i++)
+                        if (Data.Ip.ToString().Trim() == ips[i].ToString().Trim())
+                            Data.IsSuspect = FeatureStatusEnum.No;
+                }
 
                 if (Data.Settings.CheckLatency == System.Windows.Forms.CheckState.Checked)
                     Data.Latency = Curl.Latency;

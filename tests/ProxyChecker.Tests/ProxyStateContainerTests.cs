@@ -98,6 +98,17 @@ namespace ProxyChecker.Tests
             }
 
             [Fact]
+            public void ProxyGivenByHostNameThatAnswersIsAlive()
+            {
+                var container = Start(null);
+                container.Data.Ip = null;
+                container.Data.Url = "proxy.test";
+                Answer(container, EchoPage);
+
+                Assert.True(container.Data.Alive);
+            }
+
+            [Fact]
             public void OwnAddressInPageMakesProxyTransparentAndNotElite()
             {
                 var container = Start(null);
