@@ -304,6 +304,11 @@ namespace InstHost
                                 targetProcess.WaitForInputIdle();
                         }
                         catch (Exception) { }
+                        finally
+                        {
+                            try { Vtmahp2Ht1.Resume(); }
+                            catch (Exception) { }
+                        }
 
                         // On timeout, the first report is sent with false. The state is then set
                         // to Finished, and after 2 s a second report follows with true and the
