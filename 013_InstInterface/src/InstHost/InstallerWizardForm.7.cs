@@ -164,7 +164,7 @@ namespace InstHost
         
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void DisposeForm(object a, bool b) {
-            ((XtraForm)a).Dispose(b);
+            ((InstallerWizardForm)a).Dispose(b);
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
