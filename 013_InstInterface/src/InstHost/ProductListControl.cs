@@ -260,6 +260,7 @@ namespace InstHost
                 // does not fire it against a half-built _productsLB.
                 this.lBox.SelectedIndexChanged -= new System.EventHandler(this.ProductChange);
                 this.lBox.Items.Clear();
+                _productsLB.Clear();
 
 				if (!AppSettings.Instance.Uninstall)
 				{
