@@ -182,7 +182,8 @@ namespace InstHost
 						EnableShutdownPrivilege();
 						// Reboots with a 10-second timeout and does not force apps to close. The
 						// installer then exits on its own.
-						InitiateSystemShutdownEx(null, null, 10, false, true);
+						// Reason: SHTDN_REASON_MAJOR_APPLICATION | SHTDN_REASON_MINOR_INSTALLATION | SHTDN_REASON_FLAG_PLANNED.
+						InitiateSystemShutdownEx(null, null, 10, false, true, 0x80040002u);
 						Application.Exit();
 					}
 				}
@@ -249,7 +250,7 @@ namespace InstHost
 		}
 
 		[DllImport("advapi32.dll")]
-		static extern int InitiateSystemShutdownEx(string lpMachineName, string lpMessage, int dwTimeout, bool bForceAppsClosed, bool bRebootAfterShutdown);
+		static extern int InitiateSystemShutdownEx(string lpMachineName, string lpMessage, int dwTimeout, bool bForceAppsClosed, bool bRebootAfterShutdown, uint dwReason);
 
 		/// <summary>
 		/// Pack = 1 matches the native TOKEN_PRIVILEGES layout with one LUID_AND_ATTRIBUTES entry:
