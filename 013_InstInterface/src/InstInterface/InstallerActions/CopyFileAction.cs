@@ -55,6 +55,9 @@ namespace InstInterface.InstallerActions
         }
 
 
+        private bool _copyAttempted; // Do started copying to CopyFilePath
+        private string _backupPath; // Copy of the file that was at CopyFilePath before Do
+
         /// <summary>
         /// Выполняет установку компонента продукта.
         /// </summary>
@@ -64,8 +67,17 @@ namespace InstInterface.InstallerActions
             {
                 this.Processor.ReportProgress("Копирование файла...", StartPercent, true);
 
-                // An existing file at CopyFilePath is replaced without a backup, so a file that
-                // was there before the install is lost and Undo deletes it as well.
+                // An existing file at CopyFilePath is saved to a temporary copy first, so Undo
+                // can put it back.
+                _copyAttempted = false;
+                _backupPath = null;
+                if (File.Exists(CopyFilePath))
+                {
+                    string backup = Path.GetTempFileName();
+                    File.Copy(CopyFilePath, backup, true);
+                    _backupPath = backup;
+                }
+                _copyAttempted = true;
                 File.Copy(FilePath, CopyFilePath, true);
 
                 this.Processor.ReportProgress("Копирование файла завершено.", EndPercent, true);
@@ -89,9 +101,17 @@ namespace InstInterface.InstallerActions
         {
             try
             {
-                // This deletes the target even if Do never ran or failed. Errors are ignored so
-                // the rest of the rollback can go on.
-                File.Delete(this.CopyFilePath);
+                // A file that existed before Do is restored; otherwise the target is deleted only
+                // if Do tried to copy. Errors are ignored so the rest of the rollback can go on.
+                if (_backupPath != null)
+                {
+                    File.Copy(_backupPath, this.CopyFilePath, true);
+                    File.Delete(_backupPath);
+                    _backupPath = null;
+                }
+                else if (_copyAttempted)
+                    File.Delete(this.CopyFilePath);
+                _copyAttempted = false;
             }
             catch (Exception)
             { }
