@@ -124,10 +124,10 @@ namespace InstInterface.InstallerActions
                 {
                     if (path is DirectoryInfo)
                     {
-                        // Only folders directly under TargetDir are created here, by their Name.
+                        // Folders are created here by the path they were given, relative to TargetDir.
                         // Files in nested subfolders need those folders listed in RelativePathList
                         // themselves.
-                        string tempPath = TargetDir + @"\" + path.Name;
+                        string tempPath = TargetDir + @"\" + path;
                         if (!Directory.Exists(tempPath))
                         {
                             Directory.CreateDirectory(tempPath);
