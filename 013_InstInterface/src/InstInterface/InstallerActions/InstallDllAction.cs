@@ -108,15 +108,16 @@ namespace InstInterface.InstallerActions
 									// Each library is compiled one at a time; the next one starts
 									// only after this process exits.
 									process.Start();
+									string output = process.StandardOutput.ReadToEnd();
 									process.WaitForExit();
 									if (process.ExitCode != 0)
 									{
 										string text4 = "";
-										// Output is read only after a non-zero exit, for the log.
+										// Output is drained before waiting and used after a non-zero exit, for the log.
 										// A failed read leaves it empty.
 										try
 										{
-											text4 = new StreamReader(process.StandardOutput.BaseStream).ReadToEnd();
+											text4 = output;
 										}
 										catch
 										{
