@@ -98,6 +98,7 @@ namespace InstInterface.InstallerActions
                                                                                                                                 uninstallKey.CreateSubKey(key))
                     {
                         tKey.SetValue(@"Local", key);
+                        tKey.SetValue(@"DisplayName", Product.ProductDescription.Name);
                         tKey.SetValue(@"InstallLocation", productLinkPath);
                         tKey.SetValue(@"UninstallString", productLinkPath + @"Uninstall.exe");
                         // key always contains two underscores, so this check never skips
@@ -145,10 +146,8 @@ namespace InstInterface.InstallerActions
         {
             try
             {
-                // This name has an "InstallMaker_" prefix and no locale, unlike the uninstall
-                // entry Do creates, so the entry removed here is a different one from that written
-                // by Do.
-                string key = string.Format(@"InstallMaker_{0}_{1}", Product.ProductDescription.Name, Product.ProductDescription.Version);
+                // Name, locale, version order, matching the uninstall entry Do creates.
+                string key = string.Format(@"{0}_{1}_{2}", Product.ProductDescription.Name, Product.ProductDescription.Locale, Product.ProductDescription.Version);
                 string productDescriptionKeyName = string.Format(@"{0}_{1}_{2}", ((ProductDescription)Product.ProductDescription).Locale, Product.ProductDescription.Name, Product.ProductDescription.Version);
                 string manufacturerKeyName = string.Concat(@"Software\", Product.ProductDescription.Manufacturer);
 
