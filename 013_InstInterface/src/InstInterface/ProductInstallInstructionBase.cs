@@ -290,14 +290,14 @@ namespace InstInterface
             byte[] image = Convert.FromBase64String(base64String);
 
             // Convert byte[] to Image
-            using (MemoryStream ms = new MemoryStream(image, 0, image.Length))
+            MemoryStream ms = new MemoryStream(image, 0, image.Length);
             {
                 // The stream was already created over these bytes. This write overwrites them with
                 // the same data and leaves the position at the end. Image.FromStream with
                 // validation still reads the image.
                 ms.Write(image, 0, image.Length);
-                // GDI+ needs the stream open for as long as the Image is used. The image is
-                // returned after the using block disposes the stream.
+                // GDI+ needs the stream open for as long as the Image is used, so the stream is
+                // left open and is released together with the image.
                 return Image.FromStream(ms, true);
             }
         }
