@@ -92,7 +92,7 @@ namespace InstInterface
 					// Kind is stored along with the value so it is written back with the same
 					// registry type.
 					valueKind = sourceKey.GetValueKind(valueName);
-					valueValue = sourceKey.GetValue(valueName);
+					valueValue = sourceKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
 				
 				
 
