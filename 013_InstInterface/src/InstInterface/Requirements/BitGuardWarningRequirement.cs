@@ -11,9 +11,9 @@ namespace InstInterface.Requirements
 		{
 			try
 			{
-				// Process names carry no ".exe", so the comparison is made against the full string
-				// as written.
-				if (DotNet4Replacement.Linq.ToList<Process>(Process.GetProcesses()).Find(item => !string.IsNullOrEmpty(item.ProcessName) && (item.ProcessName.ToLowerInvariant() == "BitGuardSvc.exe".ToLowerInvariant())) != null)
+				// Process names carry no ".exe", so the comparison is made against the name
+				// without it.
+				if (DotNet4Replacement.Linq.ToList<Process>(Process.GetProcesses()).Find(item => !string.IsNullOrEmpty(item.ProcessName) && (item.ProcessName.ToLowerInvariant() == "BitGuardSvc".ToLowerInvariant())) != null)
 				{
 					base.isWarning = true;
 					base.WarningText = Resources.RequirementBitguardWarningText;
