@@ -66,12 +66,12 @@ namespace InstInterface.Requirements
                         if ((int)subkey.GetValue("Install") == 1)
                             result.Add("v3.5");
 
-                    subkey = localKey.OpenSubKey("Client");
+                    subkey = localKey.OpenSubKey("v4\\Client");
                     if (subkey != null)
                         if ((int)subkey.GetValue("Install") == 1)
                             result.Add("v4.0.0");
 
-                    subkey = localKey.OpenSubKey("Full");
+                    subkey = localKey.OpenSubKey("v4\\Full");
 
                     if (subkey != null)
                     {
@@ -91,31 +91,14 @@ namespace InstInterface.Requirements
                             if (release >= 379893)
                                 result.Add("v4.5.2");
 
-                            // Both sides test Major, so this branch is taken only if Major is 6
-                            // and 3 at once; every machine gets the second set of thresholds.
-                            if (System.Environment.OSVersion.Version.Major == 6 && System.Environment.OSVersion.Version.Major == 3)
-                            {
-                                if (release >= 393295)
-                                    result.Add("v4.6.0");
-
-                                if (release >= 394254)
-                                    result.Add("v4.6.1");
-
-                                if (release >= 394802)
-                                    result.Add("v4.6.2");
-                            }
-                            else
-                            {
-
-                                if (release >= 393297)
-                                    result.Add("v4.6.0");
-
-                                if (release >= 394271)
-                                    result.Add("v4.6.1");
-
-                                if (release >= 394806)
-                                    result.Add("v4.6.2");
-                            }
+                            // The Windows 10 numbers are the lowest of each version and lie above
+                            // every Release of the version before, so they hold on any OS.
+                            if (release >= 393295)
+                                result.Add("v4.6.0");
+                            if (release >= 394254)
+                                result.Add("v4.6.1");
+                            if (release >= 394802)
+                                result.Add("v4.6.2");
                         }
                     }
                 }
