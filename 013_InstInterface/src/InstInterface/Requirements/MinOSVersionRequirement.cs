@@ -62,10 +62,10 @@ namespace InstInterface.Requirements
             try
             {
                 var splittedValue = osVersions[Version].Split('.');
-                // ServicePack becomes the revision, so WindowsXP with 2 gives 5.1.2600.2 and is
-                // compared with the full OS version including its revision.
+                // ServicePack fills the high 16 bits of the revision, so WindowsXP with 2 gives 5.1.2600.131072
+                // and is compared with the full OS version including its revision.
                 v = new Version(int.Parse(splittedValue[0]), int.Parse(splittedValue[1]), int.Parse(splittedValue[2]),
-                    ServicePack);
+                    ServicePack << 16);
                 // Version.CompareTo compares major, minor, build and revision in that order; the
                 // first part that differs decides.
                 isAvailable = Environment.OSVersion.Version.CompareTo(v) >= 0;
