@@ -105,7 +105,7 @@ namespace SupportLib
                         
                         // The reset is only attempted when the stored Type value is non-zero. If
                         // it is already zero, there is nothing left to try.
-                        if ((int)val != 0)
+                        if (val != null && (int)val != 0)
                         {
                             k.SetValue("Type", 0);
                             
