@@ -136,8 +136,10 @@ namespace InstInterface.InstallerActions
 					string dir = Path.GetDirectoryName(p.SourcePath.FullName);
 					if (!Directory.Exists(dir))
 						Directory.CreateDirectory(dir);
-					// Move fails if the source file still exists; the exception aborts the
-					// remaining restores and is only logged.
+					// A file installed over the original is removed first so Move can put the
+					// backup back; an exception aborts the remaining restores and is only logged.
+					if (File.Exists(p.SourcePath.FullName))
+						File.Delete(p.SourcePath.FullName);
 					File.Move(p.BackupPath.FullName, p.SourcePath.FullName);
 				}
 			}
