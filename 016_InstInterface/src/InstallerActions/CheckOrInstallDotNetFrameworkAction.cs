@@ -121,20 +121,20 @@ namespace InstInterface.InstallerActions
                     if (sub_key != null && (int)sub_key.GetValue("Install") == 1)
                         versions.Add("3.0");
 
-                    // The "3.5" entry is taken from the v4\Full key, so it is present exactly when
-                    // v4\Full has Install == 1.
-                    sub_key = installed_versions.OpenSubKey(@"v4\Full");
+                    // The "3.5" entry is taken from the v3.5 key, so it is present exactly when
+                    // v3.5 has Install == 1.
+                    sub_key = installed_versions.OpenSubKey(@"v3.5");
                     if (sub_key != null && (int)sub_key.GetValue("Install") == 1)
                         versions.Add("3.5");
 
                     sub_key = installed_versions.OpenSubKey(@"v4\Full");
                     if (sub_key != null)
                     {
-                        // Only a Version beginning with "4.0." yields "4.0"; a later 4.x build
-                        // under the same key adds nothing here.
+                        // Any Version beginning with "4." yields "4.0", so a later 4.x build
+                        // under the same key also counts as version 4.
                         string release = (string)sub_key.GetValue("Version");
                         int install = (int)sub_key.GetValue("Install");
-                        if (release.StartsWith("4.0.") && install == 1)
+                        if (release.StartsWith("4.") && install == 1)
                             versions.Add("4.0");
                     }
                 }
