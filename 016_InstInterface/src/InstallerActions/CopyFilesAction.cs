@@ -142,7 +142,7 @@ namespace InstInterface.InstallerActions
 					{
 						continue;
 					}
-					text = TargetDir + @"\" + current.Name;
+					text = TargetDir + @"\" + current;
 					// Existing folders are skipped and left out of PathList for the same reason.
 					if (Directory.Exists(text))
 					{
