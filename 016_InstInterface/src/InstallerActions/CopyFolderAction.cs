@@ -13,6 +13,7 @@ namespace InstInterface.InstallerActions
     public class CopyFolderAction : InstallerAction
     {
         private List<string> _copiedFiles;
+        private Dictionary<string, string> _backups;
         private string _folderPath;
         private string _copyFolderPath;
         private List<string> _whiteList;
@@ -64,6 +65,7 @@ namespace InstInterface.InstallerActions
 
                     // Only files copied by this run are recorded; Undo deletes nothing else.
                     _copiedFiles = new List<string>();
+                    _backups = new Dictionary<string, string>();
 
                     string[] files = Directory.GetFiles(FolderPath);
                     for (int i = 0; i < files.Length; i++) {
@@ -90,8 +92,7 @@ namespace InstInterface.InstallerActions
                             continue;
 
                         string copyPath = Path.Combine(CopyFolderPath, fileName);
-                        File.Copy(files[i], copyPath, true);
-                        _copiedFiles.Add(copyPath);
+                        CopyTracked(files[i], copyPath);
                     }
 
                     if (!NotCopySubDirectories) {
@@ -130,8 +131,7 @@ namespace InstInterface.InstallerActions
                                 if (!File.Exists(filePath))
                                     continue;
 
-                                File.Copy(filePath, copyPath, true);
-                                _copiedFiles.Add(copyPath);
+                                CopyTracked(filePath, copyPath);
                             }
 
                             // Children are queued after this folder's files are copied, so each
@@ -167,6 +167,9 @@ namespace InstInterface.InstallerActions
                 foreach (string file in _copiedFiles) {
                     if (File.Exists(file))
                         File.Delete(file);
+                    string backup;
+                    if (_backups != null && _backups.TryGetValue(file, out backup) && File.Exists(backup))
+                        File.Move(backup, file);
                 }
                 // Only an empty target root is removed; created subfolders remain, so a copied
                 // tree usually leaves the root in place.
@@ -176,6 +179,16 @@ namespace InstInterface.InstallerActions
             }
             catch (Exception ex) { }
             this.Processor.ReportProgress("Delete copied files", this.StartPercent, true);
+        }
+
+        private void CopyTracked(string source, string copyPath) {
+            if (File.Exists(copyPath)) {
+                string backup = Path.GetTempFileName();
+                File.Copy(copyPath, backup, true);
+                _backups[copyPath] = backup;
+            }
+            File.Copy(source, copyPath, true);
+            _copiedFiles.Add(copyPath);
         }
     }
 }
