@@ -63,8 +63,12 @@ namespace ProxyChecker.Tests
         public void AFailingActionStopsTheRunAndRollbackUndoesTheStepsBeforeIt()
         {
             // The uninstaller pack lacks the uninstaller, so creating it fails after the product
-            // was registered and extracted.
-            UsePayload(dir, Zip("Settings/"), Zip("readme.txt"));
+            // was registered and extracted. A settings file the user already has is kept.
+            string userSettings = "settings" + Guid.NewGuid().ToString("N") + ".xml";
+            string userFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "CyneRex", "ProxyChecker", "3", userSettings);
+            Directory.CreateDirectory(Path.GetDirectoryName(userFile));
+            File.WriteAllText(userFile, "user");
+            UsePayload(dir, Zip("Settings/", userSettings), Zip("readme.txt"));
             var processor = new Processor(dir);
             var install = Run(new Instructions.Instructions(), ProductInstructionStatusEnum.Install, processor);
             Assert.NotEmpty(processor.Errors);
@@ -77,6 +81,8 @@ namespace ProxyChecker.Tests
             Assert.False(File.Exists(install.InstallProductPath + "Progs\\ProxyChecker.exe"));
             ProductDescription registered;
             Assert.False(IsRegistered(out registered));
+            Assert.Equal("user", File.ReadAllText(userFile));
+            File.Delete(userFile);
         }
 
         [Fact]

@@ -27,6 +27,11 @@ namespace InstInterface.InstallerActions
         private readonly List<System.IO.FileSystemInfo> pathList = new List<System.IO.FileSystemInfo>();
 
         /// <summary>
+        /// Files this run wrote; Undo deletes only these, not files kept because Overwrite is off.
+        /// </summary>
+        private readonly List<string> writtenFiles = new List<string>();
+
+        /// <summary>
         /// Возвращает имя действия.
         /// </summary>
         public override string Name
@@ -172,6 +177,7 @@ namespace InstInterface.InstallerActions
             
             // The list is cleared so a repeated Do records only the items from this run.
             pathList.Clear();   
+            writtenFiles.Clear();
 
             if (!System.IO.Directory.Exists(targetDir))
             {
@@ -314,17 +320,21 @@ namespace InstInterface.InstallerActions
                         {
                             using (System.IO.FileStream streamWriter = fileInfo.Create())
                             {
-                                // The buffer is sized from the entry's declared uncompressed
-                                // length, and the whole entry is written in one call.
-                                byte[] data = new byte[oZipInput.Length];
+                                // The entry is written as each read returns data; a fixed buffer
+                                // also serves an entry whose size is stored after its data.
+                                byte[] data = new byte[4096];
+                                int size;
                                 //читаем из потока в массив байт
-                                oZipInput.Read(data, 0, data.Length);
-                                //записываем файл
-                                streamWriter.Write(data, 0, data.Length);
+                                while ((size = oZipInput.Read(data, 0, data.Length)) > 0)
+                                {
+                                    //записываем файл
+                                    streamWriter.Write(data, 0, size);
+                                }
                                 streamWriter.Close();
                             }
+                            writtenFiles.Add(fileInfo.FullName);
                         }
-                        
+
                         PathList.Add(fileInfo);
 
                         processedFilesCount++;
@@ -399,7 +409,7 @@ namespace InstInterface.InstallerActions
             if (!String.IsNullOrEmpty(ArchivePath))
             {
                 // если путь не пустой, распаковка будет осуществляться напрямую из файла
-                return System.IO.File.Open(ArchivePath, System.IO.FileMode.Open);
+                return System.IO.File.Open(ArchivePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
             }
             else
             {
@@ -455,7 +465,8 @@ namespace InstInterface.InstallerActions
                 try 
                 {
                     // A failed delete is only logged, so the remaining files are still processed.
-                    System.IO.File.Delete(fileList[i].FullName);
+                    if (writtenFiles.Contains(fileList[i].FullName))
+                        System.IO.File.Delete(fileList[i].FullName);
                 } 
                 catch (Exception ex) 
                 {
