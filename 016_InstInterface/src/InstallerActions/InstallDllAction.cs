@@ -145,14 +145,15 @@ Error:
                     pr.Arguments = string.Format(@"""{0}""", ngenTemp);
                     pr.CreateNoWindow = true;
                     pr.UseShellExecute = false;
-                    // Output is redirected but read only after exit, so a tool that writes more
-                    // than the pipe buffer can block before it exits.
+                    // Output is redirected and read to the end before waiting for exit, so the
+                    // tool never blocks on a full pipe.
                     pr.RedirectStandardOutput = true;
 
                     Process proc2 = new Process {StartInfo = pr};
                     if (Processor != null)
                         Processor.ReportProgress(string.Format("Installing {0}",Path.GetFileName(ngenTemp)), StartPercent, false);
                     proc2.Start();
+                    string stdout = proc2.StandardOutput.ReadToEnd();
                     proc2.WaitForExit();
 
                     // A nonzero exit or an exception is logged for that file only, and the loop
@@ -162,7 +163,7 @@ Error:
                         string output = "";
                         try
                         {
-                            output = new StreamReader(proc2.StandardOutput.BaseStream).ReadToEnd();
+                            output = stdout;
                         }
                         catch
                         {
