@@ -44,10 +44,10 @@ namespace InstInterface.InstallerActions
                     // one failure doesn't stop the loop.
                     try
                     {
-                        // This is a plain substring match with the default comparison, so a path
-                        // differing only in letter case does not match, and a sibling folder whose
-                        // name starts with the same text does match.
-                        if (p.MainModule.FileName.Contains(Path.GetFullPath(WorkingDirectory)))
+                        // This is a case-insensitive prefix match on the folder path ending with a
+                        // separator, so only executables inside the working directory match.
+                        string dir = Path.GetFullPath(WorkingDirectory).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                        if (p.MainModule.FileName.StartsWith(dir, StringComparison.OrdinalIgnoreCase))
                         {
                             Logger.Write("Killing: " + p.ProcessName);
                             p.Kill();
