@@ -25,8 +25,8 @@ namespace InstInterface.InstallerActions
         /// </summary>
         public override bool Do()
         {
-            string system32 = Environment.GetEnvironmentVariable("WINDIR") + @"\System32";
-            string wow64 = Environment.GetEnvironmentVariable("WINDIR") + @"\SysWOW64";
+            string system32 = Environment.GetEnvironmentVariable("WINDIR") + @"\System32\";
+            string wow64 = Environment.GetEnvironmentVariable("WINDIR") + @"\SysWOW64\";
 
             if (!Register(system32, LibDirectory, LibName))
             {
