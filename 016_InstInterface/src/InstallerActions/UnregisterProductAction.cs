@@ -52,16 +52,22 @@ namespace InstInterface.InstallerActions {
 			try {
 				string shortSubkey = InstallerConst.AppRegPath + oldProduct.Manufacturer;
 				using (RegistryKey subKeyOwner = Registry.CurrentUser.OpenSubKey(shortSubkey, true)) {
+					if (subKeyOwner != null) {
+					bool dataExists = false;
 					// The key is dumped before it is deleted so Undo can rebuild it. A missing key
 					// adds no dump.
 					using (RegistryKey oldKey = subKeyOwner.OpenSubKey(datapath)) {
 						if (oldKey != null) {
 							undoKeys.Add(RegistryUtilities.DumpKey(oldKey));
+							dataExists = true;
 						}
 					}
-					// DeleteSubKeyTree(string) throws when the key does not exist, which lands in
-					// the catch below.
-					subKeyOwner.DeleteSubKeyTree(datapath);
+					// DeleteSubKeyTree(string) throws when the key does not exist, so it is only
+					// called for a key that was found.
+					if (dataExists) {
+						subKeyOwner.DeleteSubKeyTree(datapath);
+					}
+					}
 				}
 
 				using (RegistryKey subKeyProg = Registry.CurrentUser.OpenSubKey("Software" + @"\" + "Microsoft" + @"\" + "Windows" + @"\" + "CurrentVersion" + @"\" + "Uninstall", true)) {
