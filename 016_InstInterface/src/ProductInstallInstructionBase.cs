@@ -113,10 +113,10 @@ namespace InstInterface
             byte[] imageBytes = Convert.FromBase64String(base64String);
             // The stream is built from the byte array and then written over with the same bytes,
             // so its content does not change. Image.FromStream needs the stream kept open for as
-            // long as the image exists, and disposing it here breaks that.
+            // long as the image exists, so it is left open here.
             MemoryStream ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
             ms.Write(imageBytes, 0, imageBytes.Length);
-            using (ms) return Image.FromStream(ms, true);
+            return Image.FromStream(ms, true);
         }
         public ProductDescription UpdatedProduct { get; set; }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -145,8 +145,10 @@ namespace InstInterface
                 else
                 {
                     // Old-style folders contain no locale or version, so only "Name\" is removed.
-                    // Replace removes every match, including one that appears earlier in the path.
-                    InstructionProcessor.InstallPath = UpdatedProduct.InstallDir.Replace(string.Format("{0}\\", UpdatedProduct.Name), string.Empty);
+                    // Only the last match is removed, so an earlier match in the path is kept.
+                    string oldName = string.Format("{0}\\", UpdatedProduct.Name);
+                    int nameIndex = UpdatedProduct.InstallDir.LastIndexOf(oldName, StringComparison.Ordinal);
+                    InstructionProcessor.InstallPath = nameIndex < 0 ? UpdatedProduct.InstallDir : UpdatedProduct.InstallDir.Remove(nameIndex, oldName.Length);
                 }
                 actions.AddRange(UpdateActions());
                 shortcuts.AddRange(GetShortcuts());
@@ -209,11 +211,11 @@ namespace InstInterface
                     Thread doThread = new Thread(PostActions);
                     doThread.Start();
                     int counter = 0;
-                    // The wait ends as soon as the thread leaves Running; a thread that is
-                    // sleeping or blocked also counts as finished. The check runs about once per
+                    // The wait ends as soon as the thread has finished; a thread that is
+                    // sleeping or blocked is still waited for. The check runs about once per
                     // second, so after roughly 61 seconds the thread is aborted and the remaining
                     // post actions are given up.
-                    while (doThread.ThreadState == System.Threading.ThreadState.Running)
+                    while (doThread.IsAlive)
                     {
                         Thread.Sleep(1000);
                         counter++;
