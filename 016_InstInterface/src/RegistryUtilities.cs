@@ -29,7 +29,7 @@ namespace InstInterface
             for (int i = 0; i < names.Length; i++)
             {
                 var name = names[i];
-                var value = sourceKey.GetValue(name);
+                var value = sourceKey.GetValue(name, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 // The kind is saved with the data so SetValue writes back the same registry type
                 // instead of guessing it from the object.
                 var kind = sourceKey.GetValueKind(name);
