@@ -66,9 +66,12 @@ namespace InstInterface.Requirements
                     {
                         if ((int)subKey.GetValue("Install") == 1)
                             result.Add("v3.5");
-
-                        // Release is read from the v3.5 subkey opened above, so the 4.5 and 4.6
-                        // entries are found only when that key holds it.
+                    }
+                    subKey = ndpKey.OpenSubKey("v4\\Full");
+                    if (subKey != null)
+                    {
+                        // Release is read from the v4\Full subkey, where the 4.5 and later
+                        // installs store it.
                         var value = subKey.GetValue("Release");
                         if (value != null)
                         {
@@ -82,26 +85,14 @@ namespace InstInterface.Requirements
                                 result.Add("v4.5.1");
                             if (result45 >= 379893)
                                 result.Add("v4.5.2");
-                            // Major 6, minor 3 gets its own, lower set of 4.6 thresholds; every
-                            // other OS version uses the second set.
-                            if (Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor == 3)  //win8.1
-                            {
-                                if (result45 >= 393295)
-                                    result.Add("v4.6");
-                                if (result45 >= 394254)
-                                    result.Add("v4.6.1");
-                                if (result45 >= 394802)
-                                    result.Add("v4.6.2");
-                            }
-                            else
-                            {
-                                if (result45 >= 393297)
-                                    result.Add("v4.6");
-                                if (result45 >= 394271)
-                                    result.Add("v4.6.1");
-                                if (result45 >= 394806)
-                                    result.Add("v4.6.2");
-                            }
+                            // The Windows 10 numbers are the lowest of each version and lie above
+                            // every Release of the version before, so they hold on any OS.
+                            if (result45 >= 393295)
+                                result.Add("v4.6");
+                            if (result45 >= 394254)
+                                result.Add("v4.6.1");
+                            if (result45 >= 394802)
+                                result.Add("v4.6.2");
                         }
                     }
                 }
