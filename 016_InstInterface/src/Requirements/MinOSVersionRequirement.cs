@@ -64,10 +64,10 @@ namespace InstInterface.Requirements
             {
                 var versionsArray = OSmajorVersionDict[Version].Split('.');
                 Version versionRequired = null;
-                // On 2000 or XP the service pack takes part in the comparison: with Version =
-                // WindowsXP and ServicePack = 2 the required version is 5.1.2600.2.
-                if (Environment.OSVersion.VersionString.Contains("2000") || Environment.OSVersion.VersionString.Contains("XP"))
-                    versionRequired = new Version(int.Parse(versionsArray[0]), int.Parse(versionsArray[1]), 2600, ServicePack);
+                // On 2000 or XP the service pack takes part in the comparison: the running build is
+                // kept and the revision holds the service pack in its high word, as the OS reports it.
+                if (Environment.OSVersion.Version.Major == 5 && Environment.OSVersion.Version.Minor <= 1)
+                    versionRequired = new Version(int.Parse(versionsArray[0]), int.Parse(versionsArray[1]), Environment.OSVersion.Version.Build, ServicePack << 16);
                 else
                     versionRequired = new Version(int.Parse(versionsArray[0]), int.Parse(versionsArray[1]));
 
