@@ -35,6 +35,9 @@ namespace InstInterface.InstallerActions
 
         private readonly List<FileSystemInfo> pathList = new List<FileSystemInfo>();
 
+        /// <summary>Files this run wrote; Undo deletes only these</summary>
+        private readonly List<string> writtenFiles = new List<string>();
+
         /// <summary>Нужно ли зарегистрировать dll после успешной распаковки</summary>
         public bool NeedRegister { get; set; }
 
@@ -57,6 +60,7 @@ namespace InstInterface.InstallerActions
         {
             // The list is cleared so that a repeated Do only records what this run created.
             pathList.Clear();
+            writtenFiles.Clear();
 
             if (!Directory.Exists(TargetDir))
             {
@@ -181,11 +185,13 @@ namespace InstInterface.InstallerActions
                         {
                             using (FileStream fs = fileInfo.Create())
                             {
-                                byte[] bytes = new byte[zipStream.Length];
-                                zipStream.Read(bytes, 0, bytes.Length);
-                                fs.Write(bytes, 0, bytes.Length);
+                                byte[] bytes = new byte[4096];
+                                int count;
+                                while ((count = zipStream.Read(bytes, 0, bytes.Length)) > 0)
+                                    fs.Write(bytes, 0, count);
                                 fs.Flush();
                             }
+                            writtenFiles.Add(fileInfo.FullName);
                         }
 
                         pathList.Add(fileInfo);
@@ -264,7 +270,7 @@ namespace InstInterface.InstallerActions
 
             // ArchivePath takes precedence over ArchiveResource. Exceptions from opening the file
             // are not caught here.
-            return File.Open(ArchivePath, FileMode.Open);
+            return File.Open(ArchivePath, FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
         /// <inheritdoc/>
@@ -288,7 +294,8 @@ namespace InstInterface.InstallerActions
             {
                 try
                 {
-                    File.Delete(files[i].FullName);
+                    if (writtenFiles.Contains(files[i].FullName))
+                        File.Delete(files[i].FullName);
                 }
                 catch (Exception e)
                 {
