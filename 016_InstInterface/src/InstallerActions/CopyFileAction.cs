@@ -11,6 +11,8 @@ namespace InstInterface.InstallerActions
     {
         private string _filePath;
         private string _copyFilePath;
+        private bool _copyAttempted; // Do started copying to CopyFilePath
+        private string _backupPath; // Copy of the file that was at CopyFilePath before Do
         public override string Name { get { return "Copying file"; } }
         public string FilePath
         {
@@ -27,8 +29,16 @@ namespace InstInterface.InstallerActions
             try
             {
                 Processor.ReportProgress("Copying files", this.StartPercent, true);
-                // The overwrite flag is true, so an existing target is replaced and nothing of it
-                // is kept for Undo.
+                // An existing target is saved to a temporary copy first, so Undo can put it back.
+                _copyAttempted = false;
+                _backupPath = null;
+                if (File.Exists(CopyFilePath))
+                {
+                    string backup = Path.GetTempFileName();
+                    File.Copy(CopyFilePath, backup, true);
+                    _backupPath = backup;
+                }
+                _copyAttempted = true;
                 File.Copy(FilePath, CopyFilePath, true);
                 this.Processor.ReportProgress("Copying was successfully completed", this.EndPercent, true);
                 return true;
@@ -43,8 +53,16 @@ namespace InstInterface.InstallerActions
 
         public override void Undo() {
             try {
-                // Undo deletes CopyFilePath even when Do failed or the file existed before Do ran.
-                File.Delete(CopyFilePath);
+                // A file that existed before Do is restored; otherwise the target is deleted only
+                // if Do tried to copy.
+                if (_backupPath != null) {
+                    File.Copy(_backupPath, CopyFilePath, true);
+                    File.Delete(_backupPath);
+                    _backupPath = null;
+                }
+                else if (_copyAttempted)
+                    File.Delete(CopyFilePath);
+                _copyAttempted = false;
             }
             catch (Exception ex) { }
             this.Processor.ReportProgress("Delete copyed files", this.StartPercent, true);

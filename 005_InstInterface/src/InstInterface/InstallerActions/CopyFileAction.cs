@@ -30,6 +30,9 @@ namespace InstInterface.InstallerActions
         /// </summary>
         public string CopyFilePath { get; set; }
 
+        private bool copyAttempted; // Do started copying to CopyFilePath
+        private string backupPath; // Copy of the file that was at CopyFilePath before Do
+
         /// <summary>
         /// Copy file
         /// </summary>
@@ -41,8 +44,17 @@ namespace InstInterface.InstallerActions
                 // step run without a processor fails into the error path before copying.
                 Processor.ReportProgress(Constants.CopyingFile, this.StartPercent, true);
 
-                // The third argument allows an existing destination file to be replaced rather
-                // than throwing.
+                // An existing destination is saved to a temporary copy first, so Undo can put it
+                // back.
+                copyAttempted = false;
+                backupPath = null;
+                if (File.Exists(this.CopyFilePath))
+                {
+                    string backup = Path.GetTempFileName();
+                    File.Copy(this.CopyFilePath, backup, true);
+                    backupPath = backup;
+                }
+                copyAttempted = true;
                 File.Copy(this.FilePath, this.CopyFilePath, true);
 
                 Processor.ReportProgress(Constants.CopyingFileDone, this.EndPercent, true);
@@ -66,9 +78,17 @@ namespace InstInterface.InstallerActions
         {
             try
             {
-                // Deletes the destination even when the copy replaced a file that existed before,
-                // so undo removes that earlier file too.
-                File.Delete(this.CopyFilePath);
+                // A file that existed before Do is restored; otherwise the destination is deleted
+                // only if Do tried to copy.
+                if (backupPath != null)
+                {
+                    File.Copy(backupPath, this.CopyFilePath, true);
+                    File.Delete(backupPath);
+                    backupPath = null;
+                }
+                else if (copyAttempted)
+                    File.Delete(this.CopyFilePath);
+                copyAttempted = false;
             }
             catch (Exception)
             {
