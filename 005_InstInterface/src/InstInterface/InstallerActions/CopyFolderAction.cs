@@ -19,6 +19,11 @@ namespace InstInterface.InstallerActions
         /// </summary>
         private List<string> copyPathList;
 
+        /// <summary>
+        /// Temporary copies of destination files that existed before Do, by destination path
+        /// </summary>
+        private Dictionary<string, string> backups;
+
         #region Public Members
         /// <summary>
         /// Source folder path
@@ -83,6 +88,7 @@ namespace InstInterface.InstallerActions
                     // The list is only created here, so Undo before a successful start finds it
                     // null and that exception is swallowed.
                     this.copyPathList = new List<string>();
+                    this.backups = new Dictionary<string, string>();
 
                     current = Directory.GetFiles(FolderPath);
 
@@ -108,8 +114,7 @@ namespace InstInterface.InstallerActions
 
                         if (File.Exists(dir))
                         {
-                            File.Copy(dir, destFile, true);
-                            copyPathList.Add(destFile);
+                            CopyTracked(dir, destFile);
                         }
                     }
 
@@ -165,8 +170,7 @@ namespace InstInterface.InstallerActions
                                 // replaced existing ones, so undo deletes them.
                                 if (File.Exists(dir))
                                 {
-                                    File.Copy(dir, saveDestFileLocation, true);
-                                    copyPathList.Add(saveDestFileLocation);
+                                    CopyTracked(dir, saveDestFileLocation);
                                 }
                             }// end of copy local files
                         }// end of queue
@@ -201,6 +205,9 @@ namespace InstInterface.InstallerActions
                 {
                     if (File.Exists(s))
                         File.Delete(s);
+                    string backup;
+                    if (backups != null && backups.TryGetValue(s, out backup) && File.Exists(backup))
+                        File.Move(backup, s);
                 }
 
                 // The target folder is removed only when it is fully empty, so leftover subfolders
@@ -238,6 +245,18 @@ namespace InstInterface.InstallerActions
             }
 
             return false;
+        }
+
+        private void CopyTracked(string source, string destination)
+        {
+            if (File.Exists(destination))
+            {
+                string backup = Path.GetTempFileName();
+                File.Copy(destination, backup, true);
+                backups[destination] = backup;
+            }
+            File.Copy(source, destination, true);
+            copyPathList.Add(destination);
         }
     }
 }

@@ -19,6 +19,9 @@ namespace InstInterface.InstallerActions
         /// the list on each run, so it holds only the last run's files.
         /// </summary>
         List<String> _copyFilesPath;
+
+        /// <summary>Temporary copies of target files that existed before Do, by target path</summary>
+        Dictionary<string, string> _backups;
         // Копируемый каталог
         private string _folderPath;
 
@@ -135,6 +138,7 @@ namespace InstInterface.InstallerActions
 
 
                     this._copyFilesPath = new List<string>();
+                    this._backups = new Dictionary<string, string>();
                     //получаем все файлы в каталоге
                     dirArray = Directory.GetFiles(FolderPath);
                     //перебираем файлы и проводим их копирование
@@ -172,8 +176,7 @@ namespace InstInterface.InstallerActions
                         {
                             if (File.Exists(_sourcePath))
                             {
-                                File.Copy(_sourcePath, copyFile, true);
-                                this._copyFilesPath.Add(copyFile);
+                                CopyTracked(_sourcePath, copyFile);
                             }
                         }
                         else
@@ -259,8 +262,7 @@ namespace InstInterface.InstallerActions
                                 {
                                     if (File.Exists(_sourcePath))
                                     {
-                                        File.Copy(_sourcePath, copyFile, true);
-                                        this._copyFilesPath.Add(copyFile);
+                                        CopyTracked(_sourcePath, copyFile);
                                     }
                                 }
                                 else
@@ -311,6 +313,9 @@ namespace InstInterface.InstallerActions
                 {
                     if (File.Exists(path))
                         File.Delete(path);
+                    string backup;
+                    if (this._backups != null && this._backups.TryGetValue(path, out backup) && File.Exists(backup))
+                        File.Move(backup, path);
 
                 }
                 // The target root is removed only when it is completely empty. Any subfolder left
@@ -330,5 +335,17 @@ namespace InstInterface.InstallerActions
             this.Processor.ReportProgress("Каталог удален.", StartPercent, true);
         }
         public CopyFolderAction() { }
+
+        private void CopyTracked(string source, string copyFile)
+        {
+            if (File.Exists(copyFile))
+            {
+                string backup = Path.GetTempFileName();
+                File.Copy(copyFile, backup, true);
+                this._backups[copyFile] = backup;
+            }
+            File.Copy(source, copyFile, true);
+            this._copyFilesPath.Add(copyFile);
+        }
     }
 }
