@@ -263,7 +263,9 @@ namespace InstInterface
 			{
 				// Old-style installs live directly under "/Data/{Name}", so removing that suffix
 				// gives back the root install path.
-				InstructionProcessor.InstallPath = UpdatedProduct.InstallDir.Replace(string.Format("/Data/{0}", UpdatedProduct.Name), string.Empty);
+				string oldName = string.Format("/Data/{0}", UpdatedProduct.Name);
+				int nameIndex = UpdatedProduct.InstallDir.LastIndexOf(oldName, StringComparison.Ordinal);
+				InstructionProcessor.InstallPath = nameIndex < 0 ? UpdatedProduct.InstallDir : UpdatedProduct.InstallDir.Remove(nameIndex, oldName.Length);
 			}
 			else
 			{

@@ -330,10 +330,10 @@ namespace InstInterface
                     if (UpdatedProduct.OldInstallStyle)
                     {
                         // Old-style installs keep the product directly under the root, so only the
-                        // \Name part is removed. Replace removes every match, not just the
-                        // trailing one.
-                        InstructionProcessor.InstallPath = UpdatedProduct.InstallDir.Replace(
-                            string.Format(@"\{0}", UpdatedProduct.Name), string.Empty);
+                        // last \Name part is removed.
+                        string oldName = string.Format(@"\{0}", UpdatedProduct.Name);
+                        int nameIndex = UpdatedProduct.InstallDir.LastIndexOf(oldName, StringComparison.Ordinal);
+                        InstructionProcessor.InstallPath = nameIndex < 0 ? UpdatedProduct.InstallDir : UpdatedProduct.InstallDir.Remove(nameIndex, oldName.Length);
                     }
                     else
                     {
@@ -440,10 +440,9 @@ namespace InstInterface
 
                     int count = 0;
 
-                    // Polling stops as soon as the thread leaves Running, for example when it
-                    // blocks in WaitSleepJoin. The limit then no longer applies, and "Post actions
-                    // done" can be reported while PostActions is still going.
-                    while (th1.ThreadState == ThreadState.Running)
+                    // Polling goes on while the thread is alive, also while it sleeps or blocks
+                    // in WaitSleepJoin, so the limit applies to the whole of PostActions.
+                    while (th1.IsAlive)
                     {
                         Thread.Sleep(1000);
 
