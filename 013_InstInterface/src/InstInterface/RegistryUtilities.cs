@@ -129,9 +129,9 @@ namespace InstInterface
 			RegistryKey sourceKey;
 			if (dump.Name.StartsWith("HKEY_CURRENT_CONFIG"))
 			{
-				// Replace removes every occurrence of the hive name, not only the prefix, so
-				// "HKEY_CURRENT_CONFIG\\Soft" becomes "\\Soft".
-				sourceKey = Registry.CurrentConfig.CreateSubKey(dump.Name.Replace(@"HKEY_CURRENT_CONFIG", string.Empty));
+				// Only the hive name prefix and the separator after it are removed, so
+				// "HKEY_CURRENT_CONFIG\\Soft" becomes "Soft".
+				sourceKey = Registry.CurrentConfig.CreateSubKey(dump.Name.Substring(@"HKEY_CURRENT_CONFIG".Length).TrimStart('\\'));
 				if (null == sourceKey)
 				{
 					return null;
@@ -139,7 +139,7 @@ namespace InstInterface
 			}
 			else if (dump.Name.StartsWith(@"HKEY_CLASSES_ROOT"))
 			{
-				sourceKey = Registry.ClassesRoot.CreateSubKey(dump.Name.Replace(@"HKEY_CLASSES_ROOT", string.Empty));
+				sourceKey = Registry.ClassesRoot.CreateSubKey(dump.Name.Substring(@"HKEY_CLASSES_ROOT".Length).TrimStart('\\'));
 				if (null == sourceKey)
 				{
 					return null;
@@ -147,7 +147,7 @@ namespace InstInterface
 			}
 			else if (dump.Name.StartsWith(@"HKEY_LOCAL_MACHINE"))
 			{
-				sourceKey = Registry.LocalMachine.CreateSubKey(dump.Name.Replace(@"HKEY_LOCAL_MACHINE", string.Empty));
+				sourceKey = Registry.LocalMachine.CreateSubKey(dump.Name.Substring(@"HKEY_LOCAL_MACHINE".Length).TrimStart('\\'));
 				if (null == sourceKey)
 				{
 					return null;
@@ -155,7 +155,7 @@ namespace InstInterface
 			}
 			else if (dump.Name.StartsWith(@"HKEY_CURRENT_USER"))
 			{
-				sourceKey = Registry.CurrentUser.CreateSubKey(dump.Name.Replace(@"HKEY_CURRENT_USER", string.Empty));
+				sourceKey = Registry.CurrentUser.CreateSubKey(dump.Name.Substring(@"HKEY_CURRENT_USER".Length).TrimStart('\\'));
 				if (null == sourceKey)
 				{
 					return null;
@@ -163,7 +163,7 @@ namespace InstInterface
 			}
 			else if (dump.Name.StartsWith(@"HKEY_USERS"))
 			{
-				sourceKey = Registry.Users.CreateSubKey(dump.Name.Replace(@"HKEY_USERS", string.Empty));
+				sourceKey = Registry.Users.CreateSubKey(dump.Name.Substring(@"HKEY_USERS".Length).TrimStart('\\'));
 				if (null == sourceKey)
 				{
 					return null;
