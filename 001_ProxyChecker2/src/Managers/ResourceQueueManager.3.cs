@@ -36,7 +36,7 @@ namespace ProxyChecker2.Managers
         {
             get
             {
-                lock (Resources)
+                lock (syncRoot)
                 {
                     int result = 0;
                     Resources.ForEach(r => result += r.LastState == Resource.LastDownloadResultState.Success ? 1 : 0);
@@ -975,15 +975,14 @@ namespace ProxyChecker2.Managers
 
             // A resource deleted while it was out is removed from storage here and is not
             // requeued.
-            if (deleteQueue.Contains(resource))
-            {
-                Resource.DeleteResourcesFromDb(new List<Resource> { resource });
-                deleteQueue.Remove(resource);
-                return;
-            }
-
             lock (syncRoot)
             {
+                if (deleteQueue.Contains(resource))
+                {
+                    Resource.DeleteResourcesFromDb(new List<Resource> { resource });
+                    deleteQueue.Remove(resource);
+                    return;
+                }
                 // Disabled resources keep their old next download time.
                 if (resource.UseRes)
                     resource.NextDownloadTime = DateTime.Now + resource.DownloadTimeout;

@@ -49,7 +49,7 @@ namespace ProxyChecker2.Managers
 		{
 			get
 			{
-				lock (_allResList)
+				lock (_synchObj)
 				{
 					int result = 0;
 					_allResList.ForEach(r => result += r.LastState == Resource.LastDownloadResultState.Success ? 1 : 0);
@@ -568,15 +568,14 @@ namespace ProxyChecker2.Managers
 
 			// A resource deleted while it was out for download ends here: it is removed from the
 			// database and not queued again.
-			if (_deleteList.Contains(resource))
-			{
-				Resource.DeleteResourcesFromDb(new List<Resource> { resource });
-				_deleteList.Remove(resource);
-				return;
-			}
-
 			lock (_synchObj)
 			{
+				if (_deleteList.Contains(resource))
+				{
+					Resource.DeleteResourcesFromDb(new List<Resource> { resource });
+					_deleteList.Remove(resource);
+					return;
+				}
 				if (resource.UseRes)
 				{
 					// Only resources in use are given a new due time; an unused one is queued with
