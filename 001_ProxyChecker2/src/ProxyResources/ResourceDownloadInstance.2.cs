@@ -1128,7 +1128,9 @@ namespace ProxyChecker2.ProxyResources
                 }
                 catch (Exception ex)
                 {
+                    ResDownloader = null;
                     Log.Debug($"InitResourceDownloadInstance error = {ex.Message}\r\n{ex.StackTrace}");
+                    throw;
                 }
             }
         }

@@ -1201,7 +1201,9 @@ namespace ProxyChecker2.ProxyResources
                 }
                 catch (Exception ex)
                 {
+                    ResDownloader = null;
                     Log.Debug("InitResourceDownloadInstance: {0} {1}", ex.Message, ex.StackTrace);
+                    throw;
                 }
             }
         }
