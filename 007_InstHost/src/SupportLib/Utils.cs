@@ -133,14 +133,15 @@ namespace SupportLib
 				if (ex.Message.Contains("FIPSAlgorithmPolicy"))
 				{
 					// The key is opened writable under HKLM, so this branch only succeeds when the
-					// process can write to the machine hive; otherwise the call throws.
-					RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Control\\Lsa\\FipsAlgorithmPolicy", true);
+					// process can write to the machine hive; otherwise the method returns false.
+					RegistryKey registryKey;
+					try { registryKey = Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Control\\Lsa\\FipsAlgorithmPolicy", true); }
+					catch (System.Security.SecurityException) { return false; }
 					if (registryKey != null)
 					{
-						// The value is cast straight to Int32, so it must exist and be a DWORD;
-						// any other type throws here and is not caught by the
-						// InvalidOperationException handler.
-						if (((Int32)registryKey.GetValue("Enabled")) != 0)
+						// The value is read as a DWORD; a missing value or another type is
+						// treated as 0.
+						if (((registryKey.GetValue("Enabled") as int?) ?? 0) != 0)
 						{
 							// After switching the policy off, the hash is tried again in the same
 							// process; if it still fails with the policy message, the user is told
