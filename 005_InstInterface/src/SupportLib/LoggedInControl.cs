@@ -67,8 +67,7 @@ namespace SupportLib
             InitializeComponent();
             // Starts not done; each write-licence command waits until it becomes true.
             ClickGetLicenseDone = false;
-            // Subscribes to a static service event with no matching unsubscribe in Dispose, so the
-            // service keeps a reference to this panel after it is disposed.
+            // Subscribes to a static service event; Dispose unsubscribes.
             Services.InstallerService.OnCommand += OnInstallerCommand;
         }
 
@@ -186,6 +185,10 @@ namespace SupportLib
             )
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                Services.InstallerService.OnCommand -= OnInstallerCommand;
             }
             base.Dispose(disposing);
             return;
