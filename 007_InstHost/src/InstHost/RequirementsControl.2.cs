@@ -144,6 +144,8 @@ namespace InstHost
 
             // Fill runs on a worker thread, so grid and picture updates are marshalled to the UI
             // thread. Defined is raised there too.
+            try
+            {
             Invoke(new MethodInvoker(delegate
             {
                 dgGrid.Visible = true;
@@ -166,6 +168,13 @@ namespace InstHost
                     }
                 }
             }));
+            }
+            catch (InvalidOperationException)
+            {
+                // The window was closed while requirements were being gathered.
+                if (!IsDisposed && !Disposing)
+                    throw;
+            }
 
             if (Program.TestSystem)
             {

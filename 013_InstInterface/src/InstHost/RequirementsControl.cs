@@ -166,6 +166,8 @@ namespace InstHost
 					list.Add(new GridItem(requirement.ExternalLink, hlo7JA0Oj2AxCCBT3Z.Y68011mco9vLs3Tiua.iibfEjbpT2(6056)));
 				}
 			}
+			try
+			{
 			this.Invoke(new MethodInvoker(delegate
 			{
 				gridControlSoft.Visible = true;
@@ -188,6 +190,13 @@ namespace InstHost
 					}
 				}
 			}));
+			}
+			catch (InvalidOperationException)
+			{
+				// The window was closed while requirements were being gathered.
+				if (!IsDisposed && !Disposing)
+					throw;
+			}
 			if (Program.TestSystem)
 			{
 				InstallerService.Instance.ExecutedCommand = InstallerServiceCommand.None;
