@@ -92,7 +92,7 @@ namespace InstHost
 			// Starts in question mode.
 			IsShowQuestion = true;
 
-			// The handler stays attached after Dispose, since Dispose never unsubscribes.
+			// Dispose unsubscribes the handler.
 			InstallerService.OnCommand += HandleInstallerCommand;
 		}
 
@@ -141,6 +141,10 @@ namespace InstHost
 			if (disposing && components != null)
 			{
 				components.Dispose();
+			}
+			if (disposing)
+			{
+				InstallerService.OnCommand -= HandleInstallerCommand;
 			}
 			base.Dispose(disposing);
 		}
