@@ -224,14 +224,15 @@ namespace ProxyChecker2.Managers
                 }
                 usingDataList.Add(proxyData.UsingData);
             }
-            // Uses the queue count before it is drained below.
             if (IsManualMode)
             {
-                CountOfManuallyProcessed += AutomatedCheckingTaskResults.Count;
+                CountOfManuallyProcessed += usingDataList.Count;
                 UpdState(false, false);
             }
+            // Only the results handled above are dequeued; any added since stay for the next pass.
             ProxyData element;
-            while (AutomatedCheckingTaskResults.TryDequeue(out element)) ;
+            for (int n = 0; n < usingDataList.Count; n++)
+                AutomatedCheckingTaskResults.TryDequeue(out element);
             if (isStop)
                 return;
             ((ProxyProcessingManager) MasterCore.Instance.ProxyProcessing).AddUsingDataForUpdate(usingDataList);
