@@ -1051,7 +1051,13 @@ namespace ProxyChecker2.Managers
                                 taken++;
                                 var resource = GlobalManager.RQManager.GetResourceById(data.ParentResourceId);
                                 if (resource == null || resource.ProxySettings == null)
+                                {
+                                    // No verdict will come for it, so a manual check counts it
+                                    // as received at once.
+                                    if (IsManualMode)
+                                        _manualProxiesRecieved++;
                                     continue;
+                                }
                                 data.Settings = resource.ProxySettings.Clone();
                                 tasks.Add(data);
                             }
