@@ -98,7 +98,7 @@ namespace DllCheckingProcessor.Checking
                     bool check = true;
                     lock (mTasks)
                     {
-                        if (mTasks.Count > 0) { check = false; }
+                        if (mTasks.Count > 0 || MyInstance.AllTaskSize > 0) { check = false; }
                     }
                     lock (mSolutions)
                     {

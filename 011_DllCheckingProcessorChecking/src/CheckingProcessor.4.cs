@@ -131,14 +131,14 @@ namespace DllCheckingProcessor.Checking
 					return;
 				}
 
-                // The process kills itself once no tasks have arrived for RelaxTimeout seconds and
-                // both queues are empty. Proxies still held by CheckingInstance are not counted.
+                // The process kills itself once no tasks have arrived for RelaxTimeout seconds,
+                // both queues are empty and CheckingInstance holds no proxies.
                 if ((DateTime.Now - lastGetTask).TotalSeconds > cpSettings.RelaxTimeout)
                 {
                     bool allWorkDone = true;
                     lock (tasks)
                     {
-                        if (tasks.Count > 0)
+                        if (tasks.Count > 0 || (checkingInstance != null && checkingInstance.AllTaskSize > 0))
                         {
                             allWorkDone = false;
                         }

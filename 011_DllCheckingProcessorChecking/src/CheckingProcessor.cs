@@ -91,7 +91,7 @@ namespace DllCheckingProcessor.Checking
                     // Each queue is checked under its own lock, the same locks the writers use.
                     lock (Tsk)
                     {
-                        if (Tsk.Count > 0)
+                        if (Tsk.Count > 0 || CheckInstance.AllTaskSize > 0)
                             isClose = false;
                     }
                     lock (solutions)
