@@ -135,9 +135,6 @@ namespace ProxyChecker2.Managers
         private bool _cPTypeInit = false;
         private string _startingProcessName;
 
-        private string _defineIpScriptAddress;
-        private string _defineIpScriptResponce;
-        private bool _defineIpIsError;
         private int _lastSuccessScriptIndex;
 
         private readonly List<CheckProcessorStruct> _processors = 
@@ -1589,11 +1586,14 @@ namespace ProxyChecker2.Managers
         {
             if (string.IsNullOrEmpty(scriptAddress))
                 return null;
-            _defineIpScriptAddress = scriptAddress;
             var isSuccess = false;
             var isTimeout = false;
             var ret=new List<IPAddress>(2);
-            var monitor = new Thread(GetRequestWithoutProxy) { Priority = ThreadPriority.BelowNormal };
+            // The thread reports through locals of this call, so a thread left running after a
+            // timeout cannot overwrite a later lookup's result.
+            var response = "";
+            var isError = true;
+            var monitor = new Thread(() => isError = !GetRequestWithoutProxy(scriptAddress, out response)) { Priority = ThreadPriority.BelowNormal };
             monitor.Start();
             var start = DateTime.Now;
             // The loop ends once the worker thread is no longer alive or 30 s have passed. A
@@ -1607,12 +1607,12 @@ namespace ProxyChecker2.Managers
                     continue;
                 isTimeout = true;
             }
-            if (!isSuccess || _defineIpIsError)
+            if (!isSuccess || isError)
                 return null;
             // A cloned settings object is used so the regex pattern is read from a snapshot and
             // not from a copy other threads are changing.
             var regex = new Regex(_settings.Clone().RegExpForIp);
-            var mc = regex.Matches(_defineIpScriptResponce);
+            var mc = regex.Matches(response);
             for (var i = 0; i < mc.Count; i++ )
             {
                 ret.Add(IPAddress.Parse(mc[i].Value));
@@ -1624,15 +1624,15 @@ namespace ProxyChecker2.Managers
         
         /// <summary>
         /// Sends a bare HTTP/1.1 GET to port 80 of the target host and keeps the last IPv4-looking
-        /// token from the whole raw response, headers included. The results go into shared fields
-        /// that GetMyRealIp reads after this thread ends.
+        /// token from the whole raw response, headers included. Returns false when none is found
+        /// or the request fails.
         /// </summary>
-        private void GetRequestWithoutProxy()
+        private static bool GetRequestWithoutProxy(string scriptAddress, out string response)
         {
-            _defineIpScriptResponce = "";
+            response = "";
             try
             {
-                var uri = new Uri(_defineIpScriptAddress);
+                var uri = new Uri(scriptAddress);
                 string rawResponse = null;
                 using (var client = new TcpClient(uri.Host, 80))
                 {
@@ -1663,18 +1663,14 @@ namespace ProxyChecker2.Managers
                 {
                     // The last match is taken because earlier matches may come from headers and
                     // not from the body.
-                    _defineIpScriptResponce = ipMacthes[ipMacthes.Count-1].Value;
-                    _defineIpIsError = false;
+                    response = ipMacthes[ipMacthes.Count-1].Value;
+                    return true;
                 }
-                else
-                {
-                    _defineIpIsError = true;
-                }
-                
+                return false;
             }
             catch
             {
-                _defineIpIsError = true;
+                return false;
             }
         }
 
