@@ -27,6 +27,10 @@ namespace InstHost.Forms
                 try
                 {
                     _form = new SplashForm { Message = text };
+                    // Set once the window exists: Message and Dispose reach the form through
+                    // Invoke, which fails before that, and a splash closed earlier would stay on
+                    // screen. Attached first, as Screen.FromControl below may already make it.
+                    _form.HandleCreated += delegate { _isReady = true; };
                     _form.Location = position;
                     _form.StartPosition = centerScreen ? FormStartPosition.CenterScreen : FormStartPosition.Manual;
 
@@ -43,10 +47,6 @@ namespace InstHost.Forms
                         catch { }
                     }
 
-                    // Set once Application.Run has made the window (Run blocks until the form
-                    // closes): Message and Dispose reach the form through Invoke, which fails
-                    // before that, and a splash closed earlier would stay on screen.
-                    _form.HandleCreated += delegate { _isReady = true; };
                     Application.Run(_form);
                 }
                 catch
