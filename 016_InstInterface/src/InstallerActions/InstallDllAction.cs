@@ -160,19 +160,10 @@ Error:
                     // goes on, so this method always returns true once it starts.
                     if (proc2.ExitCode != 0)
                     {
-                        string output = "";
-                        try
-                        {
-                            output = stdout;
-                        }
-                        catch
-                        {
-                        }
-
                         Logger.WriteE(string.Format(
 @"Native Image Generation failed for {0}
 Error:
-{1}", ngenTemp, output));
+{1}", ngenTemp, stdout));
                     }
                 }
                 catch (Exception ex)

@@ -177,17 +177,8 @@ namespace InstInterface.InstallerActions
                     proc.WaitForExit();
                     if (proc.ExitCode != 0)
                     {
-                        string errorStr = "";
-                        try
-                        {
-                            // Output was read before the process exited.
-                            errorStr = output;
-
-                        }
-                        catch
-                        {
-                        }
-                        Logger.WriteE(string.Format("Assembly {0} precompilation failed! Exception: {1}", s, errorStr));
+                        // Output was read before the process exited.
+                        Logger.WriteE(string.Format("Assembly {0} precompilation failed! Exception: {1}", s, output));
                     }
                 }
                 catch (Exception ex)

@@ -112,17 +112,8 @@ namespace InstInterface.InstallerActions
 									process.WaitForExit();
 									if (process.ExitCode != 0)
 									{
-										string text4 = "";
 										// Output is drained before waiting and used after a non-zero exit, for the log.
-										// A failed read leaves it empty.
-										try
-										{
-											text4 = output;
-										}
-										catch
-										{
-										}
-										string message = string.Format(Strings.Get(9858), text3, text4);
+										string message = string.Format(Strings.Get(9858), text3, output);
 										Logger.WriteE(message);
 									}
 								}
