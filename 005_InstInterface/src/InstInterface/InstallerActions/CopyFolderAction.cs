@@ -121,20 +121,20 @@ namespace InstInterface.InstallerActions
                     if (!this.NotCopySubDirectories)
                     {
                         //Changet the strategy of copying files usin BFS algorithms
-                        Queue<string> TODO = new Queue<string>(Directory.GetDirectories(FolderPath));
+                        Queue<string> dirsToVisit = new Queue<string>(Directory.GetDirectories(FolderPath));
 
                         // Breadth-first walk: each dequeued folder adds its children, so every
                         // depth is reached without recursion.
-                        while (TODO.Count > 0)
+                        while (dirsToVisit.Count > 0)
                         {
-                            string currentDir = TODO.Dequeue();
+                            string currentDir = dirsToVisit.Dequeue();
 
                             // add2Queue
                             string[] childDirs = Directory.GetDirectories(currentDir);
 
                             for (i = 0; i < childDirs.Length; i++)
                             {
-                                TODO.Enqueue(childDirs[i]);
+                                dirsToVisit.Enqueue(childDirs[i]);
                             }
 
                             // Makes the path relative to the source root, for example "C:\src\a\b"
