@@ -122,7 +122,7 @@ namespace InstInterface.InstallerActions
 		/// </summary>
 		public override bool Do()
 		{
-			string text;
+			string targetFolder;
 			filesCopied = false;
 			try
 			{
@@ -136,32 +136,32 @@ namespace InstInterface.InstallerActions
 					PathList.Add(new DirectoryInfo(TargetDir));
 				}
 				// All folders are created in a first pass so the file pass can copy into them.
-				foreach (FileSystemInfo current in RelativePathList)
+				foreach (FileSystemInfo relativeFolder in RelativePathList)
 				{
-					if (!(current is DirectoryInfo))
+					if (!(relativeFolder is DirectoryInfo))
 					{
 						continue;
 					}
-					text = TargetDir + @"\" + current;
+					targetFolder = TargetDir + @"\" + relativeFolder;
 					// Existing folders are skipped and left out of PathList for the same reason.
-					if (Directory.Exists(text))
+					if (Directory.Exists(targetFolder))
 					{
 						continue;
 					}
-					Directory.CreateDirectory(text);
+					Directory.CreateDirectory(targetFolder);
 					currentPercent = (int) (StartPercent + num/(double) RelativePathList.Count*(EndPercent - StartPercent));
-					Processor.ReportProgress("File Copy Operation - In Process" + text.Replace(@"\", "").Replace(@"SourceDir\", ""), currentPercent, false);
-					PathList.Add(new DirectoryInfo(text));
+					Processor.ReportProgress("File Copy Operation - In Process" + targetFolder.Replace(@"\", "").Replace(@"SourceDir\", ""), currentPercent, false);
+					PathList.Add(new DirectoryInfo(targetFolder));
 				}
-				foreach (FileSystemInfo current2 in RelativePathList)
+				foreach (FileSystemInfo relativeFile in RelativePathList)
 				{
-					if (!(current2 is FileInfo))
+					if (!(relativeFile is FileInfo))
 					{
 						continue;
 					}
-					string sourceFileName = SourceDir + @"\" + current2;
-					string text2 = TargetDir + @"\" + current2;
-					FileSystemInfo info = current2;
+					string sourceFileName = SourceDir + @"\" + relativeFile;
+					string targetFile = TargetDir + @"\" + relativeFile;
+					FileSystemInfo info = relativeFile;
 					// A file is skipped only when it is absent and also named in RelativeMissList,
 					// matched by Name alone. Any other absent file makes File.Copy throw and fails
 					// the whole action.
@@ -171,30 +171,30 @@ namespace InstInterface.InstallerActions
 					}
 					// Overwrites any file already at the target. Such a file is still recorded and
 					// deleted by Undo.
-					File.Copy(sourceFileName, text2, true);
+					File.Copy(sourceFileName, targetFile, true);
 					currentPercent = (int) (StartPercent + num/(double) RelativePathList.Count*(EndPercent - StartPercent));
-					Processor.ReportProgress("File Copy Operation - In Process" + current2.Name.Replace(@"\", "").Replace(@"SourceDir\", ""), currentPercent, false);
-					PathList.Add(new FileInfo(text2));
+					Processor.ReportProgress("File Copy Operation - In Process" + relativeFile.Name.Replace(@"\", "").Replace(@"SourceDir\", ""), currentPercent, false);
+					PathList.Add(new FileInfo(targetFile));
 				}
 				if (WithRenameList != null)
 				{
-					foreach (CopyFilesAction.FileWithRename current3 in
+					foreach (CopyFilesAction.FileWithRename renamed in
 						from item in WithRenameList.Cast<FileWithRename>()
 						where item.FileInfo is FileInfo
 						select item)
 					{
-						string sourceFileName2 = SourceDir + @"\" + current3.FileInfo;
+						string renamedSource = SourceDir + @"\" + renamed.FileInfo;
 						// The copy takes NewName in TargetDir root instead of the source name.
-						string text3 = TargetDir + @"\" + current3.NewName;
-						FileSystemInfo renameInfo = current3.FileInfo;
-						if (!File.Exists(sourceFileName2) && RelativeMissList.Find(item => item.Name == renameInfo.Name) != null)
+						string renamedTarget = TargetDir + @"\" + renamed.NewName;
+						FileSystemInfo renameInfo = renamed.FileInfo;
+						if (!File.Exists(renamedSource) && RelativeMissList.Find(item => item.Name == renameInfo.Name) != null)
 						{
 							continue;
 						}
-						File.Copy(sourceFileName2, text3, true);
+						File.Copy(renamedSource, renamedTarget, true);
 						currentPercent = EndPercent;
-						Processor.ReportProgress("File Copy Operation - In Process" + current3.FileInfo.Name.Replace(@"\", "").Replace(@"SourceDir\", ""), currentPercent, false);
-						PathList.Add(new FileInfo(text3));
+						Processor.ReportProgress("File Copy Operation - In Process" + renamed.FileInfo.Name.Replace(@"\", "").Replace(@"SourceDir\", ""), currentPercent, false);
+						PathList.Add(new FileInfo(renamedTarget));
 					}
 				}
 			}
@@ -227,17 +227,17 @@ namespace InstInterface.InstallerActions
 			}
 			// Undo's upper bound is the last percent reported, so the bar starts where Do stopped.
 			EndPercent = currentPercent;
-			List<FileInfo> list = new List<FileInfo>(
+			List<FileInfo> filesToDelete = new List<FileInfo>(
 				PathList.FindAll(item => item is FileInfo).Cast<FileInfo>());
-			List<DirectoryInfo> list2 =
+			List<DirectoryInfo> foldersToDelete =
 				new List<DirectoryInfo>(
 					PathList.FindAll(item => item is DirectoryInfo).Cast<DirectoryInfo>());
 			// Files are removed before folders so the folders can be empty when deleted.
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < filesToDelete.Count; i++)
 			{
 				try
 				{
-					File.Delete(list[i].FullName);
+					File.Delete(filesToDelete[i].FullName);
 				}
 				catch (Exception exception)
 				{
@@ -246,23 +246,23 @@ namespace InstInterface.InstallerActions
 				// Progress runs backwards from EndPercent to StartPercent. For example, with
 				// StartPercent 20, EndPercent 60 and three files, it reports 60, 40 and then 20.
 				// Math.Max avoids dividing by zero when there is only one file.
-				currentPercent = (int) (StartPercent + (double) (EndPercent - StartPercent)*(list.Count - 1 - i)/Math.Max(list.Count - 1, 1));
-				Processor.ReportProgress("File Undo - Remove File " + Path.GetFileName(list[i].Name) + " Done",
+				currentPercent = (int) (StartPercent + (double) (EndPercent - StartPercent)*(filesToDelete.Count - 1 - i)/Math.Max(filesToDelete.Count - 1, 1));
+				Processor.ReportProgress("File Undo - Remove File " + Path.GetFileName(filesToDelete[i].Name) + " Done",
 					currentPercent, false);
 			}
 			// Deepest paths first. Directory.Delete without the recursive flag throws on a
 			// non-empty folder, so children must go before their parents.
-			list2.Sort(delegate(DirectoryInfo p1, DirectoryInfo p2)
+			foldersToDelete.Sort(delegate(DirectoryInfo p1, DirectoryInfo p2)
 			{
 				// Depth is the segment count after splitting on backslash and space.
 				return p2.FullName.Split(@"\ ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).Length -
 				       p1.FullName.Split(@"\ ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).Length;
 			});
-			for (int j = 0; j < list2.Count; j++)
+			for (int j = 0; j < foldersToDelete.Count; j++)
 			{
 				try
 				{
-					Directory.Delete(list2[j].FullName);
+					Directory.Delete(foldersToDelete[j].FullName);
 				}
 				catch (Exception exception2)
 				{
