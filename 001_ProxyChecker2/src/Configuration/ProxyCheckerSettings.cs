@@ -577,16 +577,16 @@ namespace ProxyChecker2.Configuration
 			{
 				// Shuffles the addresses by drawing at random without replacement, so each
 				// assignment of Data gives a new order.
-				List<string> list = _data.CheckServerAddress.Split(',').ToList();
-				List<string> list2 = new List<string>();
+				List<string> addresses = _data.CheckServerAddress.Split(',').ToList();
+				List<string> shuffled = new List<string>();
 				Random random = new Random();
-				while (list.Count > 0)
+				while (addresses.Count > 0)
 				{
-					int index = random.Next(0, list.Count);
-					list2.Add(list[index]);
-					list.RemoveAt(index);
+					int index = random.Next(0, addresses.Count);
+					shuffled.Add(addresses[index]);
+					addresses.RemoveAt(index);
 				}
-				_data.CheckServerAddress = list2.JoinToString(",");
+				_data.CheckServerAddress = shuffled.JoinToString(",");
 			}
 			catch (Exception ex)
 			{
