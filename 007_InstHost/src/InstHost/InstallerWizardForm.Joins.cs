@@ -1,8 +1,11 @@
-// The wizard's members that its built partial files (007's .3, .6 and .7, one obfuscated build, and
-// 005's .8, the closures of 005's .4) call and that no built file declares:
-// - the fields, named as .6 creates them; the private names of .3 and 005's .8 joined to them;
-// - .3's and .6's call-hiding helpers joined to the readable helpers of .7, 013's .7 and 005's .7
-//   and .8, matched by their arguments and by the designer's order of properties;
+// The wizard's members that its built partial files (007's WizardEvents, Designer and PageUpdates,
+// one obfuscated build, and 005's Helpers, the closures of 005's .4) call and that no built file
+// declares:
+// - the fields, named as Designer creates them; the private names of WizardEvents and 005's Helpers
+//   joined to them;
+// - WizardEvents' and Designer's call-hiding helpers joined to the readable helpers of PageUpdates,
+//   013's .7, 005's .7 and 005's Helpers, matched by their arguments and by the designer's order of
+//   properties;
 // - the members of the other copies of the wizard (007's .cs, .2 and .4, 013's .4, 005's .4),
 //   brought in and re-targeted to these fields (README, "Left out of the build").
 using System;
@@ -25,7 +28,7 @@ namespace InstHost
 {
     public partial class InstallerWizardForm
     {
-        #region Fields (007's .cs, named as .6 creates them)
+        #region Fields (007's .cs, named as Designer creates them)
 
         private IContainer components;
         private MyWizardControl wizardControl;
@@ -107,7 +110,7 @@ namespace InstHost
 
         #endregion
 
-        #region Private names of .3 (007) and of 005's .8, joined to the fields
+        #region Private names of WizardEvents and of 005's Helpers, joined to the fields
 
         private WizardControl LCr2cQFn6P { get { return wizardControl; } }
         private WelcomeWizardPage dWH2zvdE3I { get { return welcomePage; } }
@@ -136,7 +139,7 @@ namespace InstHost
         private bool zdq2Un1x6K { get { return _requirementsOutdated; } }
         private bool mHI2pbqFtg { set { _isInstalling = value; } }
 
-        // 005's .8
+        // 005's Helpers
         private WizardControl Rx1jHoI4Ig { get { return wizardControl; } }
         private CompletionWizardPage xwsjnOx5C9 { get { return completionPage; } }
         private FilesOperationsControl Kd4gLEJfhc { get { return filesOperationsControl; } }
@@ -148,7 +151,7 @@ namespace InstHost
 
         #endregion
 
-        #region Call-hiding helpers of .3 and .6, joined to the readable ones
+        #region Call-hiding helpers of WizardEvents and Designer, joined to the readable ones
 
         private static object nCtTagBWJ0JnOtGy3EY(int id) { return GetString(id); }
         private static void WIrQdtBJihp5Sv34eGy(object message) { WriteLog(message); }
@@ -194,7 +197,7 @@ namespace InstHost
         private static bool GYZLN7GjyWoWdYO6dWy(object control) { return IsSupportControlInitialized(control); }
         private static int f7o2iT3GxW(string first, string second) { return CompareVersions(first, second); }
 
-        // .6, in the designer's order of each control's properties
+        // Designer, in the designer's order of each control's properties
         private static void CuEKn92cgDgaxXBHRZ2(object wizard, int interval) { ((WizardControl)wizard).AnimationInterval = interval; }
         private static Color bl2Si1GBt59Yg43Tjyr() { return Color.White; }
         private static Color HTcZvxGG5pgdi1oIE9M() { return Color.Transparent; }
@@ -211,7 +214,7 @@ namespace InstHost
 
         #endregion
 
-        #region Private methods of .3, .7 and 005's .8, joined to the methods that hold them
+        #region Private methods of WizardEvents, PageUpdates and 005's Helpers, joined to the methods that hold them
 
         private void FMY2Qg4MDW() { UpdateProductsPage(); }
         private void A0U2I8t3eu() { RefreshProductsNext(); }
@@ -356,7 +359,7 @@ namespace InstHost
             // a wizard that has no product yet.
             LoadSoftInstructions();
             SetNeedTraceRequests(GetUserAreaFunctions(), Program.NeedTraceRequests);
-            // The splash is closed before anything is shown (the order of .7's helpers).
+            // The splash is closed before anything is shown (the order of PageUpdates' helpers).
             InvokeProgramHandler();
 
             if (_productInstruction == null)
@@ -632,7 +635,7 @@ namespace InstHost
 
         #endregion
 
-        #region Brought in from 005's .4 (the closures of 005's .8 hold the bodies)
+        #region Brought in from 005's .4 (the closures of 005's Helpers hold the bodies)
 
         /// <summary>
         /// Сообщает о событии в процессе работы
