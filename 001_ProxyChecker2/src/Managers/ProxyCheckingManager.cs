@@ -1051,7 +1051,7 @@ namespace ProxyChecker2.Managers
                                 {
                                     // No verdict will come for it, so a manual check counts it
                                     // as received at once.
-                                    if (IsManualMode)
+                                    if (queue == _manualTasks)
                                         _manualProxiesRecieved++;
                                     continue;
                                 }
@@ -1064,7 +1064,9 @@ namespace ProxyChecker2.Managers
                             processor.TasksCount += tasks.Count;
                             lock (_countOfCheckedSync)
                                 _estimatedCountOfChecked += taken;
-                            if (IsManualMode)
+                            // Counted by the queue they came from: a manual check started
+                            // while automatic tasks are being sent does not count those.
+                            if (queue == _manualTasks)
                             {
                                 _manualProxiesSent += taken;
                                 ManualProgressInfo(false, false);
