@@ -303,7 +303,11 @@ namespace CyneRex.FTP
             {
                 if (_directories != null)
                 {
-                    foreach (string dir in _directories)
+                    // ChangeDirectory records each folder it enters, so the walk goes over a copy
+                    // and the list is filled again as the folders are entered.
+                    var startFolders = _directories.ToArray();
+                    _directories.Clear();
+                    foreach (string dir in startFolders)
                     {
                         ChangeDirectory(dir);
                         if (ErrorDetected)
@@ -931,6 +935,8 @@ namespace CyneRex.FTP
                     if (recursive) opt = FtpBatchTransferOptions.Recursive;
                     _ftp.GetFiles(item, localPath, opt, FtpActionOnExistingFiles.OverwriteAll);
                 }
+                _downloading = false;
+                _isWorking = false;
             }
             catch (Exception e)
             {
@@ -1037,6 +1043,7 @@ namespace CyneRex.FTP
                         ActionOnExistingFiles.OverwriteAll);
                     _isWorking = false;
                 }
+                _downloading = false;
             }
             catch (Exception e)
             {
@@ -1154,6 +1161,8 @@ namespace CyneRex.FTP
                         FtpBatchTransferOptions.Recursive : FtpBatchTransferOptions.None, 
                         FtpActionOnExistingFiles.OverwriteAll);
                 }
+                _isWorking = false;
+                _downloading = false;
             }
             catch (Exception e)
             {
@@ -1232,7 +1241,7 @@ namespace CyneRex.FTP
                         string.Format("Ошибка изменение атрибутов на Ftp узел {0}", Domain),
                         string.Format("Объект {0} не содержиться по указаному пути", item), "Ftp browser");
                 }
-                _isWorking = true;
+                _isWorking = false;
             }
             catch (Exception e)
             {
@@ -1396,13 +1405,15 @@ namespace CyneRex.FTP
                     InternalError.PutError(InternalErrorStruct.ErrorType.Critical,
                         string.Format("Ошибка при передачи данных на Ftp узел {0}", Domain),
                         string.Format("Локальная директория {0} не существует", directoryName), "Ftp browser");
+                    _isWorking = false;
+                    _downloading = false;
                 }
             }
             catch (Exception e)
             {
                 _isWorking = false;
                 ErrorDetected = true;
-                _downloading = true;
+                _downloading = false;
                 InternalError.PutError(InternalErrorStruct.ErrorType.Critical,
                     string.Format("Ошибка при передачи данных на Ftp узел {0}", Domain),
                     e.ToString(), "Ftp browser");

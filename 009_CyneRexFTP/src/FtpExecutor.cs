@@ -167,9 +167,9 @@ namespace CyneRex.FTP
                                 continue;
                             }
                             ftpBrowser.DownloadFile(item, localPath, modeZ, pathType);
-                            // The flag is overwritten on every pass, so after the loop it reflects
-                            // the last item processed.
-                            ErrorDetected = ftpBrowser.ErrorDetected;
+                            // A failed item keeps the flag raised, so after the loop it tells
+                            // whether any file was missed.
+                            ErrorDetected |= ftpBrowser.ErrorDetected;
                         }
                     }
                     else
@@ -384,9 +384,9 @@ namespace CyneRex.FTP
                         foreach (var item in fileNames)
                         {
                             ftpBrowser.UploadFile(item, onServer, modeZ, pathType);
-                            // The flag is overwritten on every pass, so after the loop it reflects
-                            // the last file uploaded.
-                            ErrorDetected = ftpBrowser.ErrorDetected;
+                            // A failed upload keeps the flag raised, so after the loop it tells
+                            // whether any file was not uploaded.
+                            ErrorDetected |= ftpBrowser.ErrorDetected;
                         }
                     }
                     else

@@ -94,6 +94,12 @@ namespace ProxyChecker.Tests
             Assert.False(FtpExecutor.ErrorDetected);
             Assert.Equal("a", File.ReadAllText(Path.Combine(back, "b.txt")));
             Assert.Equal("c", File.ReadAllText(Path.Combine(back, "c.txt")));
+            // A file that is missing keeps the list's error even when a later file comes; so does a
+            // file that fails to upload.
+            FtpExecutor.DownloadListOfFiles(out _, Host, port, protocol, User, proxy, new[] { $"{folder}/none.txt", $"{folder}/c.txt" }, back, false, false);
+            Assert.True(FtpExecutor.ErrorDetected);
+            FtpExecutor.UploadListOfFiles(out _, Host, port, protocol, User, proxy, new[] { Path.Combine(local, "none.txt"), Path.Combine(local, "c.txt") }, folder, false, false);
+            Assert.True(FtpExecutor.ErrorDetected);
 
             // An absolute local folder (rooted at "/" under Mono) takes the remote folder.
             var copy = Path.Combine(local, "copy");
@@ -106,6 +112,39 @@ namespace ProxyChecker.Tests
             Assert.False(FtpExecutor.ErrorDetected);
             Assert.DoesNotContain(folder,
                 FtpExecutor.GetList(out _, Host, port, protocol, User, proxy, "", false, true, false));
+        }
+
+        [Theory]
+        [InlineData(FileTransferProtocolTypeV4.FTP, 2121)]
+        [InlineData(FileTransferProtocolTypeV4.sFTP, 2222)]
+        public void AHostWithAFolderConnectsIntoItAndOneConnectionTakesTransfersOneAfterAnother(FileTransferProtocolTypeV4 protocol, int port)
+        {
+            var local = TempDir();
+            File.WriteAllText(Path.Combine(local, "a.txt"), "a");
+            Directory.CreateDirectory(Path.Combine(local, "site"));
+            File.WriteAllText(Path.Combine(local, "site", "b.txt"), "b");
+            var folder = "t" + Guid.NewGuid().ToString("N");
+            FtpExecutor.CreateDirectory(out _, Host, port, protocol, User, new FtpProxies(), folder, false);
+
+            var browser = FtpExecutor.ConnectTo($"{Host}/{folder}", port, protocol, User, new FtpProxies(), false);
+            Assert.NotNull(browser);
+            Assert.Equal(folder, browser.Directory);
+
+            // Each step checks that the one before it let the connection go.
+            browser.UploadFile(Path.Combine(local, "a.txt"), folder, false, FtpPathType.Stripped);
+            Assert.True(System.Threading.Tasks.Task.Run(() => browser.WaitDownload()).Wait(5000));
+            browser.Chmode($"{folder}/a.txt", "644", FtpPathType.Stripped);
+            Assert.False(browser.ErrorDetected);
+            var copy = Path.Combine(local, "copy");
+            Directory.CreateDirectory(copy);
+            browser.DownloadDirectory(folder, copy, true, false, FtpPathType.Stripped);
+            Assert.Equal("a", File.ReadAllText(Path.Combine(copy, folder, "a.txt")));
+            browser.UploadDirectory(Path.Combine(local, "site"), folder, true, false, FtpPathType.Stripped);
+            browser.DownloadFile($"{folder}/site/b.txt", copy, false, FtpPathType.Stripped);
+            Assert.Equal("b", File.ReadAllText(Path.Combine(copy, "b.txt")));
+            browser.Disconnect();
+
+            FtpExecutor.RemoveDirectory(out _, Host, port, protocol, User, new FtpProxies(), folder, false);
         }
     }
 }
