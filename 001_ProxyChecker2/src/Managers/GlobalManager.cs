@@ -447,9 +447,8 @@ namespace ProxyChecker2.Managers
 		}
 
 		/// <summary>
-		/// Serialization and the file write are separate steps. If serialization throws, the
-		/// builder may hold a partial document or nothing, and that text is still written over the
-		/// existing file.
+		/// Serialization and the file write are separate steps. If serialization throws, the error
+		/// is logged and the existing file is left as it is.
 		/// </summary>
 		private static void SaveConfiguration()
         {
@@ -474,6 +473,7 @@ namespace ProxyChecker2.Managers
                     ex.Message,
                     ex.StackTrace
                 );
+                return;
             }
             string xml = writer.ToString();
 

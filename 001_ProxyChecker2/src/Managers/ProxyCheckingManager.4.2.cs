@@ -131,9 +131,9 @@ namespace ProxyChecker2.Managers
 
 			if (selectedProcessor == null) throw new Exception("Can't connect");
 
-			// The old helper is found by process name alone; the first process with that name is
-			// killed.
-			Process aProcess = Process.GetProcesses().FirstOrDefault(x => x.ProcessName == selectedProcessor.ProcessName);
+			// The old helper is the process the keeper last started, not the first one with its
+			// name.
+			Process aProcess = Process.GetProcesses().FirstOrDefault(x => x.Id == keeper.StartInfo.Pid);
 
 			try
 			{

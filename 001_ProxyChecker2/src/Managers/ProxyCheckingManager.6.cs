@@ -27,7 +27,7 @@ namespace ProxyChecker2.Managers
         {
             // The thread count is brought down before clearing and brought back up only after
             // every collection is empty, so no worker picks up stale work in between.
-            AdjustThreadCount(wantAlive: true);
+            AdjustThreadCount(wantAlive: false);
             List<ICheckingProcessor> processors;
             lock (processorsLocker)
             {
@@ -69,7 +69,7 @@ namespace ProxyChecker2.Managers
             {
                 ThreadCount = 0;
             }
-            AdjustThreadCount(wantAlive: false);
+            AdjustThreadCount(wantAlive: true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1855,11 +1855,13 @@ namespace ProxyChecker2.Managers
                         {
                             ReturnJob(processor);
                             _wasteProcessors.Add(processor);
+                            // Taken off the list before the worker is told, so a worker whose
+                            // channel fails here still leaves it and the shrink loop ends.
+                            _processors.RemoveAt(index);
                             var sendsettings = _settings.Clone();
                             sendsettings.ThreadCount = 0;
                             _wasteProcessors.Last().WcfProcessor.Service.
                                              SetSettings(sendsettings);
-                            _processors.RemoveAt(index);
                         }
                     }
                 }

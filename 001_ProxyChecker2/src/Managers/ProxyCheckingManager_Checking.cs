@@ -121,9 +121,9 @@ namespace ProxyChecker2.Managers
                 throw new Exception("processor == null");
             }
 
-            // The old helper is found by a process name containing "ProxyChecker" and the
-            // processor's port. A failed kill is only logged, and the restart goes on.
-            var process = Process.GetProcesses().FirstOrDefault(p => p.ProcessName.Contains("ProxyChecker") && p.ProcessName.Contains(processor.Port.ToString()));
+            // The old helper is the process the keeper last started. A failed kill is only logged,
+            // and the restart goes on.
+            var process = Process.GetProcesses().FirstOrDefault(p => p.Id == keeper.StartInfo.Pid);
             try
             {
                 if (process != null && !process.HasExited)

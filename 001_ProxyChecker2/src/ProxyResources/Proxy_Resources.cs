@@ -1002,10 +1002,8 @@ namespace ProxyChecker2.ProxyResources
         {
             var __other = o as Resource;
             if (__other == null) return -1;
-            // Subtraction can overflow for ids far apart, for example int.MinValue minus a
-            // positive id, which flips the sign of the result. Any non-Resource argument,
-            // including null, sorts before this one.
-            return this.RID - __other.RID;
+            // Any non-Resource argument, including null, sorts before this one.
+            return this.RID.CompareTo(__other.RID);
         }
 
         public override bool Equals(object obj)

@@ -473,14 +473,19 @@ namespace ProxyChecker2.ProxyResources
 					try
 					{
 						success = false;
-						// Polls the helper every 100 ms until it reports that the record is ready.
-						// There is no limit here, so a record that never completes keeps this
-						// thread and the shared lock for good.
-						while (!success)
+						// Polls the helper every 100 ms until it reports that the record is ready,
+						// for at most the resource's timeout and the 30 s that a failed request
+						// gets above. A record not ready by then counts as a failed connection.
+						DateTime pollEnd = DateTime.Now + resource.TimeOutOfTry.GetValueOrDefault() + TimeSpan.FromSeconds(30);
+						while (!success && DateTime.Now < pollEnd)
 						{
 							success = GetResDownloader.GetResult(recordNumber, ref result, ref resultBytes, ref recordSize, ref IsEncoded);
 
 							Thread.Sleep(100);
+						}
+						if (!success)
+						{
+							result = null;
 						}
 					}
 					catch (Exception globEx)

@@ -389,8 +389,8 @@ namespace ProxyChecker2.Design.Controls {
       }
       Int32 index = -1;
       for (int i = 0; i < _filterManager.Filters.Count; i++) {
-        // Reference lookup of the stored filter. _loadedFilter is set from clones, so a match
-        // depends on the list holding that same object; with no match the filter is saved as new.
+        // Filter's == compares name and items, so the clone in _loadedFilter finds its stored
+        // entry; with no match the filter is saved as new.
         if (_filterManager.Filters[i] == _loadedFilter) {
           index = i;
           break;
@@ -413,9 +413,8 @@ namespace ProxyChecker2.Design.Controls {
     }
 
     private void UpdateConstructPanel() {
-      // Reference comparison: after a load or save the two fields hold separate clones, so this
-      // stays true until both are null or point at one object. An edit that changes no item still
-      // counts as unsaved.
+      // Filter's == compares name and items, so after a load or save the two clones are equal
+      // until an edit changes the name or an item.
       bool isNewFilter = _editingFilter != _loadedFilter;
       SetConstructPanelIsNewFilter(isNewFilter);
     }

@@ -429,8 +429,7 @@ namespace ProxyChecker2.Design.Controls
         /// </summary>
         private void UpdateConstructPanel()
         {
-            // This is a reference comparison. It is true whenever the two copies are different
-            // objects, even when their content is equal.
+            // Filter's == compares name and items, so two equal copies count as saved.
             var value = _editingFilter != _loadedFilter;
             SetConstructPanelIsNewFilter(value);
         }

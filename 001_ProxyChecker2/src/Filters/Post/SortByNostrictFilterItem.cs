@@ -54,14 +54,17 @@ internal class SortByNostrictFilterItem : SortItem
 
     public override void Sort(List<Proxy> proxies)
     {
-        // The comparer is not symmetric: (non-suspect, suspect) gives 1 but the reverse pair gives
-        // 0, not -1. List.Sort is unstable and this is not a consistent ordering, so the resulting
-        // order is not guaranteed.
+        // Suspect proxies come before the others; List.Sort is unstable, so the order within each
+        // group is not kept.
         proxies.Sort(delegate(Proxy p1, Proxy p2)
         {
             if (p1.Data.IsSuspect != FeatureStatusEnum.Yes && p2.Data.IsSuspect == FeatureStatusEnum.Yes)
             {
                 return 1;
+            }
+            if (p1.Data.IsSuspect == FeatureStatusEnum.Yes && p2.Data.IsSuspect != FeatureStatusEnum.Yes)
+            {
+                return -1;
             }
             return 0;
         });
