@@ -243,6 +243,9 @@ namespace BaseMonitor
 
         private void CheckProcesses(ConcurrentQueue<Process> processes)
         {
+            // A process that throws (access refused, or it exits during its check) is already
+            // taken off the queue, so the outer loop goes on with the rest.
+            while (!processes.IsEmpty)
             try
             {
                 while (!processes.IsEmpty)

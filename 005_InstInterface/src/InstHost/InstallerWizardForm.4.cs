@@ -69,14 +69,14 @@ namespace InstHost
 			{
 				return;
 			}
-			// The flag is set before marshalling to the UI thread, so a second worker call made
-			// while Invoke is pending still returns early.
-			this.AbortPending = true;
+			// The flag is set on the UI thread, after marshalling, so the call re-entered there
+			// goes on to show the error; a later call on the UI thread returns early.
 			if (this.InvokeRequired)
 			{
 				this.Invoke(new MethodInvoker(closure.gq));
 				return;
 			}
+			this.AbortPending = true;
 
             Logger.Write("Error: " + closure.errorMessage, Logger.MessageStatus.Error);
 		    XtraMessageBox.Show(closure.errorMessage, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);

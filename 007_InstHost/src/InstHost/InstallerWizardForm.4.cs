@@ -314,9 +314,8 @@ namespace InstHost
 						}
 						try
 						{
-							// Waits for the test thread before looking for a process window with
-							// the testing caption, so that thread cannot race the kill.
-							SeL2j8J5mH.Join();
+							// The process with the testing caption is killed first, then the test
+							// thread, which may be waiting on that process, is waited for.
 							Process process = DotNet4Replacement.Linq.ToList<Process>(Process.GetProcesses()).Find(delegate(Process x)
 							{
 								string title;
@@ -337,6 +336,7 @@ namespace InstHost
 							{
 								process.Kill();
 							}
+							SeL2j8J5mH.Join();
 						}
 						catch (Exception)
 						{
