@@ -329,8 +329,7 @@ namespace CyneRex.FTP
         /// <summary>
         /// Splits a host string into Domain and the starting folders. "host/a/b" gives Domain
         /// "host" and folders [a, b]. "host" gives Domain "host" and no folders. Repeated slashes
-        /// are dropped by RemoveEmptyEntries. The text before "://" is kept in Domain, and the host
-        /// part is appended to it.
+        /// are dropped by RemoveEmptyEntries. A scheme such as "ftp://" is dropped.
         /// </summary>
         private void SplitPath(string host)
         {
@@ -340,7 +339,6 @@ namespace CyneRex.FTP
             if (host.Contains("://"))
             {
                 string[] split = host.Split(new[] { "://" }, StringSplitOptions.RemoveEmptyEntries);
-                Domain = split[0];
                 path = split[1];
             }
             else
@@ -554,6 +552,8 @@ namespace CyneRex.FTP
                             Disconnect();
                             InternalError.PutError(InternalErrorStruct.ErrorType.Critical,
                                 string.Format("Ошибка при соединении c Ftp узлом {0}", Domain), "Не указаны параметры авторизации", "Ftp browser");
+                            ErrorDetected = true;
+                            return;
                         }
                         IsConnect = true;
                     }
@@ -562,8 +562,8 @@ namespace CyneRex.FTP
                         ErrorDetected = true;
                         return;
                     }
-                    // Reached only when connect and login did not throw, because the catch above
-                    // returns first.
+                    // Reached only when connect and login succeeded, because the branches above
+                    // return first.
                     Location();
                     return;
                 }
@@ -666,6 +666,8 @@ namespace CyneRex.FTP
                             InternalError.PutError(InternalErrorStruct.ErrorType.Critical,
                                 string.Format("Ошибка при соединении c Ftp узлом {0}", Domain),
                                 "Не указаны параметры авторизации", "Ftp browser");
+                            ErrorDetected = true;
+                            return;
                         }
                     }
                     IsConnect = true;
@@ -1082,7 +1084,7 @@ namespace CyneRex.FTP
             }
 
             // templ is the remote copy of the folder (parent plus name); templ2 is the remote
-            // parent it is uploaded into.
+            // parent it is uploaded into. Both are full paths, so they are passed on as ParentPath.
             string templ = (pathType == FtpPathType.ParentPath) 
                 ? NormalizeUnixPath(ftpPath, array[array.Length - 1]) : NormalizeUnixPath(FirstLocation, ftpPath, array[array.Length - 1]);
 
@@ -1107,7 +1109,7 @@ namespace CyneRex.FTP
                             }
                             else if (_sftp.DirectoryExists(templ))
                             {
-                                DeleteDirectory(templ, pathType);
+                                DeleteDirectory(templ, FtpPathType.ParentPath);
                                 ChangeDirectory(FirstLocation);
                             }
                         }
@@ -1119,13 +1121,13 @@ namespace CyneRex.FTP
                         }
                         else if (_ftp.DirectoryExists(templ))
                         {
-                            DeleteDirectory(templ, pathType);
+                            DeleteDirectory(templ, FtpPathType.ParentPath);
                             ChangeDirectory(FirstLocation);
                         }
                     }
                     else if (UseSFTP ? _sftp.DirectoryExists(templ) : _ftp.DirectoryExists(templ))
                     {
-                        DeleteDirectory(templ, pathType);
+                        DeleteDirectory(templ, FtpPathType.ParentPath);
                         ChangeDirectory(FirstLocation);
                     }
                     // Stops before uploading when the delete or the folder change failed, so
@@ -1308,7 +1310,7 @@ namespace CyneRex.FTP
 
                             if ((!UseSFTP) ? _ftp.DirectoryExists(templ2) : _sftp.DirectoryExists(templ2))
                             {
-                                DeleteDirectory(templ2, pathType);
+                                DeleteDirectory(templ2, FtpPathType.ParentPath);
                                 ChangeDirectory(FirstLocation);
                             }
                         }
@@ -1320,7 +1322,7 @@ namespace CyneRex.FTP
 
                         if ((!UseSFTP) ? _ftp.DirectoryExists(templ) : _sftp.DirectoryExists(templ))
                         {
-                            DeleteDirectory(templ, pathType);
+                            DeleteDirectory(templ, FtpPathType.ParentPath);
                             ChangeDirectory(FirstLocation);
                         }
                     }

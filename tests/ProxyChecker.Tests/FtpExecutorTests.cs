@@ -63,6 +63,13 @@ namespace ProxyChecker.Tests
             Assert.True(FtpExecutor.ErrorDetected);
             Assert.Null(browser);
             Assert.Empty(list);
+
+            // Without authorization the browser is left unconnected.
+            browser = new FtpBrowser();
+            browser.SetAllParameters(Host, port, protocol, null, new FtpProxies(), false);
+            browser.Connect();
+            Assert.True(browser.ErrorDetected);
+            Assert.False(browser.IsConnect);
         }
 
         [Theory]
@@ -121,12 +128,15 @@ namespace ProxyChecker.Tests
         {
             var local = TempDir();
             File.WriteAllText(Path.Combine(local, "a.txt"), "a");
-            Directory.CreateDirectory(Path.Combine(local, "site"));
-            File.WriteAllText(Path.Combine(local, "site", "b.txt"), "b");
+            // A relative local folder, whose name the browser reads as it reads a Windows path's.
+            var site = Path.GetFileName(local) + "site";
+            Directory.CreateDirectory(site);
+            File.WriteAllText(Path.Combine(site, "b.txt"), "b");
             var folder = "t" + Guid.NewGuid().ToString("N");
             FtpExecutor.CreateDirectory(out _, Host, port, protocol, User, new FtpProxies(), folder, false);
 
-            var browser = FtpExecutor.ConnectTo($"{Host}/{folder}", port, protocol, User, new FtpProxies(), false);
+            // The scheme before the host is not part of the host name.
+            var browser = FtpExecutor.ConnectTo($"{protocol.ToString().ToLowerInvariant()}://{Host}/{folder}", port, protocol, User, new FtpProxies(), false);
             Assert.NotNull(browser);
             Assert.Equal(folder, browser.Directory);
 
@@ -139,10 +149,17 @@ namespace ProxyChecker.Tests
             Directory.CreateDirectory(copy);
             browser.DownloadDirectory(folder, copy, true, false, FtpPathType.Stripped);
             Assert.Equal("a", File.ReadAllText(Path.Combine(copy, folder, "a.txt")));
-            browser.UploadDirectory(Path.Combine(local, "site"), folder, true, false, FtpPathType.Stripped);
-            browser.DownloadFile($"{folder}/site/b.txt", copy, false, FtpPathType.Stripped);
+            browser.UploadDirectory(site, folder, true, false, FtpPathType.Stripped);
+            browser.DownloadFile($"{folder}/{site}/b.txt", copy, false, FtpPathType.Stripped);
             Assert.Equal("b", File.ReadAllText(Path.Combine(copy, "b.txt")));
+            // Under a login folder other than "/", a second upload replaces the remote copy.
+            File.Delete(Path.Combine(site, "b.txt"));
+            File.WriteAllText(Path.Combine(site, "c.txt"), "c");
+            browser.UploadDirectory(site, folder, true, false, FtpPathType.Stripped);
+            Assert.True(browser.IsFileExist($"{folder}/{site}/c.txt", FtpPathType.Stripped));
+            Assert.False(browser.IsFileExist($"{folder}/{site}/b.txt", FtpPathType.Stripped));
             browser.Disconnect();
+            Directory.Delete(site, true);
 
             FtpExecutor.RemoveDirectory(out _, Host, port, protocol, User, new FtpProxies(), folder, false);
         }
